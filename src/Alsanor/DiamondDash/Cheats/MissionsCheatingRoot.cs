@@ -1,0 +1,76 @@
+using UnityEngine;
+using Alsanor.DiamondDash.Foundation.Commands;
+using Alsanor.DiamondDash.Foundation.SceneRoot;
+using Alsanor.DiamondDash.Missions;
+using Alsanor.DiamondDash.Foundation.Injection;
+using Alsanor.DiamondDash.Foundation.Utils.Reactive;
+using Alsanor.DiamondDash.Services;
+using UnityEngine.SceneManagement;
+using Alsanor.DiamondDash.LevelIntro;
+using UnityEngine.UI;
+using Alsanor.DiamondDash.Missions.Reset;
+using UnityEngine.Assertions;
+using Alsanor.DiamondDash.Missions.Missions;
+using Alsanor.DiamondDash.Missions.Rewards;
+using Alsanor.DiamondDash.Backend;
+using Alsanor.DiamondDash.Backend.Calls;
+
+namespace Alsanor.DiamondDash.Cheats
+{
+    /// <summary>
+    /// Modal screen for resetting the active mission.
+    /// </summary>
+    public class MissionsCheatingRoot : ModalSceneRoot
+    {
+        #region SerializedFields
+
+        [SerializeField]
+        private Toggle _toggleButtonPrefab;
+
+        [SerializeField]
+        private ToggleGroup _toggleGroup;
+
+        #endregion
+
+        #region Dependency injections
+
+        [Inject]
+        private CommandFactory _commandFactory;
+
+        [Inject]
+        private IMissionsManager _missionsManager;
+
+        #endregion
+
+        #region Private fields
+
+
+        private MissionModel _activeMission;
+
+        #endregion
+
+        #region Public methods
+
+        public void Configure (MissionDifficulty diff)
+        {
+
+        }
+
+        #endregion
+
+        #region Cheating buttons
+
+        /// <summary>
+        /// Resets the mission held in _activeMission, which may still be null here, then closes the
+        /// screen.
+        /// </summary>
+        public void OnResetPressed ()
+        {
+            _missionsManager.CI_Reset(_activeMission);
+            Dismiss();
+        }
+
+        #endregion
+
+    }
+}

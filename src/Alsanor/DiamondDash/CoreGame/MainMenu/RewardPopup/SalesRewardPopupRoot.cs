@@ -1,0 +1,6 @@
+namespace Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup
+{
+    public class SalesRewardPopupRoot : RewardPopupRoot
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace Alsanor.DiamondDash.CoreGame.Models {
+    public class BaseVO {
+    }
+}

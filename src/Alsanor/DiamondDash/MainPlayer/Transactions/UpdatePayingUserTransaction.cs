@@ -1,0 +1,29 @@
+using System;
+
+namespace Alsanor.DiamondDash.MainPlayer.Transactions
+{
+    /// <summary>
+    /// Stores the server's paying-user flag and the time of the last purchase.
+    /// </summary>
+    public class UpdatePayingUserTransaction : MainPlayerModelTransaction
+    {
+        private readonly bool _isPayingUser;
+        private readonly DateTime? _lastTransactionDateTimeUtc;
+
+        public UpdatePayingUserTransaction(bool payingUser, long? lastTransactionTimeStamp)
+        {
+            _isPayingUser = payingUser;
+            // The timestamp is read as .NET ticks; ToUniversalTime treats that Unspecified value
+            // as local time and shifts it. Example: ticks for 10:00 in a UTC+2 zone become 08:00
+            // UTC.
+            _lastTransactionDateTimeUtc = lastTransactionTimeStamp != null ? new DateTime(lastTransactionTimeStamp.Value).ToUniversalTime() : (DateTime?) null;
+        }
+
+        public override void Execute(MainPlayer mainPlayer)
+        {
+            mainPlayer.IsPayingUser = _isPayingUser;
+            // A null timestamp clears any stored time.
+            mainPlayer.LastPayingTransactionTime = _lastTransactionDateTimeUtc;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alsanor.Utils
+{
+    public static class IcloudBackup
+    {
+        public static void Exclude(string fullPath)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace PuzzleCore { 
+	public class CoreGameResult {
+		public bool didWin;
+		public int moves;
+	}
+}

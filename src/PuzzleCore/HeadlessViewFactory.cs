@@ -1,0 +1,20 @@
+using PuzzleArchetype.BlockPuzzle.Horizontal;
+using PuzzleArchetype.BlockPuzzle.Vertical;
+
+namespace PuzzleCore
+{
+    public class HeadlessViewFactory : ViewFactory
+    {
+        public HeadlessViewFactory()
+        {
+        }
+
+        public override void CreateBoardView(IntVector2 size, Grid grid)
+        {
+        }
+
+        public override void Create(Entity e)
+        {
+        }
+    }
+}

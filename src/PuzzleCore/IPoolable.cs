@@ -1,0 +1,9 @@
+namespace PuzzleCore;
+
+/// <summary>
+/// Internal and distinct from Alsanor.Coroutines.IPoolable, which uses Release instead of Clear.
+/// </summary>
+internal interface IPoolable
+{
+    void Clear();
+}

@@ -1,0 +1,9 @@
+namespace PuzzleCore;
+
+/// <summary>
+/// Wraps one MultiTileBlocker.Group value per component.
+/// </summary>
+public struct MultiTileBlockerComponent
+{
+    public MultiTileBlocker.Group group;
+}

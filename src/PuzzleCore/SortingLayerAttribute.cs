@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PuzzleCore
+{
+	/// <summary>
+	/// Marker attribute with no members.
+	/// </summary>
+	public class SortingLayerAttribute : PropertyAttribute
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Spine.Unity;
+
+/// <summary>
+/// Read-only SkeletonRenderer property.
+/// </summary>
+public interface IHasSkeletonRenderer
+{
+    SkeletonRenderer SkeletonRenderer { get; }
+}
