@@ -4,11 +4,11 @@ using JetBrains.Annotations;
 namespace Alsanor.DiamondDash.Foundation.Injection
 {
     /// <summary>
-    /// MeansImplicitUse keeps IDE analysis from flagging marked properties as unused; only
+    /// MeansImplicitUse keeps IDE analysis from flagging marked members as unused; fields and
     /// properties accept it.
     /// </summary>
     [MeansImplicitUse]
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     public class Inject : Attribute
     {
         public Inject()

@@ -1,0 +1,126 @@
+// Stand-in for the attributes of UnityEngine (inspector and serialization hints): markers with no behaviour but SerializeField's use by JsonUtility and scene loading.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute { }
+
+	public abstract class PropertyAttribute : Attribute
+	{
+		public int order { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public class HeaderAttribute : PropertyAttribute
+	{
+		public readonly string header;
+		public HeaderAttribute(string header) { this.header = header; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public class SpaceAttribute : PropertyAttribute
+	{
+		public SpaceAttribute() { }
+		public SpaceAttribute(float height) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public class TooltipAttribute : PropertyAttribute
+	{
+		public TooltipAttribute(string tooltip) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public class RangeAttribute : PropertyAttribute
+	{
+		public RangeAttribute(float min, float max) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public class TextAreaAttribute : PropertyAttribute
+	{
+		public TextAreaAttribute() { }
+		public TextAreaAttribute(int minLines, int maxLines) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public class MultilineAttribute : PropertyAttribute
+	{
+		public MultilineAttribute() { }
+		public MultilineAttribute(int lines) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public RequireComponent(Type requiredComponent) { }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class CreateAssetMenuAttribute : Attribute
+	{
+		public string menuName { get; set; }
+		public string fileName { get; set; }
+		public int order { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+		public AddComponentMenu(string menuName, int order) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteAlways : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DisallowMultipleComponent : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class SelectionBaseAttribute : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class ContextMenu : Attribute
+	{
+		public ContextMenu(string itemName) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class ContextMenuItemAttribute : PropertyAttribute
+	{
+		public ContextMenuItemAttribute(string name, string function) { }
+	}
+
+	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+	{
+		public RuntimeInitializeOnLoadMethodAttribute() { }
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
+	}
+}
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public class FormerlySerializedAsAttribute : Attribute
+	{
+		public FormerlySerializedAsAttribute(string oldName) { }
+	}
+}
+
+namespace UnityEngine.Scripting
+{
+	public class PreserveAttribute : Attribute { }
+}

@@ -1,0 +1,202 @@
+// Stand-in for UnityEngine.SceneManagement: loading a scene creates one GameObject holding the scene's root component (the type named
+// name + "Root", else name), with each null serialized reference of a UnityEngine.Object type filled by a blank object of the field's type.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single, Additive }
+
+	public struct Scene
+	{
+		internal int handle;
+
+		public string name { get; internal set; }
+
+		public bool isLoaded { get { int h = handle; return h != 0 && SceneManager.Loaded.Any(s => s.handle == h); } }
+
+		public bool IsValid() { return handle != 0; }
+
+		public int buildIndex { get { return -1; } }
+
+		public GameObject[] GetRootGameObjects()
+		{
+			int h = handle;
+			return GameObject.All.Where(g => g.scene.handle == h && g.transform.parent == null && Object.Alive(g)).ToArray();
+		}
+
+		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
+
+		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
+
+		public override bool Equals(object o) { return o is Scene s && s.handle == handle; }
+
+		public override int GetHashCode() { return handle; }
+	}
+
+	public static class SceneManager
+	{
+		private static int _nextHandle = 2;
+		internal static readonly List<Scene> Loaded = new List<Scene>();
+		internal static readonly Scene DontDestroyScene = new Scene { handle = -1, name = "DontDestroyOnLoad" };
+		private static Scene _active;
+		private static Type[] _types;
+
+		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+		public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
+
+		public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
+
+		internal static Scene ActiveSceneForNewObjects
+		{
+			get
+			{
+				if (_active.handle == 0) { _active = new Scene { handle = 1, name = "Launcher" }; Loaded.Add(_active); }
+				return _active;
+			}
+		}
+
+		public static int sceneCount { get { return Loaded.Count; } }
+
+		public static Scene GetActiveScene() { return ActiveSceneForNewObjects; }
+
+		public static bool SetActiveScene(Scene scene)
+		{
+			Scene old = _active;
+			_active = scene;
+			activeSceneChanged?.Invoke(old, scene);
+			return true;
+		}
+
+		public static Scene GetSceneAt(int index) { return Loaded[index]; }
+
+		public static Scene GetSceneByName(string name) { return Loaded.FirstOrDefault(s => s.name == name); }
+
+		/// <summary>The scenes loaded now, for the host to print.</summary>
+		public static IEnumerable<Scene> LoadedScenes { get { return Loaded.ToArray(); } }
+
+		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { Load(sceneName, mode); }
+
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			var op = new AsyncOperation();
+			PlayerLoop.OnNextFrame(() =>
+			{
+				Load(sceneName, mode);
+				op.Complete();
+			});
+			return op;
+		}
+
+		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
+
+		public static AsyncOperation UnloadSceneAsync(Scene scene)
+		{
+			var op = new AsyncOperation();
+			PlayerLoop.OnNextFrame(() =>
+			{
+				Unload(scene);
+				op.Complete();
+			});
+			return op;
+		}
+
+		public static AsyncOperation UnloadScene(string sceneName) { return UnloadSceneAsync(sceneName); }
+
+		private static void Unload(Scene scene)
+		{
+			if (!Loaded.Contains(scene)) return;
+			foreach (GameObject go in scene.GetRootGameObjects()) go.DestroyNow();
+			Loaded.Remove(scene);
+			if (_active == scene && Loaded.Count > 0) _active = Loaded[Loaded.Count - 1];
+			sceneUnloaded?.Invoke(scene);
+		}
+
+		/// <summary>The scene's root type: the MonoBehaviour named name + "Root", else name.</summary>
+		public static Type RootType(string sceneName)
+		{
+			if (_types == null)
+			{
+				_types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a =>
+				{
+					try { return a.GetTypes(); }
+					catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+				}).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType).ToArray();
+			}
+			return _types.FirstOrDefault(t => t.Name == sceneName + "Root") ?? _types.FirstOrDefault(t => t.Name == sceneName);
+		}
+
+		private static void Load(string sceneName, LoadSceneMode mode)
+		{
+			if (mode == LoadSceneMode.Single)
+			{
+				foreach (Scene s in Loaded.ToArray()) Unload(s);
+			}
+			var scene = new Scene { handle = _nextHandle++, name = sceneName };
+			Loaded.Add(scene);
+			Scene previous = _active;
+			_active = scene;
+			Type rootType = RootType(sceneName);
+			if (rootType == null) Debug.LogWarning("Scene '" + sceneName + "' has no root type; it loads empty.");
+			else
+			{
+				var root = new GameObject(sceneName);
+				root.SetActive(false);
+				Component component = root.AddComponent(rootType);
+				FillReferences(component, root);
+				root.SetActive(true);
+			}
+			if (mode == LoadSceneMode.Additive) _active = previous.handle == 0 ? scene : previous;
+			sceneLoaded?.Invoke(scene, mode);
+		}
+
+		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type, one level deep.</summary>
+		public static void FillReferences(Component component, GameObject root)
+		{
+			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly) continue;
+					if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
+					if (!ReferenceEquals(f.GetValue(component), null)) continue;
+					f.SetValue(component, Blank(f.FieldType, f.Name, root));
+				}
+			}
+		}
+
+		private static Object Blank(Type type, string name, GameObject root)
+		{
+			if (type == typeof(GameObject))
+			{
+				var go = new GameObject(name);
+				go.transform.SetParent(root.transform, false);
+				return go;
+			}
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				var go = new GameObject(name);
+				go.transform.SetParent(root.transform, false);
+				return go.AddComponent(type);
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
+			if (type.GetConstructor(Type.EmptyTypes) == null) return null;
+			var asset = (Object)Activator.CreateInstance(type);
+			asset.name = name;
+			return asset;
+		}
+
+		internal static void Reset()
+		{
+			Loaded.Clear();
+			_active = default(Scene);
+		}
+	}
+}
