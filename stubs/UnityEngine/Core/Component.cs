@@ -55,7 +55,7 @@ namespace UnityEngine
 		internal override void DestroyNow()
 		{
 			if (_destroyed) return;
-			if (this is Transform && _gameObject != null && !_gameObject._destroyed) { _gameObject.DestroyNow(); return; }
+			if (this is Transform && _gameObject != null && !_gameObject.Destroying) { _gameObject.DestroyNow(); return; }
 			if (this is MonoBehaviour mb) mb.Teardown();
 			_destroyed = true;
 			_gameObject?.RemoveComponent(this);

@@ -187,13 +187,16 @@ namespace UnityEngine
 
 		internal override void DestroyNow()
 		{
-			if (_destroyed) return;
+			if (_destroyed || Destroying) return;
+			Destroying = true;
 			foreach (Transform child in _transform.Children.ToArray()) child.gameObject.DestroyNow();
 			foreach (Component c in Components.ToArray()) c.DestroyNow();
 			_transform.SetParent(null);
 			_destroyed = true;
 			All.Remove(this);
 		}
+
+		internal bool Destroying { get; private set; }
 
 		internal void RemoveComponent(Component c) { Components.Remove(c); }
 
