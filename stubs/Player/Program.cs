@@ -1,0 +1,130 @@
+// Stand-in for the Unity player: loads the launcher scene, runs frames, and reads typed lines as a user's input.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public static class Program
+	{
+		private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		private static int _exceptions;
+
+		public static int Main(string[] args)
+		{
+			int frames = Option(args, "--frames", -1);
+			string expect = args.SkipWhile(a => a != "--expect").Skip(1).FirstOrDefault();
+			Debug.Logged += (text, type) => { if (type == LogType.Exception) _exceptions++; };
+
+			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
+			if (frames >= 0)
+			{
+				PlayerLoop.Run(frames);
+				PrintScenes();
+				bool reached = expect == null || Roots().Any(r => r.GetType().Name == expect);
+				Console.WriteLine(reached ? "reached " + expect : "did not reach " + expect);
+				Quit();
+				return _exceptions == 0 && reached ? 0 : 1;
+			}
+
+			Console.WriteLine("commands: frames N | tap Root._field | scenes | quit");
+			string line;
+			while (!UnityEngine.Application.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 0) continue;
+				switch (words[0])
+				{
+					case "frames":
+					case "f":
+						PlayerLoop.Run(words.Length > 1 ? int.Parse(words[1]) : 1);
+						break;
+					case "tap":
+						if (words.Length > 1) Tap(words[1]);
+						PlayerLoop.Run(1);
+						break;
+					case "scenes":
+						PrintScenes();
+						break;
+					case "quit":
+						Quit();
+						return 0;
+					default:
+						Console.WriteLine("unknown command: " + words[0]);
+						break;
+				}
+			}
+			Quit();
+			return 0;
+		}
+
+		private static int Option(string[] args, string name, int fallback)
+		{
+			int i = Array.IndexOf(args, name);
+			return i >= 0 && i + 1 < args.Length ? int.Parse(args[i + 1]) : fallback;
+		}
+
+		private static void Quit()
+		{
+			if (!UnityEngine.Application.QuitRequested) UnityEngine.Application.Quit();
+		}
+
+		private static IEnumerable<MonoBehaviour> Roots()
+		{
+			return SceneManager.LoadedScenes.SelectMany(s => s.GetRootGameObjects()).SelectMany(g => g.GetComponents<MonoBehaviour>());
+		}
+
+		/// <summary>Taps a button that a loaded root holds: "HomeRoot._playButton" invokes that field's onClick.</summary>
+		private static void Tap(string target)
+		{
+			string[] parts = target.Split('.');
+			MonoBehaviour root = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == parts[0]);
+			if (root == null)
+			{
+				Console.WriteLine("no loaded root " + parts[0]);
+				return;
+			}
+			object value = root;
+			foreach (string name in parts.Skip(1))
+			{
+				FieldInfo field = null;
+				for (Type t = value.GetType(); t != null && field == null; t = t.BaseType) field = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
+				if (field == null)
+				{
+					Console.WriteLine("no field " + name + " on " + value.GetType().Name);
+					return;
+				}
+				value = field.GetValue(value);
+			}
+			object onClick = value?.GetType().GetProperty("onClick")?.GetValue(value) ?? value?.GetType().GetField("onClick", Fields)?.GetValue(value);
+			if (onClick == null)
+			{
+				Console.WriteLine(target + " is no button");
+				return;
+			}
+			onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+		}
+
+		private static void PrintScenes()
+		{
+			foreach (Scene scene in SceneManager.LoadedScenes)
+			{
+				Console.WriteLine("scene " + scene.name);
+				foreach (GameObject go in scene.GetRootGameObjects())
+				{
+					Console.WriteLine("  root " + go.name + ": " + string.Join(", ", go.GetComponents<MonoBehaviour>().Select(m => m.GetType().Name)));
+					foreach (Component c in go.GetComponentsInChildren<Component>())
+					{
+						PropertyInfo text = c.GetType().GetProperty("text", typeof(string));
+						string value = text?.GetValue(c) as string;
+						if (!string.IsNullOrEmpty(value)) Console.WriteLine("    " + c.gameObject.name + ": " + value);
+					}
+				}
+			}
+		}
+	}
+}
