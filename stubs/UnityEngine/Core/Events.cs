@@ -11,6 +11,7 @@ namespace UnityEngine.Events
 
 	public abstract class UnityEventBase
 	{
+		public abstract void RemoveAllListeners();
 	}
 
 	[Serializable]
@@ -22,7 +23,7 @@ namespace UnityEngine.Events
 
 		public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
 
-		public void RemoveAllListeners() { _listeners.Clear(); }
+		public override void RemoveAllListeners() { _listeners.Clear(); }
 
 		public int ListenerCount { get { return _listeners.Count; } }
 
@@ -41,7 +42,7 @@ namespace UnityEngine.Events
 
 		public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
 
-		public void RemoveAllListeners() { _listeners.Clear(); }
+		public override void RemoveAllListeners() { _listeners.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{
@@ -58,7 +59,7 @@ namespace UnityEngine.Events
 
 		public void RemoveListener(UnityAction<T0, T1> call) { _listeners.Remove(call); }
 
-		public void RemoveAllListeners() { _listeners.Clear(); }
+		public override void RemoveAllListeners() { _listeners.Clear(); }
 
 		public void Invoke(T0 arg0, T1 arg1)
 		{
