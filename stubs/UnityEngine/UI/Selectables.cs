@@ -8,7 +8,12 @@ namespace UnityEngine.UI
 {
 	public class Selectable : UIBehaviour
 	{
+		private Image _image;
+
 		public bool interactable { get; set; } = true;
+
+		/// <summary>The Image the control shows; unset, the Image on the control's own GameObject.</summary>
+		public Image image { get { return _image != null ? _image : GetComponent<Image>(); } set { _image = value; } }
 
 		/// <summary>Interactable unless this or a CanvasGroup above it says otherwise, as in Unity.</summary>
 		public virtual bool IsInteractable()
