@@ -115,8 +115,8 @@ namespace DG.Tweening
 				if (tween.elapsedDelay < tween.delay)
 				{
 					tween.elapsedDelay += dt;
-					if (tween.elapsedDelay < tween.delay) continue;
-					dt = tween.elapsedDelay - tween.delay;
+					if (tween.elapsedDelay + Tween.Epsilon < tween.delay) continue;
+					dt = Math.Max(0f, tween.elapsedDelay - tween.delay);
 					tween.elapsedDelay = tween.delay;
 				}
 				try

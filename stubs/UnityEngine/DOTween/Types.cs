@@ -79,6 +79,8 @@ namespace DG.Tweening
 		internal int completedLoops;
 		internal Sequence parent;
 
+		internal const float Epsilon = 1e-4f;
+
 		/// <summary>Length of the body over all loops (one loop when infinite and nested), without the delay.</summary>
 		internal float FullDuration { get { return loops < 0 ? (parent != null ? duration : float.PositiveInfinity) : duration * loops; } }
 
@@ -101,7 +103,8 @@ namespace DG.Tweening
 			}
 			if (time < 0f) time = 0f;
 			float full = FullDuration;
-			bool toEnd = time >= full;
+			// The clock adds 1/60 s steps in floats: a time within Epsilon of a boundary counts as on it.
+			bool toEnd = time + Epsilon >= full;
 			int loop;
 			float position;
 			int completed;
@@ -113,11 +116,13 @@ namespace DG.Tweening
 			}
 			else
 			{
-				loop = duration > 0f ? (int)(time / duration) : 0;
-				position = time - loop * duration;
+				loop = duration > 0f ? (int)((time + Epsilon) / duration) : 0;
+				position = Math.Max(0f, time - loop * duration);
 				completed = loop;
 			}
 			int previous = completedLoops;
+			// Loops passed over since the last update are played to their end first, so their callbacks fire.
+			for (int passed = rendered ? previous : loop; passed < loop && active; passed++) Render(passed, duration, internalCallbacks);
 			elapsed = time;
 			rendered = true;
 			completedLoops = completed;
@@ -238,7 +243,7 @@ namespace DG.Tweening
 				if (!active) return;
 				if (item.Callback != null)
 				{
-					if (!item.Fired && p >= item.At)
+					if (!item.Fired && p + Epsilon >= item.At)
 					{
 						item.Fired = true;
 						if (internalCallbacks) item.Callback();
@@ -248,7 +253,7 @@ namespace DG.Tweening
 				Tween child = item.Tween;
 				if (!child.active) continue;
 				float local = p - item.At - child.delay;
-				if (local < 0f)
+				if (local + Epsilon < 0f)
 				{
 					if (child.rendered) child.Rewind();
 					continue;
