@@ -7,7 +7,7 @@ namespace Alsanor.DiamondDash.Utils
 	/// <summary>
 	/// Wraps a JSON payload with the format version it was written with.
 	/// </summary>
-	public class VersionedData : Services.Core.Data.ISbsData
+	public class VersionedData : Alsanor.Services.Core.Data.ISbsData
 	{
 		public VersionedData (string data, int formatVersion)
 		{

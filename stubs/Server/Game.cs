@@ -1,0 +1,378 @@
+// Stand-in for the game's server logic: one in-memory game state per user (plain defaults), changed by what each call reports; purchase confirmations are always refused.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace BackendServer
+{
+	public sealed class Player
+	{
+		public int Level = 1;
+		public long Xp;
+		public int Lives = 5;
+		public int Coins;
+		public int Gold;
+		public int WeekHighscore;
+		public int AllTimeHighscore;
+		public int AverageScore;
+		public int GamesCount;
+		public int GtScore;
+		public string TbBattleId;
+		public int TbScore;
+		public long TermsVersion;
+		public readonly Dictionary<string, int> Boosts = new Dictionary<string, int> { { "bomb", 0 }, { "time", 0 }, { "color", 0 }, { "hole", 0 }, { "sort", 0 } };
+
+		public void AddBoost(string type, int delta)
+		{
+			if (type != null && Boosts.ContainsKey(type)) Boosts[type] = Math.Max(0, Boosts[type] + delta);
+		}
+
+		public void AddScore(int score)
+		{
+			WeekHighscore = Math.Max(WeekHighscore, score);
+			AllTimeHighscore = Math.Max(AllTimeHighscore, score);
+		}
+
+		public JsonObject GameState()
+		{
+			return new JsonObject
+			{
+				["level"] = Level,
+				["lifes"] = Lives,
+				["xp"] = Xp,
+				["coins"] = Coins,
+				["gold"] = Gold,
+				["week_highscore"] = WeekHighscore,
+				["all_time_highscore"] = AllTimeHighscore,
+				["bomb_boosts"] = Boosts["bomb"],
+				["time_boosts"] = Boosts["time"],
+				["color_boosts"] = Boosts["color"],
+				["hole_boosts"] = Boosts["hole"],
+				["sort_boosts"] = Boosts["sort"]
+			};
+		}
+	}
+
+	public sealed class Game
+	{
+		private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
+		private readonly object _lock = new object();
+
+		private Player PlayerOf(string id)
+		{
+			if (string.IsNullOrEmpty(id)) id = "anonymous";
+			if (!_players.TryGetValue(id, out Player player)) _players[id] = player = new Player();
+			return player;
+		}
+
+		private static int SecondsToWeekEnd()
+		{
+			DateTime now = DateTime.UtcNow;
+			int days = ((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7;
+			if (days == 0) days = 7;
+			return (int)(now.Date.AddDays(days) - now).TotalSeconds;
+		}
+
+		private static string Wrap(JsonNode state)
+		{
+			return new JsonObject { ["gamestate"] = state }.ToJsonString();
+		}
+
+		private static Response Ok(string body)
+		{
+			return new Response(200, body);
+		}
+
+		private static Response Ok(JsonNode body)
+		{
+			return new Response(200, body.ToJsonString());
+		}
+
+		public Response Answer(Request request)
+		{
+			JsonNode body = null;
+			if (request.Body.Length > 0)
+			{
+				try
+				{
+					body = JsonNode.Parse(Encoding.UTF8.GetString(request.Body));
+				}
+				catch (Exception)
+				{
+					return new Response(400, Json.Error("request body is not json"));
+				}
+			}
+			lock (_lock)
+			{
+				string userId = Json.Str(body, "user_id") ?? Json.Str(body, "device_id");
+				Player player = PlayerOf(userId);
+				switch (request.Path)
+				{
+					// Purchase confirmations: refused, in the form each call handles.
+					case "/payment/android":
+						return Ok(new JsonObject { ["status"] = "rejected", ["orders"] = new JsonArray() });
+					case "/confirm_purchase":
+					case "/confirm":
+						return new Response(400, Json.Error("purchase_not_confirmed"));
+					case "/transactions/data":
+						return Ok(new JsonObject { ["data"] = new JsonObject() });
+					case "/transactions/paying_user":
+						return Ok(new JsonObject { ["result"] = false, ["last_transaction_in"] = null });
+
+					case "/game/setup":
+						return Ok(Setup(player));
+					case "/ios/merge_gamestate":
+						Merge(player, body);
+						return Ok(Wrap(player.GameState()));
+					case "/ios/merge_accounts":
+					{
+						string local = Json.Str(body, "local_user_id");
+						if (!string.IsNullOrEmpty(local) && local != userId && _players.TryGetValue(local, out Player localPlayer))
+						{
+							player.Level = Math.Max(player.Level, localPlayer.Level);
+							player.Xp = Math.Max(player.Xp, localPlayer.Xp);
+							player.AddScore(localPlayer.AllTimeHighscore);
+						}
+						return Ok(Wrap(player.GameState()));
+					}
+					case "/game/start_round":
+					case "/gt/start_round":
+						if (body?["used_boosts"] is JsonArray used)
+						{
+							foreach (JsonNode boost in used) player.AddBoost(boost?.ToString(), -1);
+						}
+						if (!Json.Bool(body, "tutorial_round")) player.Lives = Math.Max(0, player.Lives - 1);
+						player.GamesCount++;
+						return Ok(Wrap(player.GameState()));
+					case "/game/eor":
+					{
+						EndOfRound(player, body);
+						var week = System.Globalization.ISOWeek.GetWeekOfYear(DateTime.UtcNow);
+						return Ok(Wrap(new JsonObject
+						{
+							["level"] = player.Level,
+							["xp"] = player.Xp,
+							["week_highscore"] = player.WeekHighscore,
+							["calendar_week"] = week,
+							["all_time_highscore"] = player.AllTimeHighscore
+						}));
+					}
+					case "/gt/eor":
+						EndOfRound(player, body);
+						player.GtScore = Math.Max(player.GtScore, Json.Int(body, "score"));
+						return Ok(Wrap(new JsonObject { ["xp"] = player.Xp, ["score"] = player.GtScore }));
+					case "/tb/eor":
+						EndOfRound(player, body);
+						if (Json.Str(body, "battle_id") != null) player.TbBattleId = Json.Str(body, "battle_id");
+						player.TbScore = Math.Max(player.TbScore, Json.Int(body, "total_score"));
+						return Ok(new JsonObject { ["battle_id"] = player.TbBattleId, ["remaining_time"] = SecondsToWeekEnd(), ["users"] = new JsonObject() });
+					case "/tb/setup":
+						return Ok(new JsonObject
+						{
+							["battle_id"] = player.TbBattleId,
+							["remaining_time"] = SecondsToWeekEnd(),
+							["users"] = new JsonObject(),
+							["reward"] = false,
+							["played_today"] = false
+						});
+					case "/tb/claim":
+						return Ok(new JsonObject { ["reward"] = new JsonObject() });
+					case "/game/buy_boost":
+						player.AddBoost(Json.Str(body, "item_type"), 1);
+						return Ok(Wrap(player.GameState()));
+					case "/game/use_currency":
+						player.Lives += Json.Int(body, "amount_bought");
+						player.Gold = Math.Max(0, player.Gold - Json.Int(body, "cash_spent"));
+						return Ok(Wrap(player.GameState()));
+					case "/game/get_life":
+						player.Lives += Json.Int(body, "lives");
+						return Ok(Wrap(player.GameState()));
+					case "/currency/spend":
+						if (Json.Str(body, "currency") == "gold") player.Gold = Math.Max(0, player.Gold - Json.Int(body, "amount"));
+						if (Json.Str(body, "currency") == "coins") player.Coins = Math.Max(0, player.Coins - Json.Int(body, "amount"));
+						return Ok(Wrap(player.GameState()));
+					case "/missions/eor":
+						ApplyRewards(player, body?["rewards"]);
+						return Ok(Wrap(player.GameState()));
+					case "/events":
+						return Ok(new JsonObject { ["events"] = new JsonArray() });
+					case "/events/tutorial":
+						return Ok(new JsonObject { ["message"] = "ok" });
+					case "/gift_links/gift_link":
+						// No gift link is known to this server.
+						return Ok(new JsonObject { ["status"] = "not_available", ["type"] = "lives", ["amount"] = "0" });
+					case "/daily_spin/setup":
+						return Ok(new JsonObject { ["wood"] = Wheel(), ["diamond"] = Wheel() });
+					case "/requests/prepare":
+					{
+						var recipients = Json.Copy(body?["recipients"]) ?? new JsonArray();
+						string digest = Digest(Json.Str(body, "request_action") + ":" + recipients.ToJsonString() + ":" + userId);
+						return Ok(new JsonArray(new JsonObject { ["digest"] = digest, ["recipients"] = recipients }));
+					}
+					case "/requests/accept":
+					{
+						var accepted = new JsonArray();
+						if (body?["requests"] is JsonArray requests)
+						{
+							foreach (JsonNode r in requests) accepted.Add(Json.Str(r, "id"));
+						}
+						return Ok(new JsonObject { ["accepted"] = accepted, ["requests"] = new JsonArray() });
+					}
+					case "/requests/sent":
+					case "/android_offers/reject":
+						return Ok(new JsonObject { ["message"] = "ok" });
+					case "/terms":
+						player.TermsVersion = Json.Long(body, "version");
+						return Ok(new JsonObject { ["message"] = "ok" });
+					case "/fyber2":
+						return Ok(new JsonObject { ["response"] = "ok" });
+					case "/android_offers/generate":
+					case "/offers/generate":
+						// No offer: no details, no package.
+						return Ok(new JsonObject());
+					case "/promotions":
+						return Ok(new JsonObject());
+					case "/gt/setup":
+					{
+						bool placeMe = Json.Bool(body, "place_me");
+						if (body?["qualification_score"] != null) player.GtScore = Math.Max(player.GtScore, Json.Int(body, "qualification_score"));
+						return Ok(new JsonObject
+						{
+							["country"] = null,
+							["profile_image"] = null,
+							["score"] = player.GtScore,
+							["league_id"] = null,
+							["league"] = placeMe ? "bronze" : null,
+							["highest_league"] = null,
+							["tournament_ended"] = false,
+							["expired"] = false,
+							["seconds_to_gt_end"] = SecondsToWeekEnd(),
+							["reward_config"] = new JsonObject(),
+							["tournament_results"] = null,
+							["opponents"] = new JsonObject()
+						});
+					}
+					case "/gt/user":
+						return Ok(new JsonObject
+						{
+							["country"] = Json.Copy(body?["country"]),
+							["profile_image"] = Json.Copy(body?["profile_image"]),
+							["current_league"] = null,
+							["highest_league"] = null,
+							["league"] = null,
+							["score"] = player.GtScore
+						});
+					case "/game/tournament_scores":
+					{
+						var friends = new JsonArray();
+						if (body?["user_friends_playing"] is JsonArray ids)
+						{
+							foreach (JsonNode id in ids)
+							{
+								Player friend = PlayerOf(id?.ToString());
+								friends.Add(new JsonObject
+								{
+									["user_id"] = id?.ToString(),
+									["week_highscore"] = friend.WeekHighscore,
+									["all_time_highscore"] = friend.AllTimeHighscore,
+									["current_level"] = friend.Level,
+									["awards"] = new JsonArray(),
+									["send_life_ttl"] = 0,
+									["ask_life_ttl"] = 0
+								});
+							}
+						}
+						return Ok(new JsonObject { ["friends_scores"] = friends, ["tournament_results"] = new JsonArray() });
+					}
+					default:
+						return new Response(404, Json.Error("unknown path " + request.Path));
+				}
+			}
+		}
+
+		private static JsonObject Wheel()
+		{
+			return new JsonObject { ["jackpot"] = new JsonObject { ["won"] = 0, ["level"] = 0 }, ["free_spins"] = 0 };
+		}
+
+		private static string Digest(string text)
+		{
+			return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant().Substring(0, 16);
+		}
+
+		private static void EndOfRound(Player player, JsonNode body)
+		{
+			player.Level = Math.Max(player.Level, Json.Int(body, "level", player.Level));
+			player.Xp = Math.Max(player.Xp, Json.Long(body, "xp", player.Xp));
+			player.AddScore(Json.Int(body, "score"));
+			player.AverageScore = Json.Int(body, "average_score", player.AverageScore);
+		}
+
+		private static void Merge(Player player, JsonNode body)
+		{
+			player.Level = Math.Max(player.Level, Json.Int(body, "level", player.Level));
+			player.Xp = Json.Long(body, "xp", player.Xp);
+			player.Lives = Math.Max(0, player.Lives + Json.Int(body, "lifes_delta"));
+			player.Coins = Math.Max(0, player.Coins + Json.Int(body, "coins_delta"));
+			player.Gold = Math.Max(0, player.Gold + Json.Int(body, "gold_delta"));
+			player.GamesCount += Json.Int(body, "rounds_played");
+			player.AddBoost("bomb", Json.Int(body, "bomb_boosts_delta"));
+			player.AddBoost("time", Json.Int(body, "time_boosts_delta"));
+			player.AddBoost("color", Json.Int(body, "color_boosts_delta"));
+			player.AddBoost("sort", Json.Int(body, "sort_boosts_delta"));
+			player.AddBoost("hole", Json.Int(body, "hole_boosts_delta"));
+			player.AddScore(Json.Int(body, "highscore"));
+			player.GtScore = Math.Max(player.GtScore, Json.Int(body, "gt_score"));
+			if (!string.IsNullOrEmpty(Json.Str(body, "tb_battle_id"))) player.TbBattleId = Json.Str(body, "tb_battle_id");
+			player.TbScore = Math.Max(player.TbScore, Json.Int(body, "tb_score"));
+		}
+
+		private static void ApplyRewards(Player player, JsonNode rewards)
+		{
+			if (rewards == null) return;
+			player.Lives += Json.Int(rewards, "lives");
+			player.Gold += Json.Int(rewards, "gold");
+			player.Coins += Json.Int(rewards, "coins");
+			foreach (string boost in new[] { "bomb", "time", "color", "hole", "sort" }) player.AddBoost(boost, Json.Int(rewards, boost));
+		}
+
+		private JsonObject Setup(Player player)
+		{
+			var boosts = new JsonObject();
+			var unlimited = new JsonObject { ["lives"] = 0 };
+			foreach (KeyValuePair<string, int> boost in player.Boosts)
+			{
+				boosts[boost.Key] = new JsonObject { ["amount"] = boost.Value };
+				unlimited[boost.Key] = 0;
+			}
+			return new JsonObject
+			{
+				["user_data"] = new JsonObject
+				{
+					["lives_new"] = player.Lives,
+					["seconds_left_to_new_life"] = 0,
+					["current_level"] = player.Level.ToString(),
+					["xp"] = player.Xp.ToString(),
+					["gold_total"] = player.Gold,
+					["coins_total"] = player.Coins,
+					["awards"] = new JsonArray(),
+					["all_time_highscore"] = player.AllTimeHighscore.ToString(),
+					["week_highscore"] = player.WeekHighscore.ToString(),
+					["average_score"] = player.AverageScore,
+					["games_count"] = player.GamesCount.ToString()
+				},
+				["boost_data"] = new JsonObject { ["boosts"] = boosts },
+				["unlimited_resources"] = unlimited,
+				["application_setup"] = new JsonObject
+				{
+					["remaining_challenge_time"] = SecondsToWeekEnd().ToString(),
+					["ios_force_update"] = "0",
+					["terms_accepted_version"] = player.TermsVersion,
+					["terms_secret"] = ""
+				}
+			};
+		}
+	}
+}
