@@ -139,7 +139,7 @@ namespace Alsanor.DiamondDash.Backend.Commands
 
             // Only an approved status reports revenue to Adjust. A rejected status is tracked as a
             // validation failure.
-            if (response.Status == AndroidPaymentCall.Status.Approved)
+            if (response.Status == AndroidPaymentCall.Status.Accepted)
             {
                 _paymentTrackingCalls.TrackValidationSuccess();
                 _adjustService.TrackPurchase(product.StoreProduct.priceAmount, product.StoreProduct.currencyCode);

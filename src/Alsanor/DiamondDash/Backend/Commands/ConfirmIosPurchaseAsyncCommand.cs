@@ -144,7 +144,7 @@ namespace Alsanor.DiamondDash.Backend.Commands
                 _paymentTrackingCalls.TrackValidationFailed();
             }
 
-            if (response == AppleConfirmBaseCall.ResponseStatus.Approved)
+            if (response == AppleConfirmBaseCall.ResponseStatus.Accepted)
             {
                 _paymentTrackingCalls.TrackValidationSuccess();
                 _adjustService.TrackPurchase(product.StoreProduct.priceAmount, product.StoreProduct.currencyCode);
