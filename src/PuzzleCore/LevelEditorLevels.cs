@@ -1,5 +1,4 @@
 using Code.Json;
-using ModestTree;
 using PuzzleCore;
 using SFB;
 using System;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Tacticsoft;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Sales;

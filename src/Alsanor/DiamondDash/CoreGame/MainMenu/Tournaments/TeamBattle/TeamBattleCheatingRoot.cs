@@ -1,6 +1,5 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
 {
-    using DuloGames.UI;
     using Foundation;
     using Foundation.Commands;
     using Foundation.Injection;

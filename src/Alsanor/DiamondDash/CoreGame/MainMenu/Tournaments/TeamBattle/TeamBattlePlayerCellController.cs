@@ -1,7 +1,6 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
 {
     using System;
-    using DuloGames.UI;
     using ScrollView;
     using Tacticsoft;
     using TMPro;
