@@ -55,7 +55,7 @@ namespace Alsanor.DiamondDash
         {
             // The screen is kept awake and the frame rate is capped at 60.
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
-            Application.targetFrameRate = 60;
+            UnityEngine.Application.targetFrameRate = 60;
 
             WooDebug.Log("Load Application");
             // An additive load keeps this launcher scene loaded alongside "Application".

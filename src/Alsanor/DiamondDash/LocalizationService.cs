@@ -139,7 +139,7 @@ namespace Alsanor.DiamondDash
         /// </summary>
         public LocalizationConstants.Language GetSystemLanguage()
         {
-			SystemLanguage systemLanguage = Application.systemLanguage;
+			SystemLanguage systemLanguage = UnityEngine.Application.systemLanguage;
 			if( LocalizationConstants.languageForSystemLanguage.ContainsKey(systemLanguage))
             {
 				LocalizationConstants.Language language = LocalizationConstants.languageForSystemLanguage[systemLanguage];

@@ -35,12 +35,12 @@ namespace Alsanor.DiamondDash.Services
             {
                 if (HighFpsScenes.Contains(registeredSceneType))
                 {
-                    Application.targetFrameRate = HighFps;
+                    UnityEngine.Application.targetFrameRate = HighFps;
                     return;
                 }
             }
 
-            Application.targetFrameRate = DefaultFps;
+            UnityEngine.Application.targetFrameRate = DefaultFps;
         }
     }
 }

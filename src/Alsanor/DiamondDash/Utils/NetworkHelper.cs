@@ -19,7 +19,7 @@ namespace Alsanor.DiamondDash.Utils
 		{
 
 			// This reports a local-area connection, not a checked route to the internet.
-			return (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork);
+			return (UnityEngine.Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork);
 		}
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace Alsanor.DiamondDash.Utils
 		{
 			// Reachability only says whether a network route exists; Online does not promise that
 			// a request will succeed.
-			return (Application.internetReachability == NetworkReachability.NotReachable);
+			return (UnityEngine.Application.internetReachability == NetworkReachability.NotReachable);
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame {
       // The configuration is made consistent before anything else reads its mode or boosts.
       gameConfigurationModel.EnsureConsistency();
 
-      Application.targetFrameRate = 60;
+      UnityEngine.Application.targetFrameRate = 60;
       var showLoadingAsyncCommand = CommandFactory.Get<LoadLoadingAsyncCommand>();
       yield return showLoadingAsyncCommand.ExecuteAsync(false);
       Input.multiTouchEnabled = true;

@@ -55,14 +55,14 @@ namespace Alsanor.DiamondDash.Services.VideoAds
 	        // the service is not missed.
 	        VideoAdsService.VideoAdsStatusUpdatedSignal.AddListener(HandleVideoAdsStatusUpdated);
 
-            Application.targetFrameRate = 15;
+            UnityEngine.Application.targetFrameRate = 15;
 
 		    VideoAdsService.ShowAd();
 
 	        // Waits until a status handler sets _isShowingAd to false. If no final status ever
 	        // arrives, this waits forever.
 	        yield return new WaitUntil(() => !_isShowingAd);
-            Application.targetFrameRate = 60;
+            UnityEngine.Application.targetFrameRate = 60;
 
             _commandFactory.Get<RefreshVideoAdsCommand>().Execute();
 

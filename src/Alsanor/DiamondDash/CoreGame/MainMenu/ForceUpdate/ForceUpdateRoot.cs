@@ -71,7 +71,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ForceUpdate
 
         private void OnUpdateButtonClicked()
         {
-            Application.OpenURL("market://details?id=com.alsanor.diamonddash");
+            UnityEngine.Application.OpenURL("market://details?id=com.alsanor.diamonddash");
         }
     }
 }
