@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Alsanor.Coroutines;
+using Alsanor.Services.AssetBundleManager;
 
 namespace PuzzleCore {
 

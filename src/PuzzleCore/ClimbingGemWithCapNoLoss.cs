@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using strange.extensions.command.impl;
-using strange.extensions.signal.impl;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
 using DG.Tweening;
-using PuzzleCore.Slidr;
 
 namespace PuzzleCore {
 	public static class CoroutineExtensions {

@@ -1,4 +1,3 @@
-using PuzzleCore.Slidr;
 
 namespace PuzzleCore {
 	public static class EventsExtensions {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using strange.extensions.signal.impl;
 using UnityEngine;
 using DG.Tweening;
 

@@ -1,5 +1,3 @@
-using PuzzleArchetype.BlockPuzzle.Horizontal;
-using PuzzleArchetype.BlockPuzzle.Vertical;
 
 namespace PuzzleCore
 {

@@ -19,6 +19,7 @@ namespace PuzzleCore
 		}
 
 		#region IHitpointsView
+		public void SetHitpoints (int hitpoints) { SetSprite (hitpoints); }
 		/// <summary>
 		/// Index 0, when destroy is requested, shrinks the object to nothing over 0.5 seconds and
 		/// then destroys it.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alsanor.Coroutines;
-using Stact;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

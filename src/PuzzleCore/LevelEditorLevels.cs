@@ -1,5 +1,3 @@
-using Code.Json;
-using ModestTree;
 using PuzzleCore;
 using SFB;
 using System;

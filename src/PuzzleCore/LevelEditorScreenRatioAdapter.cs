@@ -1,4 +1,3 @@
-using Modules.ViewModules;
 using System.Collections;
 using TMPro;
 using UnityEngine;

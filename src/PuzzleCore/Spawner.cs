@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using strange.extensions.signal.impl;
 using UnityEngine;
 using TMPro;
 

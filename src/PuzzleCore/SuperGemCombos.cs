@@ -1,5 +1,4 @@
 using System;
-using Stact;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

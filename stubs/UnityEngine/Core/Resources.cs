@@ -76,6 +76,13 @@ namespace UnityEngine
 			return Directory.GetFiles(dir).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(a => a != null).ToArray();
 		}
 
+		public static ResourceRequest LoadAsync(string path, Type type)
+		{
+			var request = new ResourceRequest { asset = Load(path, type) };
+			request.Complete();
+			return request;
+		}
+
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object
 		{
 			var request = new ResourceRequest { asset = Load<T>(path) };
@@ -106,6 +113,17 @@ namespace UnityEngine
 						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), true)));
 				}
 				return members;
+			}
+
+			protected override JsonObjectContract CreateObjectContract(Type objectType)
+			{
+				JsonObjectContract contract = base.CreateObjectContract(objectType);
+				if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+				{
+					contract.OnSerializingCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
+					contract.OnDeserializedCallbacks.Add((o, context) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
+				}
+				return contract;
 			}
 
 			protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)

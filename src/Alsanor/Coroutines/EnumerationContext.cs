@@ -1,0 +1,8 @@
+namespace Alsanor.Coroutines;
+
+/// <summary>
+/// The context an IYieldOperation runs in.
+/// </summary>
+public class EnumerationContext
+{
+}
