@@ -242,7 +242,12 @@ public static class RoutineExtensions
         IEnumerator continuation = next();
         if (continuation != null)
         {
-            yield return continuation;
+            // Inlined, so the routine's last step is the continuation's result.
+            IEnumerator rest = Coroutines.Flatten(continuation);
+            while (rest.MoveNext())
+            {
+                yield return rest.Current;
+            }
         }
     }
 
@@ -270,7 +275,12 @@ public static class RoutineExtensions
         IEnumerator continuation = next(result);
         if (continuation != null)
         {
-            yield return continuation;
+            // Inlined, so the routine's last step is the continuation's result.
+            IEnumerator rest = Coroutines.Flatten(continuation);
+            while (rest.MoveNext())
+            {
+                yield return rest.Current;
+            }
         }
     }
 }
