@@ -25,17 +25,28 @@ namespace BackendServer
 				Console.Error.WriteLine("usage: BackendServer [port]");
 				return 2;
 			}
+			Console.WriteLine("backend stand-in listening on 127.0.0.1:" + Listen(port));
+			Console.Out.Flush();
+			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+			return 0;
+		}
+
+		/// <summary>Starts answering on 127.0.0.1 (port 0 takes a free one) in the background; returns the port.</summary>
+		public static int Listen(int port)
+		{
 			var listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
-			Console.WriteLine("backend stand-in listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-			Console.Out.Flush();
 			var game = new Game();
 			X509Certificate2 certificate = Certificates.Create();
-			while (true)
+			Task.Run(() =>
 			{
-				TcpClient client = listener.AcceptTcpClient();
-				Task.Run(() => new Connection(client, game, certificate).Run());
-			}
+				while (true)
+				{
+					TcpClient client = listener.AcceptTcpClient();
+					Task.Run(() => new Connection(client, game, certificate).Run());
+				}
+			});
+			return ((IPEndPoint)listener.LocalEndpoint).Port;
 		}
 	}
 
