@@ -18,6 +18,15 @@ namespace Tests
 			PlayerPrefs.Reload();
 		}
 
+		private static int _serverPort;
+
+		/// <summary>Starts the game's server stand-in in this process (once) and points the code's backend hosts at it, as the start command does.</summary>
+		protected static void UseServerStandIn()
+		{
+			if (_serverPort == 0) _serverPort = BackendServer.Program.Listen(0);
+			Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + _serverPort);
+		}
+
 		public void Dispose()
 		{
 			PlayerLoop.Reset();
