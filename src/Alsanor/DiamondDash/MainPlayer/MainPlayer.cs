@@ -17,9 +17,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 	using RegularEvents;
 	using Services;
 	using Services.Achievements;
-	using Services.Resources;
 	using Services.Social.Facebook;
-	using Tracking;
 	using UnityEngine;
 	using Utils;
 

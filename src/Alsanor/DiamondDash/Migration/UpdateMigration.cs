@@ -1,4 +1,4 @@
-using Alsanor.DiamondDash.Versioning;
+using Versioning;
 
 namespace Alsanor.DiamondDash.Migration
 {

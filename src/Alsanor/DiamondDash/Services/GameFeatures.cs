@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
-using Alsanor.DiamondDash.Common.Logging;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
 

@@ -1,7 +1,6 @@
 namespace Alsanor.DiamondDash.MainPlayer.Transactions
 {
 	using Backend.Calls;
-	using Services.Resources;
 	using Utils;
 	using UnityEngine;
 

@@ -1,7 +1,6 @@
 namespace Alsanor.DiamondDash.MainPlayer.Transactions
 {
     using System;
-    using Models;
     using UnityEngine;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Alsanor.DiamondDash.DoubleXp;
 using Alsanor.DiamondDash.Utils;
 using TC = Alsanor.DiamondDash.TrackingCalls.TrackingCalls;
 using D = Alsanor.DiamondDash.Utils.WooDebug;

@@ -1,6 +1,5 @@
 using Alsanor.DiamondDash.CoreGame;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
-using Alsanor.DiamondDash.CoreGame.MainMenu.TeamBattle.Data;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.TrackingCalls;
 using Alsanor.DiamondDash.Utils;

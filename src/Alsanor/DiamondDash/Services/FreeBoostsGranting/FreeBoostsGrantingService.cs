@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.Backend.Calls;
-using Alsanor.DiamondDash.Bootstrap;
 using Alsanor.DiamondDash.FreeBoostsGranting;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
