@@ -67,6 +67,8 @@ namespace UnityEngine
 
 		public static event Action<string, string, LogType> logMessageReceived;
 
+		internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
+
 		public static event Action quitting;
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }

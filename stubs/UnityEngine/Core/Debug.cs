@@ -17,6 +17,8 @@ namespace UnityEngine
 			string text = message == null ? "Null" : message.ToString();
 			Console.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
 			Logged?.Invoke(text, type);
+			Exception ex = message as Exception;
+			Application.RaiseLog(ex != null ? ex.GetType().Name + ": " + ex.Message : text, ex != null ? ex.StackTrace ?? string.Empty : string.Empty, type);
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message); }

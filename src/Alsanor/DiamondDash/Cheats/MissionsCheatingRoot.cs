@@ -9,7 +9,6 @@ using UnityEngine.SceneManagement;
 using Alsanor.DiamondDash.LevelIntro;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Missions.Reset;
-using UnityEngine.Assertions;
 using Alsanor.DiamondDash.Missions.Missions;
 using Alsanor.DiamondDash.Missions.Rewards;
 using Alsanor.DiamondDash.Backend;

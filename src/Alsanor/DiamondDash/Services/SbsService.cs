@@ -1,7 +1,7 @@
 using System;
 using Alsanor.DiamondDash.Utils;
 using Alsanor.Coroutines;
-using Alsanor.Services.SBS;
+using static Alsanor.Services.SBS;
 using Alsanor.Services.Authentication;
 
 namespace Alsanor.DiamondDash.Services

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Assertions;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Utils;
 using Alsanor.Notifications;
