@@ -28,7 +28,7 @@ namespace Alsanor.DiamondDash.Commands
 
         private IEnumerator Run(IngameStatisticsModel statisticsModel)
         {
-            if(statisticsModel.GameConfigurationModel.Mode == GameMode.Event) {
+            if(statisticsModel.GameConfigurationModel.Mode != CoreGame.GameMode.Normal) {
                 yield return _commandFactory.Get<MissionEorUpdateCommand>().Run(statisticsModel);
                 yield break;
             }

@@ -24,7 +24,7 @@ namespace Alsanor.DiamondDash.Commands
         public IEnumerator Run()
         {
             // update
-            if (_updateChecker.UpdateMode != UpdateChecker.Mode.None)
+            if (_updateChecker.UpdateMode != UpdateChecker.Mode.Off)
             {
                 yield return _commandFactory.Get<LoadForceUpdateAsyncCommand>().Run(_updateChecker.UpdateMode);
 

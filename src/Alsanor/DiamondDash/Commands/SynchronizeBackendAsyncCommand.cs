@@ -66,7 +66,7 @@ namespace Alsanor.DiamondDash.Commands
 
             // Views are refreshed from local models first; backend-driven views are left for the
             // refreshes below.
-            _viewModelC.UpdateAll(updateBackendModelViews: false);
+            _viewModelC.UpdateAll(false);
 
             // The weekly tournament is only refreshed when the player meets its minimum
             // requirements; the global tournament and team battle always are.

@@ -190,7 +190,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 		{
 			switch (wheelType)
 			{
-				case WheelType.WoodWheel:
+				case WheelType.WoodenWheel:
 					return SpinningWheelWoodInventory;
 				case WheelType.DiamondWheel:
 					return SpinningWheelDiamondInventory;
@@ -354,7 +354,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 		{
 			switch (wheeltype)
 			{
-				case WheelType.WoodWheel:
+				case WheelType.WoodenWheel:
 					return GetSpinningWheelWoodInventoryData();
 				case WheelType.DiamondWheel:
 					return GetSpinningWheelDiamondInventoryData();

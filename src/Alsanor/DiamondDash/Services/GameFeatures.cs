@@ -126,7 +126,7 @@ namespace Alsanor.DiamondDash.Services
         /// </summary>
         public static bool FeatureRequiresUnlockScreen(GameFeature gameFeature)
         {
-            return gameFeature > GameFeature.None && gameFeature < GameFeature._UNLOCKDELIMITER;
+            return gameFeature > GameFeature.WithUnlockScreen && gameFeature < GameFeature.WithoutUnlockScreen;
         }
     }
 }

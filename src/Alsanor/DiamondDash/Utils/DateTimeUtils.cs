@@ -10,7 +10,7 @@ namespace Alsanor.DiamondDash.Utils
 		/// Both arguments are seconds; the result is received time plus remaining, e.g. 1000 and 60
 		/// give 1970-01-01 00:17:40 UTC.
 		/// </summary>
-		public static DateTime FromRemainingSeconds(long receivedTimestamp, long remainingSeconds)
+		public static DateTime FromRemainingSeconds(this long receivedTimestamp, long remainingSeconds)
 		{
 			var receivedTime = DateTime1970 + TimeSpan.FromSeconds(receivedTimestamp);
 			var expirationTime = receivedTime + TimeSpan.FromSeconds(remainingSeconds);

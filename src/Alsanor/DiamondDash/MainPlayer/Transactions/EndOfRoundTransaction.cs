@@ -77,7 +77,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
 			// scores in their tournament model, and any other mode changes no score.
 			switch (_ingameStatistics.GameConfigurationModel.TournamentMode)
 			{
-				case TournamentMode.NotATournament:
+				case TournamentMode.Weekly:
 					int scoreWithLevelBonus = _ingameStatistics.ScoreWithLevelBonus;
 
 					if (mainPlayer.WeekHighscore < scoreWithLevelBonus)

@@ -27,7 +27,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
             Debug.Log("Spin transaction for " + _wheelType);
             SpinningWheelInventory spinningWheelInventoryData = mainPlayer.GetSpinningWheelInventoryData(_wheelType);
             // Only these spin types cost a ticket; any other type spins for free.
-            if (_spinType == SpinningWheelSpinningType.Normal ||
+            if (_spinType == SpinningWheelSpinningType.FreeSpin ||
                 _spinType == SpinningWheelSpinningType.WatchVideo)
             {
                 // Clamped at zero so a spin with no tickets left never goes negative.
