@@ -72,5 +72,11 @@ namespace Alsanor.DiamondDash.Services
 		public void Initialize()
 		{
 		}
+
+		/// <summary>The HUD's counter of a resource; null while no HUD is there.</summary>
+		public ResourceView GetTargetResourceView(ResourceType type)
+		{
+			return hudRoot != null ? hudRoot.GetResourceView(type) : null;
+		}
 	}
 }

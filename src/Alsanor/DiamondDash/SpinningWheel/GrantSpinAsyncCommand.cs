@@ -4,8 +4,6 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
-using Alsanor.DiamondDash.Foundation.Analytics.Adjust;
-using Alsanor.DiamondDash.Foundation.Analytics.Facebook;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;

@@ -5,8 +5,6 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.MainPlayer.Transactions;
-using Alsanor.DiamondDash.Foundation.Analytics.Adjust;
-using Alsanor.DiamondDash.Foundation.Analytics.Facebook;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.GameResources;

@@ -4,7 +4,6 @@ using UnityEngine;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
-using Alsanor.DiamondDash.Foundation.Analytics.Facebook;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;

@@ -2,7 +2,6 @@ using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using System.Collections;
 using UnityEngine;
-using Alsanor.DiamondDash.Analytics.Firebase;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 

@@ -1,7 +1,6 @@
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
-using Alsanor.DiamondDash.Foundation.Utils.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Boosts;
 using Alsanor.DiamondDash.CoreGame.Models;
-using Alsanor.DiamondDash.Foundation.DdConfiguration;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.GameResources;
 using System.Collections;

@@ -9,9 +9,7 @@ using Alsanor.DiamondDash.CoreGame.Services;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
-using Alsanor.DiamondDash.Foundation.DdConfiguration;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Foundation.Utils.Extensions;
 using Alsanor.DiamondDash.GameResources;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection

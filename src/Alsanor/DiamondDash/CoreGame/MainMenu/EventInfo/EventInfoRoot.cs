@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
-using Alsanor.DiamondDash.Foundation.SceneRoot.Interfaces;
 using Alsanor.DiamondDash.RegularEvents;
 using Alsanor.DiamondDash.RegularEvents.Enum;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;

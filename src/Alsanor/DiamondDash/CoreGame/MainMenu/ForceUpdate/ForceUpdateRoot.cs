@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
-using Alsanor.DiamondDash.Services.UpdateChecker;
 using Mode = Alsanor.DiamondDash.Services.UpdateChecker.Mode;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.ForceUpdate

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
-using Alsanor.DiamondDash.Services.UpdateChecker;
+using static Alsanor.DiamondDash.Services.UpdateChecker;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.ForceUpdate
 {

@@ -5,9 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Foundation.Utils;
-using Alsanor.DiamondDash.Foundation.Utils.DotTween;
 using Alsanor.DiamondDash.GameResources;
-using Alsanor.DiamondDash.MainPlayer.Timers;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 

@@ -185,5 +185,11 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
             }
             return anchor as RectTransform;
         }
+
+        /// <summary>The counter of gold or coins; null for the other resources.</summary>
+        public ResourceView GetResourceView(ResourceType type)
+        {
+            return type == ResourceType.Gold ? _goldResourceView : type == ResourceType.Coins ? _coinsResourceView : null;
+        }
     }
 }

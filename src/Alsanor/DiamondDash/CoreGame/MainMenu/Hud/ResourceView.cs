@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.GameResources;
-using Alsanor.DiamondDash.Foundation.Utils.DotTween;
 using Alsanor.DiamondDash.Foundation.Utils;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
@@ -67,6 +66,22 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
             _amountText.text = L.FormatNumber(value);
         }
         
+        public int GetDisplayedAmount()
+        {
+            return _amount;
+        }
+
+        /// <summary>How far the model is ahead of the shown amount.</summary>
+        public int GetModelViewDelta()
+        {
+            return _viewModel != null ? _viewModel.Value - _amount : 0;
+        }
+
+        public void SetDisplayedAmount(int value)
+        {
+            SetAmount(value);
+        }
+
         private void AnimateAmountTo(int to)
         {
             // Tweens from the shown amount, so a change that arrives mid-animation continues from

@@ -8,7 +8,6 @@ using Alsanor.DiamondDash.CoreGame.Services;
 using Alsanor.DiamondDash.Foundation.Utils;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.RegularEvents;
-using Alsanor.DiamondDash.RegularEvents.Events;
 
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud {
@@ -17,7 +16,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud {
     /// </summary>
     public class UpdateResourceViewAsyncCommand : BaseAsyncCommand {
         [Inject]
-        private HudController _hudAnimations;
+        private HudControllerService _hudAnimations;
 
         [Inject]
         private ViewModelController _viewModel;

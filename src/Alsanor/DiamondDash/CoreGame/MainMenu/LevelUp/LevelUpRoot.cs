@@ -16,8 +16,6 @@ using Alsanor.DiamondDash.MainPlayer.Transactions;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.RegularEvents;
 using Alsanor.DiamondDash.Utils;
-using Alsanor.DiamondDash.Foundation.Interactions;
-using Alsanor.DiamondDash.RegularEvents.Events;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -5,7 +5,6 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.CoreGame.Ingame;
 using Alsanor.DiamondDash.CoreGame.UiElements;
 using Alsanor.DiamondDash.Foundation;
-using Alsanor.DiamondDash.Foundation.AssetBundles;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;

@@ -1,9 +1,6 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 {
 	using GameResources;
-	using ScoreResultOverview;
-	using Analytics.Tracking.Game;
-	using Analytics.Tracking.Game.Models;
 	using Foundation.Injection;
 	using Foundation.SceneRoot;
 	using Foundation.Utils;

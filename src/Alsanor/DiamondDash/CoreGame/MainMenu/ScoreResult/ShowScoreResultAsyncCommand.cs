@@ -4,8 +4,6 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 	using Tournaments.TeamBattle.Core;
 	using Foundation.Injection;
 	using Foundation.Commands;
-	using Analytics.Tracking.Game;
-	using CoremarkTransition;
 	using Foundation.SceneRoot;
 	using Ingame.Features.Tracking;
 	using MainPlayer;

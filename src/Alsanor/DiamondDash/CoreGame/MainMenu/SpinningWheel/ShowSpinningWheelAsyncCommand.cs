@@ -4,9 +4,7 @@ using Alsanor.DiamondDash.Foundation.SceneRoot;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Services.Transition;
 using Alsanor.DiamondDash.Foundation;
-using Alsanor.DiamondDash.CoreGame.MainMenu.NavBar;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 {

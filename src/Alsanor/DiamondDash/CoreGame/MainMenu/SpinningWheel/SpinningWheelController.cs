@@ -15,8 +15,6 @@ using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using Alsanor.DiamondDash.Services.VideoAds;
 using Alsanor.DiamondDash.Utils;
-using Alsanor.DiamondDash.Utils.Audio.Sfx;
-using Alsanor.DiamondDash.Utils.AlsanorSdk;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 {

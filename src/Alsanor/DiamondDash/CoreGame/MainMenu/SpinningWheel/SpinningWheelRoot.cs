@@ -16,7 +16,6 @@ using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.RegularEvents;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.Helpshift;
-using Alsanor.DiamondDash.Services.Localization;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using Alsanor.DiamondDash.Services.VideoAds;
 using Alsanor.DiamondDash.Services.GameTracking;
@@ -28,7 +27,6 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
 using System;
 using Alsanor.DiamondDash.Transitions;
-using Alsanor.Tracking;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 {

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using Alsanor.DiamondDash.Foundation.TimeManagment;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 {

@@ -1,16 +1,13 @@
 using UnityEngine;
-using UnityEngine.Collections;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Commands;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
-using Alsanor.DiamondDash.Foundation.UI;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.MainPlayer;
-using Alsanor.DiamondDash.Services.GetLives;
 using UnityEngine.SceneManagement;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.GetLives.GetLivesSuccess {

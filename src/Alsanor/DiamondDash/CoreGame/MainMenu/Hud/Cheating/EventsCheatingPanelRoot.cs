@@ -3,11 +3,9 @@ using Alsanor.DiamondDash.CoreGame.UiElements;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
-using Alsanor.DiamondDash.Foundation.Utils.Extensions;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.MainPlayer.Transactions;
 using Alsanor.DiamondDash.RegularEvents;
-using Alsanor.DiamondDash.RegularEvents.Events;
 
 using UnityEngine;
 using UnityEngine.UI;

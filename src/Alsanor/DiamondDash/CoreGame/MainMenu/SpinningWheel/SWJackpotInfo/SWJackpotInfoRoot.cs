@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using Alsanor.DiamondDash.Foundation.Extensions;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.RegularEvents;

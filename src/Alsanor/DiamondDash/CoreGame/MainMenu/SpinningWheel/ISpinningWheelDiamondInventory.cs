@@ -1,0 +1,5 @@
+namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
+
+public interface ISpinningWheelDiamondInventory : ISpinningWheelInventory
+{
+}
