@@ -1,4 +1,4 @@
-// Stand-in for the ArabicSupport plug-in (Arabic letter shaping for UI text): returns the text unshaped.
+// Stand-in for the ArabicSupport plug-in's ArabicFixer: returns the text as given, without reshaping its letters.
 namespace ArabicSupport
 {
 	public static class ArabicFixer
