@@ -1,7 +1,6 @@
 using System.Linq;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Models;
 using Alsanor.DiamondDash.Services.Payment;
 using UnityStandardAssets.Utility;
 

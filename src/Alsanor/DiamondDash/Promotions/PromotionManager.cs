@@ -9,7 +9,6 @@ namespace Alsanor.DiamondDash.Promotions
     using MainPlayer;
     using Newtonsoft.Json;
     using Services.ImageCache;
-    using Services.ImageCache.Facebook;
     using Services.Payment;
     using Services.Social.Facebook;
     using CoreGame.MainMenu.Sales;

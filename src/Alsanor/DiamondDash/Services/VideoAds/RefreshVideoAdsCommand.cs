@@ -1,6 +1,5 @@
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Foundation.SignalCommands;
 using Alsanor.DiamondDash.Utils;
 using VideoAdsService = Alsanor.DiamondDash.Services.VideoAds.VideoAdsService;
 

@@ -1,9 +1,7 @@
 using System.Collections;
 using UnityEngine;
-using Alsanor.DiamondDash.Platform.VideoAds;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Foundation.SignalCommands;
 using Alsanor.DiamondDash.Utils;
 using VideoAdsService = Alsanor.DiamondDash.Services.VideoAds.VideoAdsService;
 

@@ -5,10 +5,8 @@ using UnityEngine;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Commands;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
-using Alsanor.DiamondDash.Platform.VideoAds;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Foundation.SignalCommands;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using Alsanor.DiamondDash.Utils;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Alsanor.DiamondDash.Executors;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Services.SpinningWheel;

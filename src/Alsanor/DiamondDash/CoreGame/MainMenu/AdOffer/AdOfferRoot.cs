@@ -9,7 +9,6 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Alsanor.DiamondDash.Analytics.Firebase;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.AdOffer
 {

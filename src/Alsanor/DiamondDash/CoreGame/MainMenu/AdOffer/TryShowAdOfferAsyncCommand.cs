@@ -8,7 +8,6 @@ using Alsanor.DiamondDash.Services.VideoAds;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using System.Collections;
 using Alsanor.DiamondDash.CoreGame.UiElements;
-using Alsanor.DiamondDash.Analytics.Firebase;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.AdOffer
 {

@@ -1,7 +1,6 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
 {
 	using Models;
-	using Analytics.Tracking.Game;
 	using Commands.IAP;
 	using DiamondDash.Services.Payment;
 	using Foundation.Commands;
