@@ -10,15 +10,11 @@ using Alsanor.DiamondDash.Offers;
 using Alsanor.DiamondDash.RegularEvents;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.Payment;
-using Alsanor.DiamondDash.Services.Payment.CurrencyPack;
-using Alsanor.DiamondDash.Services.RealtimeEvents;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Services.SpinningWheel;
-using Alsanor.DiamondDash.UI.PurchasableItems;
 using Alsanor.DiamondDash.Utils;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.MainPlayer;
-using Alsanor.DiamondDash.Offers.DealsOfTheDay;
 using Alsanor.DiamondDash.Promotions;
 
 namespace Alsanor.DiamondDash.Backend.Commands

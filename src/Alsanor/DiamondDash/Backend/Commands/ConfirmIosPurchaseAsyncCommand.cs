@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Alsanor.Foundation.Json;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.Commands;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
@@ -12,11 +11,8 @@ using Alsanor.DiamondDash.Offers;
 using Alsanor.DiamondDash.RegularEvents;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.Payment;
-using Alsanor.DiamondDash.Services.Payment.CurrencyPack;
-using Alsanor.DiamondDash.Services.RealtimeEvents;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.MainPlayer;
-using Alsanor.DiamondDash.Offers.DealsOfTheDay;
 using Alsanor.DiamondDash.Promotions;
 
 namespace Alsanor.DiamondDash.Backend.Commands
