@@ -1,4 +1,3 @@
-using Code.Json;
 using PuzzleCore;
 using SFB;
 using System;
