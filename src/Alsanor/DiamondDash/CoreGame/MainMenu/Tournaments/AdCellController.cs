@@ -3,15 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using Alsanor.DiamondDash.AdColony;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Services.SpinningWheel;
-using Alsanor.DiamondDash.SingleMatch;
-using DiamondDash.CoreGame.Utils.TextToNumberAnimation;
 using Tacticsoft;
-using AssetBundleManagerEditor;
 using Alsanor.DiamondDash.Foundation.Utils;
-using Alsanor.DiamondDash.Tournaments;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
 {

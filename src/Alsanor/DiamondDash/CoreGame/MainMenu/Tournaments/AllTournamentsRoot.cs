@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Alsanor.DiamondDash.Analytics;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;

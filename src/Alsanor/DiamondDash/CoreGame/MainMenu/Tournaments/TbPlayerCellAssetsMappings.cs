@@ -1,6 +1,5 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
 {
-    using Core;
     using UnityEngine;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Tacticsoft;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Sales;
@@ -12,7 +11,6 @@ using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
-using Alsanor.DiamondDash.Foundation.DataProvider;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
@@ -27,8 +25,6 @@ using Alsanor.DiamondDash.Utils;
 using Alsanor.DiamondDash.Commands.Facebook;
 using Alsanor.DiamondDash.Services.GameTracking;
 using TMPro;
-using Alsanor.DiamondDash.Foundation.Tracking;
-using Alsanor.DiamondDash.CoreGame.MainMenu.Top;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
 {

@@ -11,7 +11,6 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.JustUnlocked;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.UserProfile;
-using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.Graph;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;

@@ -5,7 +5,6 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
     using Core;
     using Foundation.Commands;
     using Foundation.Injection;
-    using Tournaments.Core;
     using Tacticsoft;
     using UnityEngine;
 

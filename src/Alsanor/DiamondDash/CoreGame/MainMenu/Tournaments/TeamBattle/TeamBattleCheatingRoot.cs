@@ -1,6 +1,5 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
 {
-    using DuloGames.UI;
     using Foundation;
     using Foundation.Commands;
     using Foundation.Injection;
@@ -11,12 +10,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
     using Services.ImageCache;
     using Services.Notifications;
     using TMPro;
-    using Tournaments.Core;
     using UnityEngine;
     using UnityEngine.UI;
     using Core;
     using Services.Social.Facebook;
-    using ScrollView;
     using Tacticsoft;
     
     /// <summary>

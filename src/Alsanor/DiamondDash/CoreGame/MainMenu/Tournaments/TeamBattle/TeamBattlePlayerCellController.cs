@@ -1,14 +1,11 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
 {
     using System;
-    using DuloGames.UI;
-    using ScrollView;
     using Tacticsoft;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
     using Core;
-    using ImageProcessing;
     using Services.ImageCache;
     using UnityEngine.SceneManagement;
     using CharmsOverview;

@@ -1,5 +1,4 @@
 using Alsanor.DiamondDash.Backend;
-using Alsanor.DiamondDash.Commands.MainMenu;
 using Alsanor.DiamondDash.Commands.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.Models;
 using Alsanor.DiamondDash.Foundation.Commands;

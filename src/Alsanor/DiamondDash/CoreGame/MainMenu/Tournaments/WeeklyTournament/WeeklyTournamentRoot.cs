@@ -3,14 +3,12 @@ using Tacticsoft;
 using Alsanor.DiamondDash.Backend.Calls.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.Ingame;
 using Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection;
-using Alsanor.DiamondDash.CoreGame.MainMenu.Landing.Lives;
 using Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.Models;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
-using Alsanor.DiamondDash.CoreGame.Outgame;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using UnityEngine;
 

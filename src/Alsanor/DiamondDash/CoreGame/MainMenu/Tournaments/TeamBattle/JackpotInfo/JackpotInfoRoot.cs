@@ -4,7 +4,6 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.JackpotIn
 {
     using System.Collections;
     using Core;
-    using DuloGames.UI;
     using Foundation.Commands;
     using Foundation.Injection;
     using Foundation.SceneRoot;

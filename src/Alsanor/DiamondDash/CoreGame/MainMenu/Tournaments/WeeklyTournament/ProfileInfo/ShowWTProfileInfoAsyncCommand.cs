@@ -1,15 +1,10 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Alsanor.DiamondDash.Analytics;
-using Alsanor.DiamondDash.CoreGame.LevelGameplay;
-using Alsanor.DiamondDash.CoreGame.MainMenu.Top;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.Models;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
-using Alsanor.DiamondDash.Foundation.Tracking;
-using Alsanor.DiamondDash.Foundation.DataProvider;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.ProfileInfo
