@@ -210,6 +210,13 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 
 		public bool legacy { get; set; }
+
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	public class AnimationEvent
+	{
+		public float time { get; set; }
 	}
 
 	public struct Keyframe

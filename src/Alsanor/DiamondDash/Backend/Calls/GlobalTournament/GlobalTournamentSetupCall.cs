@@ -19,7 +19,7 @@ namespace Alsanor.DiamondDash.Backend.Calls.GlobalTournament {
         [JsonProperty("qualification_score", NullValueHandling = NullValueHandling.Ignore)]
         private int? _qualificationScore;
 
-        public GlobalTournamentSetupCall(bool placeMe, int? qualificationScore) {
+        public GlobalTournamentSetupCall(bool placeMe, int? qualificationScore = null) {
             _placeMe = placeMe;
             _qualificationScore = qualificationScore;
         }
