@@ -10,12 +10,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
     using Services.ImageCache;
     using Services.Notifications;
     using TMPro;
-    using Tournaments.Core;
     using UnityEngine;
     using UnityEngine.UI;
     using Core;
     using Services.Social.Facebook;
-    using ScrollView;
     using Tacticsoft;
     
     /// <summary>
