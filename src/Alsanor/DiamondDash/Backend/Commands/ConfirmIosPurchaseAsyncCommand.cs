@@ -11,6 +11,7 @@ using Alsanor.DiamondDash.Offers;
 using Alsanor.DiamondDash.RegularEvents;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.Payment;
+using Alsanor.DiamondDash.Utils;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Promotions;
