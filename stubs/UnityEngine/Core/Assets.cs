@@ -97,9 +97,15 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
 
+		public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
+
 		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth); }
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
+
+		public bool autoGenerateMips { get; set; }
+
+		public void DiscardContents() { }
 
 		public bool Create() { return true; }
 
