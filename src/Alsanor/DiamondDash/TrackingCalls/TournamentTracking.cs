@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using Alsanor.DiamondDash.CoreGame.Models.BoostType;
+using static Alsanor.DiamondDash.CoreGame.Models.BoostType;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.Services.GameTracking;
 using Alsanor.DiamondDash.Utils;

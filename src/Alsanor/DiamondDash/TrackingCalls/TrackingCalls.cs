@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alsanor.DiamondDash.Backend.Calls.GlobalTournament;
-using Alsanor.DiamondDash.Backend.Calls.MissionEoRCall;
-using Alsanor.DiamondDash.CoreGame.Models.BoostType;
+using static Alsanor.DiamondDash.Backend.Calls.MissionEoRCall;
+using static Alsanor.DiamondDash.CoreGame.Models.BoostType;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Missions;
-using Alsanor.DiamondDash.Missions.Kinds.GetParticularObjectType;
 using Alsanor.DiamondDash.Services.GameTracking;
 using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
 

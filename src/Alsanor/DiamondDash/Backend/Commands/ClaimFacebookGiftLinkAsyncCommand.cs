@@ -12,7 +12,6 @@ using Alsanor.DiamondDash.MainPlayer.Transactions;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using Alsanor.DiamondDash.Utils;
-using Alsanor.DiamondDash.Foundation.Services;
 
 namespace Alsanor.DiamondDash.Backend.Commands
 {

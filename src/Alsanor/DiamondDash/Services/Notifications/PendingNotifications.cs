@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TicketActionGetFreeBoosts.Core;
 using UnityEngine;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
 using Alsanor.DiamondDash.CoreGame.MainMenu;
 using Alsanor.DiamondDash.CoreGame.MainMenu.AdOffer;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Hud;
-using Alsanor.DiamondDash.CoreGame.MainMenu.RegularEvents;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
-using Alsanor.DiamondDash.CoreGame.MainMenu.SpecialMission;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.EndOfTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;

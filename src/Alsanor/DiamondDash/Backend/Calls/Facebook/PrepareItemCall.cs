@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Alsanor.DiamondDash.CoreGame.Ingame.Features.Social;
 
 namespace Alsanor.DiamondDash.Backend.Calls.Facebook
 {

@@ -7,7 +7,7 @@ using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services.InterstitialAds;
 using Alsanor.DiamondDash.Services.Notifications;
 using Alsanor.DiamondDash.Utils;
-using Alsanor.DiamondDash.Services.Cooldowns;
+using static Alsanor.DiamondDash.Services.Cooldowns;
 
 namespace Alsanor.DiamondDash.Services.Notifications.Providers
 {

@@ -6,7 +6,7 @@ using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Offers;
-using Alsanor.DiamondDash.Services.Cooldowns;
+using static Alsanor.DiamondDash.Services.Cooldowns;
 using Alsanor.DiamondDash.Utils;
 
 namespace Alsanor.DiamondDash.Services.Notifications.Providers

@@ -7,7 +7,7 @@ using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.MainPlayer;
-using Alsanor.DiamondDash.Services.Cooldowns;
+using static Alsanor.DiamondDash.Services.Cooldowns;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Utils;
 

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Services.Cooldowns;
+using static Alsanor.DiamondDash.Services.Cooldowns;
 using Alsanor.DiamondDash.Promotions;
 
 namespace Alsanor.DiamondDash.Services.Notifications.Providers
