@@ -40,7 +40,7 @@ namespace UnityEngine
 
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, R8 = 16 }
+	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, RGB565 = 4, Default = 7, R8 = 16 }
 
 	public enum FilterMode { Point, Bilinear, Trilinear }
 

@@ -3,14 +3,9 @@ using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Foundation.Utils.Reactive;
 using Alsanor.DiamondDash.Services;
 using UnityEngine.SceneManagement;
-using Alsanor.DiamondDash.LevelIntro;
 using UnityEngine.UI;
-using Alsanor.DiamondDash.Missions.Reset;
-using Alsanor.DiamondDash.Missions.Missions;
-using Alsanor.DiamondDash.Missions.Rewards;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
 

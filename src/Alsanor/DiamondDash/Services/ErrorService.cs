@@ -1,5 +1,4 @@
 using Alsanor.DiamondDash.Foundation;
-using Alsanor.DiamondDash.Foundation.Api;
 
 namespace Alsanor.DiamondDash.Services
 {

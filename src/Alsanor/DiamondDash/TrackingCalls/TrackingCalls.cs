@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alsanor.DiamondDash.Backend.Calls.GlobalTournament;
-using Alsanor.DiamondDash.Backend.Calls.MissionEoRCall;
+using static Alsanor.DiamondDash.Backend.Calls.MissionEoRCall;
 using Alsanor.DiamondDash.CoreGame.Models.BoostType;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;

@@ -5,7 +5,6 @@ using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Commands;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
-using Alsanor.DiamondDash.Services.Notifications.Framework;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 
 namespace Alsanor.DiamondDash.Services.Notifications.Providers

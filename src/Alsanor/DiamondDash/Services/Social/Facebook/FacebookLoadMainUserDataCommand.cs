@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
-using Alsanor.DiamondDash.Modules.Pelican.Services.Currency;
 using Alsanor.DiamondDash.Services.Payment;
 using Alsanor.DiamondDash.Utils;
 using Alsanor.Tracking;
