@@ -72,7 +72,7 @@ namespace Alsanor.DiamondDash.Services
             bool isWhitelisted = IsExceptionWhitelisted(sbParsedException);
             AddBreadcrumbForException(sbParsedException, isWhitelisted);
             // The description joins message and stack trace with "; ".
-            Tracking.Track("err", new Dictionary<string, object>
+            Alsanor.Tracking.Tracking.Track("err", new Dictionary<string, object>
             {
                 {"is_whitelisted", isWhitelisted},
                 {"error_desc", sbParsedException.errorMessage + "; " + sbParsedException.stackTrace},
