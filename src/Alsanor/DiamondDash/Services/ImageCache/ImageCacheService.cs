@@ -6,27 +6,37 @@ using Alsanor.DiamondDash.Foundation.Signals;
 namespace Alsanor.DiamondDash.Services.ImageCache
 {
     /// <summary>
-    /// Keeps downloaded images (profile pictures and the like) as sprites by id, and their bytes in a
-    /// folder under the cache path, so they survive a restart.
+    /// Keeps images as sprites by id, and their bytes in a folder under the persistent data path so
+    /// that they are there again at the next start.
     /// </summary>
     public class ImageCacheService : IImageCacheService
     {
         private readonly Dictionary<string, Sprite> _sprites = new Dictionary<string, Sprite>();
         private readonly Signal<string> _cacheUpdatedForIdSignal = new Signal<string>();
-        private string _folder;
 
         public Signal<string> CacheUpdatedForIdSignal
         {
             get { return _cacheUpdatedForIdSignal; }
         }
 
+        private static string Folder
+        {
+            get { return Path.Combine(UnityEngine.Application.persistentDataPath, "ImageCache"); }
+        }
+
         public void Initialize()
         {
-            _folder = Path.Combine(UnityEngine.Application.temporaryCachePath, "ImageCache");
-            Directory.CreateDirectory(_folder);
-            foreach (string file in Directory.GetFiles(_folder))
+            if (!Directory.Exists(Folder))
             {
-                _sprites[Path.GetFileName(file)] = CreateSprite(File.ReadAllBytes(file));
+                return;
+            }
+            foreach (string file in Directory.GetFiles(Folder, "*.img"))
+            {
+                string id = Path.GetFileNameWithoutExtension(file);
+                if (!_sprites.ContainsKey(id))
+                {
+                    _sprites[id] = CreateSprite(id, File.ReadAllBytes(file));
+                }
             }
         }
 
@@ -43,26 +53,17 @@ namespace Alsanor.DiamondDash.Services.ImageCache
 
         public void AddImageData(string id, byte[] data)
         {
-            Sprite sprite = CreateSprite(data);
-            if (sprite == null)
-            {
-                return;
-            }
-            _sprites[id] = sprite;
-            if (_folder != null)
-            {
-                File.WriteAllBytes(Path.Combine(_folder, id), data);
-            }
+            _sprites[id] = CreateSprite(id, data);
+            Directory.CreateDirectory(Folder);
+            File.WriteAllBytes(Path.Combine(Folder, id + ".img"), data ?? new byte[0]);
             _cacheUpdatedForIdSignal.Dispatch(id);
         }
 
-        private static Sprite CreateSprite(byte[] data)
+        private static Sprite CreateSprite(string id, byte[] data)
         {
             var texture = new Texture2D(2, 2);
-            if (!texture.LoadImage(data))
-            {
-                return null;
-            }
+            texture.LoadImage(data);
+            texture.name = id;
             return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
     }
