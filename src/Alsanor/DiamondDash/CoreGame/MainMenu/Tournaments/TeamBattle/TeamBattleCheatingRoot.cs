@@ -6,14 +6,14 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
     using Foundation.SceneRoot;
     using MainPlayer;
     using RegularEvents;
-    using Services;
-    using Services.ImageCache;
-    using Services.Notifications;
+    using Alsanor.DiamondDash.Services;
+    using Alsanor.DiamondDash.Services.ImageCache;
+    using Alsanor.DiamondDash.Services.Notifications;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
     using Core;
-    using Services.Social.Facebook;
+    using Alsanor.DiamondDash.Services.Social.Facebook;
     using Tacticsoft;
     
     /// <summary>

@@ -6,7 +6,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
     using UnityEngine;
     using UnityEngine.UI;
     using Core;
-    using Services.ImageCache;
+    using Alsanor.DiamondDash.Services.ImageCache;
     using UnityEngine.SceneManagement;
     using CharmsOverview;
     using Foundation.Utils;
