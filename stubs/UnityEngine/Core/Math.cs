@@ -404,7 +404,7 @@ namespace UnityEngine
 		public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
 	}
 
-	public static class Random
+	public sealed class Random
 	{
 		private static System.Random _random = new System.Random(1);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Alsanor.DiamondDash.CoreGame
 {
-	using Services;
+	using Alsanor.DiamondDash.Services;
 	using Foundation.Injection;
 	using CoreGame.Models;
 	using MainPlayer;

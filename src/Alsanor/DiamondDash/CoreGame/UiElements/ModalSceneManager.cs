@@ -5,11 +5,9 @@ using DG.Tweening.Core;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Commands;
-using Alsanor.DiamondDash.Foundation.SceneRoot.Listener;
 using Alsanor.DiamondDash.Transitions;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.Services;
-using Alsanor.DiamondDash.CoreGame.Level;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

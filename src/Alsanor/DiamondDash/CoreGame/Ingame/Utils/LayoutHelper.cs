@@ -1,8 +1,5 @@
 using PuzzleCore;
 using UnityEngine;
-using Alsanor.DiamondDash.CoreGame.Level;
-using Alsanor.DiamondDash.Foundation.DataModel;
-using Alsanor.DiamondDash.Foundation.DdConfiguration;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils
 {

@@ -1,5 +1,7 @@
 using PuzzleCore;
 using Alsanor.DiamondDash.Foundation.Injection;
+using Inject = Alsanor.DiamondDash.Foundation.Injection.Inject;
+using Injector = Alsanor.DiamondDash.Foundation.Injection.Injector;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PuzzleCore;
 using UnityEngine;
-using Alsanor.DiamondDash.Configuration;
 using Alsanor.DiamondDash.CoreGame.Ingame.Boosts;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.ObjectiveSystem;

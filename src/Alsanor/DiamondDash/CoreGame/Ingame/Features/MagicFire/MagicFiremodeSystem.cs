@@ -7,7 +7,6 @@ using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.Flow;
 using Alsanor.DiamondDash.CoreGame.Ingame.Firemode;
 using Alsanor.DiamondDash.CoreGame.Ingame.Gems;
 using Alsanor.DiamondDash.Foundation;
-using Alsanor.DiamondDash.Foundation.Apps.Game.Config.Balancing;
 using PuzzleCore;
 using UnityEngine;
 

@@ -4,14 +4,8 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score;
 /// Plain value struct that is copied on assignment; default leaves every multiplier and both group
 /// counts at 0.
 /// </summary>
-public struct BalanceData
+public partial struct BalanceData
 {
-    public float ScoreForRemovedGem;
-    public float ScoreBigGroupMultiplier;
-    public float ScoreMediumGroupMultiplier;
-    public float ScoreSmallGroupMultiplier;
-    public float BoostBombMultiplier;
-    public float MagicFireMultiplier;
     public float SpecialGemMultiplier;
     public float GoldDustMultiplier;
     public float FrenzyCoinMultiplier;

@@ -3,7 +3,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score {
     /// Plain value struct of balance tuning numbers; generators return copies, so callers can
     /// change fields without affecting other holders.
     /// </summary>
-    public struct BalanceData {
+    public partial struct BalanceData {
         #region Value based formular attributes
         public float ScoreForRemovedGem { get; set; }
 

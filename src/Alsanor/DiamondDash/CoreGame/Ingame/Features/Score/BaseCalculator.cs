@@ -1,4 +1,3 @@
-using Alsanor.DiamondDash.Foundation.Apps.Game.Config.Balancing;
 using UnityEngine;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score

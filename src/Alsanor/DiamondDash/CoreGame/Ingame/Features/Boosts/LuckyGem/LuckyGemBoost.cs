@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PuzzleCore;
-using Alsanor.DiamondDash.Configuration;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Effects;
 using Alsanor.DiamondDash.CoreGame.Ingame.Gems;
