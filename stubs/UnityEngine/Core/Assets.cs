@@ -40,7 +40,7 @@ namespace UnityEngine
 
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, R8 = 16 }
+	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, RGB565 = 4, Default = 7, R8 = 16 }
 
 	public enum FilterMode { Point, Bilinear, Trilinear }
 
@@ -210,6 +210,13 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 
 		public bool legacy { get; set; }
+
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	public class AnimationEvent
+	{
+		public float time { get; set; }
 	}
 
 	public struct Keyframe

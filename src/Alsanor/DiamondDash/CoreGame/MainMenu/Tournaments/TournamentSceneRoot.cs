@@ -11,7 +11,6 @@ using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
-using Alsanor.DiamondDash.Foundation.DataProvider;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
@@ -26,8 +25,6 @@ using Alsanor.DiamondDash.Utils;
 using Alsanor.DiamondDash.Commands.Facebook;
 using Alsanor.DiamondDash.Services.GameTracking;
 using TMPro;
-using Alsanor.DiamondDash.Foundation.Tracking;
-using Alsanor.DiamondDash.CoreGame.MainMenu.Top;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
 {
