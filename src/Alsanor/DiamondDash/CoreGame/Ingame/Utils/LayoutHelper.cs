@@ -1,6 +1,5 @@
 using PuzzleCore;
 using UnityEngine;
-using static Alsanor.DiamondDash.Foundation.DdConfiguration;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils
 {
