@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
-using Alsanor.DiamondDash.CoreGame.Models.BoostType;
+using static Alsanor.DiamondDash.CoreGame.Models.BoostType;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments;
 using Alsanor.DiamondDash.Foundation.Commands;

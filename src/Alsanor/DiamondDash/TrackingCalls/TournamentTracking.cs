@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using Alsanor.DiamondDash.CoreGame.Models.BoostType;
+using static Alsanor.DiamondDash.CoreGame.Models.BoostType;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.Services.GameTracking;
 using Alsanor.DiamondDash.Utils;
@@ -49,7 +49,7 @@ namespace Alsanor.DiamondDash.TrackingCalls
         _cachedData.BoostsSpentTournament[tournamentMode] = CreateBoostsEmptyDictionary();
       }
 
-      _cachedData.BoostsSpentTournament[tournamentMode].AddDeltaFromZero(boostBaseType);
+      _cachedData.BoostsSpentTournament[tournamentMode].AddDeltaFromZero(boostBaseType, 1);
       Save();
     }
 
@@ -133,7 +133,7 @@ namespace Alsanor.DiamondDash.TrackingCalls
       if (TrackingCallUtils.IgnoreForAutomatedTesting) return;
 
       // Adds one, starting from zero for a mode not seen before.
-      _cachedData.RoundsPlayed.AddDeltaFromZero(tournamentMode);
+      _cachedData.RoundsPlayed.AddDeltaFromZero(tournamentMode, 1);
       Save();
     }
 

@@ -285,7 +285,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
         /// </summary>
         private void OnAdsServiceStateChanged(VideoAdsService.State state)
         {
-            if (state != VideoAdsService.State.OffersAvailable) return;
+            if (state != Alsanor.DiamondDash.Services.VideoAds.VideoAdsService.State.OffersAvailable) return;
             UpdateAdsButton(true);
         }
 

@@ -70,7 +70,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
             ProfileImage profileImage = playerModel.BackendUserData.ProfileImage;
             // A Facebook image with no Facebook data gives a null cache id, and what the image
             // cache then shows is up to ImageCacheSpriteBehaviour.
-            if (profileImage == ProfileImage.Facebook)
+            if (profileImage == ProfileImage.Default)
             {
                 string imageCacheId = null;
                 if (PlayerModel.FacebookUserData != null)

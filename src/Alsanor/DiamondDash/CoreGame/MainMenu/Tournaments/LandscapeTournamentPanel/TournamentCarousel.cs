@@ -116,7 +116,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.LandscapeTournamentP
             {
                 // A direction rotates the ring one step, so the neighbour slides into the centre.
                 int tournamentSwitchDirectionModifier =
-                    tournamentSwitchDirection == TournamentSwitchDirection.Left ? -1 : 1;
+                    tournamentSwitchDirection == TournamentSwitchDirection.Previous ? -1 : 1;
 
                 _activeSlotIndex =
                     MathUtils.CircularModulus(_activeSlotIndex + tournamentSwitchDirectionModifier,

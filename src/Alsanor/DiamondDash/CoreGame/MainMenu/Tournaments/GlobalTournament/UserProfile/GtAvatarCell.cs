@@ -42,7 +42,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.Use
             // adds one more.
             GetButton().onClick.AddListener(OnAvatarPressed);
 
-            if (cellProfileImage == ProfileImage.Facebook)
+            if (cellProfileImage == ProfileImage.Default)
             {
                 // A Facebook avatar without Facebook user data passes a null cache id to the image
                 // cache.

@@ -112,6 +112,19 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.Use
         }
 
         /// <summary>
+        /// A pressed avatar cell becomes the chosen avatar; only the local player may change it.
+        /// </summary>
+        public void OnAvatarPressed(GtAvatarCell avatarCell)
+        {
+            if (!_isMainPlayer)
+            {
+                return;
+            }
+
+            _avatarDropdown.SelectAvatar(avatarCell.ProfileImage);
+        }
+
+        /// <summary>
         /// The league image is hidden when the player has no highest league. The league name text
         /// is left unchanged in that case.
         /// </summary>

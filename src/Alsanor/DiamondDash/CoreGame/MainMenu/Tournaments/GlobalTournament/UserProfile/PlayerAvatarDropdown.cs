@@ -47,6 +47,15 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.Use
             return _entriesForOptions[_dropdown.value].ProfileImage;
         }
         
+        public void SelectAvatar(ProfileImage profileImage)
+        {
+            var index = _entriesForOptions.FindIndex(e => e.ProfileImage == profileImage);
+            if (index >= 0)
+            {
+                _dropdown.value = index;
+            }
+        }
+
         private void SetAvatarImages()
         {
             // This is the mapping's own list, not a copy, so the sprite set below changes the

@@ -459,7 +459,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core
                 _cachedData.rewardsOnBE = false;
                 SaveCache();
                 
-                TrackingCalls.TrackTbEotClaim(_cachedData.RewardsToShow);
+                TrackingCalls.TrackingCalls.TrackTbEotClaim(_cachedData.RewardsToShow);
             }
         }
         
