@@ -17,9 +17,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 	using RegularEvents;
 	using Services;
 	using Services.Achievements;
-	using Services.Resources;
 	using Services.Social.Facebook;
-	using Tracking;
 	using UnityEngine;
 	using Utils;
 
@@ -192,7 +190,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 		{
 			switch (wheelType)
 			{
-				case WheelType.WoodWheel:
+				case WheelType.WoodenWheel:
 					return SpinningWheelWoodInventory;
 				case WheelType.DiamondWheel:
 					return SpinningWheelDiamondInventory;
@@ -356,7 +354,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 		{
 			switch (wheeltype)
 			{
-				case WheelType.WoodWheel:
+				case WheelType.WoodenWheel:
 					return GetSpinningWheelWoodInventoryData();
 				case WheelType.DiamondWheel:
 					return GetSpinningWheelDiamondInventoryData();

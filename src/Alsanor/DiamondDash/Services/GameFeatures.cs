@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
-using Alsanor.DiamondDash.Common.Logging;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
 
@@ -127,7 +126,7 @@ namespace Alsanor.DiamondDash.Services
         /// </summary>
         public static bool FeatureRequiresUnlockScreen(GameFeature gameFeature)
         {
-            return gameFeature > GameFeature.None && gameFeature < GameFeature._UNLOCKDELIMITER;
+            return gameFeature > GameFeature.WithUnlockScreen && gameFeature < GameFeature.WithoutUnlockScreen;
         }
     }
 }

@@ -9,7 +9,6 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Missions;
-using Alsanor.DiamondDash.Missions.Kinds.GetParticularObjectType;
 using Alsanor.DiamondDash.Services.GameTracking;
 using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
 

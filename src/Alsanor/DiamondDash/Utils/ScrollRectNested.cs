@@ -3,7 +3,8 @@ using UnityEngine.UI;
 namespace Alsanor.DiamondDash.Utils
 {
 	/// <summary>
-	/// A scroll rect inside another: the screens hand it the scroll rect it sits in.
+	/// A scroll view inside another: its owner sets the outer scroll view, which takes the drags
+	/// that this one does not scroll.
 	/// </summary>
 	public class ScrollRectNested : ScrollRect
 	{
