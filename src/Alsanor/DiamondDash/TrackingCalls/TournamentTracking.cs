@@ -49,7 +49,7 @@ namespace Alsanor.DiamondDash.TrackingCalls
         _cachedData.BoostsSpentTournament[tournamentMode] = CreateBoostsEmptyDictionary();
       }
 
-      _cachedData.BoostsSpentTournament[tournamentMode].AddDeltaFromZero(boostBaseType);
+      _cachedData.BoostsSpentTournament[tournamentMode].AddDeltaFromZero(boostBaseType, 1);
       Save();
     }
 
@@ -133,7 +133,7 @@ namespace Alsanor.DiamondDash.TrackingCalls
       if (TrackingCallUtils.IgnoreForAutomatedTesting) return;
 
       // Adds one, starting from zero for a mode not seen before.
-      _cachedData.RoundsPlayed.AddDeltaFromZero(tournamentMode);
+      _cachedData.RoundsPlayed.AddDeltaFromZero(tournamentMode, 1);
       Save();
     }
 
