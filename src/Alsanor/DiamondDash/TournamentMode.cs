@@ -10,5 +10,6 @@ public enum TournamentMode
     /// <summary>
     /// Count stays last; it equals 3, the number of modes before it.
     /// </summary>
-    Count
+    Count,
+    DailyTournament
 }

@@ -199,7 +199,18 @@ namespace UnityEngine
 			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 		}
 
+		public class ShapeModule
+		{
+			public Vector3 position { get; set; }
+			public Vector3 scale { get; set; } = Vector3.one;
+		}
+
 		private bool _playing;
+		private bool _paused;
+		private readonly ShapeModule _shape = new ShapeModule();
+		public ShapeModule shape { get { return _shape; } }
+		public bool isPaused { get { return _paused; } }
+		public void Pause(bool withChildren) { _paused = _playing; _playing = false; }
 		public MainModule main { get { return new MainModule(); } }
 		public EmissionModule emission { get { return new EmissionModule(); } }
 		public bool isPlaying { get { return _playing; } }
@@ -207,8 +218,8 @@ namespace UnityEngine
 		public bool isEmitting { get { return _playing; } }
 		public int particleCount { get { return 0; } }
 		public float time { get; set; }
-		public void Play() { _playing = true; }
-		public void Play(bool withChildren) { _playing = true; }
+		public void Play() { _playing = true; _paused = false; }
+		public void Play(bool withChildren) { _playing = true; _paused = false; }
 		public void Stop() { _playing = false; }
 		public void Stop(bool withChildren) { _playing = false; }
 		public void Pause() { }

@@ -140,4 +140,16 @@ namespace UnityEngine
 		public UnityException(string message) : base(message) { }
 		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
+
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException() { }
+		public MissingReferenceException(string message) : base(message) { }
+	}
+
+	public class MissingComponentException : Exception
+	{
+		public MissingComponentException() { }
+		public MissingComponentException(string message) : base(message) { }
+	}
 }

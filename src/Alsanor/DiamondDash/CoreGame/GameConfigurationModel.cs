@@ -154,7 +154,7 @@ namespace Alsanor.DiamondDash.CoreGame
 		/// <param name="mode">Game mode.</param>
 		/// <param name="lastHurrayOutro">If set to <c>true</c> last hurray outro.</param>
 		/// <param name="isTutorial">If set to <c>true</c> is tutorial.</param>
-		public GameConfigurationModel (GameMode mode, List<BoostType> boostTypes, IngameDiamondTypes diamondTypes, bool lastHurrayOutro, bool isTutorial = false)
+		public GameConfigurationModel (GameMode mode, List<BoostType> boostTypes, IngameDiamondTypes diamondTypes, bool lastHurrayOutro = false, bool isTutorial = false)
 		{
 			// Tournament defaults: Weekly mode, all colors, fire mode, lucky gem and the
 			// more-lucky event off. IsLuckyGame and both team scores stay false and 0.
@@ -186,7 +186,7 @@ namespace Alsanor.DiamondDash.CoreGame
 		/// <param name="lastHurrayOutro">If set to <c>true</c> last hurray outro.</param>
 		/// <param name="isTutorial">If set to <c>true</c> is tutorial.</param>
 		/// <param name="isLuckyGame">If set to <c>true</c>is lucky game.</param>
-		public GameConfigurationModel (TournamentMode tournamentMode, GameMode mode, IngameUsedGemColors gemColorColors, List<BoostType> boostTypes, IngameDiamondTypes diamondTypes, bool fireModeAvailable, bool luckyGemAvailable, bool moreLuckyEventActive, bool lastHurrayOutro, bool isTutorial, bool isLuckyGame , int tbBlueTeamScore, int tbRedTeamScore)
+		public GameConfigurationModel (TournamentMode tournamentMode, GameMode mode, IngameUsedGemColors gemColorColors, List<BoostType> boostTypes, IngameDiamondTypes diamondTypes, bool fireModeAvailable, bool luckyGemAvailable, bool moreLuckyEventActive, bool lastHurrayOutro, bool isTutorial, bool isLuckyGame = false, int tbBlueTeamScore = 0, int tbRedTeamScore = 0)
 		{
 			// The blue score parameter precedes red. Swapping the arguments silently swaps the
 			// teams.

@@ -15,5 +15,6 @@ public enum GameMode
     PushPanic,
     BiggestGroup,
     CollectGoldDust,
-    Grinding
+    Grinding,
+    CountScore
 }

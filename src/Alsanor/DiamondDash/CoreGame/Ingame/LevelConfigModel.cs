@@ -28,7 +28,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame {
     public void ConfigureWithGameConfiguration(GameConfigurationModel model) {
       MetagameConfiguration = model;
 
-      Layout = ScreenFormatDetectionHelper.IsLandscape() ? LayoutSize.Landscape : LayoutSize.Portrait;
+      Layout = ScreenFormatDetectionHelper.IsLandscape() ? LayoutSize.NineByTen : LayoutSize.SevenByEight;
       var layout = LayoutHelper.ConvertLayoutToSize(Layout);
       Width = layout.x;
       Height = layout.y;

@@ -24,10 +24,10 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame {
       UnityEngine.Application.targetFrameRate = 60;
       var showLoadingAsyncCommand = CommandFactory.Get<LoadLoadingAsyncCommand>();
       yield return showLoadingAsyncCommand.ExecuteAsync(false);
-      Input.multiTouchEnabled = true;
+      UnityEngine.Input.multiTouchEnabled = true;
 
 
-      if (gameConfigurationModel.Mode == GameMode.Standard) {
+      if (gameConfigurationModel.Mode == GameMode.Normal) {
         var requestRoundUpdateCommand = CommandFactory.Get<StartOfRoundUpdateCommand>();
         // This call is not awaited, so the round update runs while the scene loads.
         requestRoundUpdateCommand.ExecuteAsync(gameConfigurationModel.TournamentMode,

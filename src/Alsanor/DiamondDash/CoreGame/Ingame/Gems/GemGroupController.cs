@@ -48,7 +48,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Gems
             _events.PostRemoveGems(gems, destroyEffect);
         }
 
-        public void RemoveGemGroupFromBoard(GemGroup group, GemDestroyEffectType destroyEffect)
+        public void RemoveGemGroupFromBoard(GemGroup group, GemDestroyEffectType destroyEffect = GemDestroyEffectType.Default)
         {
             RemoveGemsFromBoard(group.Items, destroyEffect);
         }

@@ -347,12 +347,12 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Lucky
 				// The grids are built with flipY set, so row 0 of a colour grid is the last string
 				// of its table. The strings read top to bottom as written; the flip is why the
 				// picture comes out upright on the board.
-				shapesAsColors7x8[pair.Key] = DiamondDash.CoreGame.Ingame.Utils.BoardAccessor.ConvertLevelFieldDefinitionToEntityColorGrid(pair.Value, flipY:true);
+				shapesAsColors7x8[pair.Key] = DiamondDash.CoreGame.Ingame.Utils.BoardAccessor.ConvertLevelFieldDefinitionToEntityColorGrid(pair.Value, invertOrder:true);
 			}
 
 			foreach (var pair in shapes10x9)
 			{
-				shapesAsColors10x9[pair.Key] = DiamondDash.CoreGame.Ingame.Utils.BoardAccessor.ConvertLevelFieldDefinitionToEntityColorGrid(pair.Value, flipY: true);
+				shapesAsColors10x9[pair.Key] = DiamondDash.CoreGame.Ingame.Utils.BoardAccessor.ConvertLevelFieldDefinitionToEntityColorGrid(pair.Value, invertOrder: true);
 			}
 		}
 

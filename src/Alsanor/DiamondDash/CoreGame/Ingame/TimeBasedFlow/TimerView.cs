@@ -9,6 +9,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.TimeBasedFlow
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
+    using Debug = UnityEngine.Debug;
 
     [RegisterAs(typeof(ITimerView))]
     public class TimerView : View, ITimerView

@@ -176,7 +176,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils {
         /// Collects the orthogonal gem neighbours of every group member; includeGroup decides
         /// whether the members themselves are kept in or taken out.
         /// </summary>
-        public static HashSet<Entity> GetNeighbourGemsOfGemGroup(Grid grid, GemGroup group, bool includeGroup) {
+        public static HashSet<Entity> GetNeighbourGemsOfGemGroup(Grid grid, GemGroup group, bool includeGroup = false) {
             var result = new HashSet<Entity>();
             GetNeighbourGemsOfGemGroup(grid, group, includeGroup, ref result);
             return result;
@@ -232,7 +232,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils {
             return entities;
         }
 
-        public static List<Entity> GetItemsAtColumn(Grid grid, IntVector2 pos, bool sortedDownToUp) {
+        public static List<Entity> GetItemsAtColumn(Grid grid, IntVector2 pos, bool sortedDownToUp = false) {
             return GetItemsAtColumn(grid, pos.x, sortedDownToUp);
         }
 

@@ -11,7 +11,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils
         /// </summary>
         public static IntVector2 ConvertLayoutToSize ( LayoutSize layout )
         {
-            if ( layout == LayoutSize.Size7X8 )
+            if ( layout == LayoutSize.SevenByEight )
             {
                 return new IntVector2 ( 7, 8 );
             }

@@ -84,7 +84,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
             // The centre column is awaited and uses a slightly shorter step of 0.042 s.
             yield return StartVerticalMeteor(diamond, itemsAtColumn, vertMeteorStartPos, vertMeteorEndPos, stepDuration - 0.008f, true);
 
-            _events.ShakeBoard();
+            _events.ShakeBoard(0.4f);
 
             var explosion = StartExplosionAtMeteorEnd(vertMeteorEndPos);
 

@@ -33,7 +33,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Plasma
 		/// then shakes, reports and scores after the growth time. impactSize must be at least 1,
 		/// since it is used as a divisor.
 		/// </summary>
-		public IEnumerator ExecuteAsync(Entity item, int impactSize, IScoreCalculator scoreCalculator)
+		public IEnumerator ExecuteAsync(Entity item, int impactSize, IScoreCalculator scoreCalculator = null)
 		{
 			// The list is reused between blasts, so DissolvedGemCount only reflects the latest
 			// call.
@@ -42,7 +42,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Plasma
 			_events.FreezeGame(true);
 			AudioManager.PlayOneShot(AudioManager.AvailableSounds.PlasmaDiamondDissolved);
 
-			PlasmaBallEffectView plasmaBall = PrefabLoader.Create(_plasmaBallFx, _board);
+			PlasmaBallEffectView plasmaBall = PrefabLoader.Create(_plasmaBallFx.asset, _board);
 			float durationTillExplosion = plasmaBall.DurationUntilExplosion;
 			float growingDuration = plasmaBall.GrowingDuration;
 			CoroutineExtensions.RunCoroutine(SpawnPlasmaBall(item, plasmaBall, impactSize));
@@ -58,8 +58,8 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Plasma
 
 			_events.ShakeBoard(ShakeDuration);
 			SpawnDiamondsSystem.DiamondTypes diamondType = item.type == "GoldDiamond"
-									   ? SpawnDiamondsSystem.DiamondTypes.Gold
-									   : SpawnDiamondsSystem.DiamondTypes.Normal;
+									   ? SpawnDiamondsSystem.DiamondTypes.GoldDiamond
+									   : SpawnDiamondsSystem.DiamondTypes.PlasmaDiamond;
 			_events.DiamondDissolvedGems(diamondType, _dissolvedEntities.Count);
 
 			// A null calculator skips scoring, but the dissolve event is still raised.

@@ -143,7 +143,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
             }
 
             if (_prologView != null) {
-                Destroy(_prologView.gameObject);
+                UnityEngine.Object.Destroy(_prologView.gameObject);
             }
         }
 

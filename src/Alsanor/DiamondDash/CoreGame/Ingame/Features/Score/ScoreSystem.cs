@@ -59,7 +59,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score {
             int old = _score;
             // Fire mode is read at the moment of scoring, so the calculation mode follows whatever
             // state is active for this group.
-            int addScore = calculator.Process(groupSize, _firemodeSystem.IsActive ? CalculationMode.MagicFire : CalculationMode.Default);
+            int addScore = calculator.Process(groupSize, _firemodeSystem.IsActive ? CalculationMode.FireMode : CalculationMode.Default);
             UpdateScore(addScore);
         }
 
@@ -90,7 +90,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score {
                 // rounding to tens.
                 addScore = Mathf.RoundToInt(malus * addScore);
 
-                addScore = Utils.MathUtils.RoundOff(addScore, 10);
+                addScore = DiamondDash.Utils.MathUtils.RoundOff(addScore, 10);
             }
 
             int old = _score;

@@ -48,7 +48,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking {
         /// Each clicked boost increments at most one counter; unknown base types are ignored.
         /// </summary>
         public void OnBoostClicked(BoostType clickedBoostType) {
-            if (clickedBoostType.Base == BoostType.BaseType.Bomb) {
+            if (clickedBoostType.Base == BoostType.BaseType.MysticBomb) {
                 Model.BombsDissolved++;
             }
 
@@ -74,7 +74,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking {
         }
 
         public void OnBoostDissolvedGems(BoostType boostType, int gemsDissolved) {
-            if (boostType.Base == BoostType.BaseType.Bomb) {
+            if (boostType.Base == BoostType.BaseType.MysticBomb) {
                 Model.BombsDissolvedGemCount += gemsDissolved;
             }
 

@@ -9,10 +9,10 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score.Calculator {
         /// </summary>
         public override BalanceData Process() {
             BalanceData balanceData = base.Process();
-            if (Utils.ScreenFormatDetectionHelper.IsWebGL()) {
+            if (DiamondDash.Utils.ScreenFormatDetectionHelper.IsWebGL()) {
                 balanceData.ScoreMediumGroupMultiplier = 2.5f;
                 balanceData.MagicFireMultiplier = 3.5f;
-            } else if (Utils.ScreenFormatDetectionHelper.IsLandscape()) {
+            } else if (DiamondDash.Utils.ScreenFormatDetectionHelper.IsLandscape()) {
                 balanceData.ScoreMediumGroupMultiplier = 2.0f;
                 balanceData.MagicFireMultiplier = 2.75f;
             } else {
