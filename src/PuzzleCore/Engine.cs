@@ -58,6 +58,14 @@ namespace PuzzleCore
 		}
 
 		/// <summary>
+		/// Logs under a tag and a sub-tag; the message is a format string for args.
+		/// </summary>
+		public static void Log(string tag, string subTag, string message, params object[] args)
+		{
+			Debug.Log("[" + tag + "] [" + subTag + "] " + (args.Length > 0 ? string.Format(message, args) : message));
+		}
+
+		/// <summary>
 		/// Turns the board's input module on or off (off while the game is paused).
 		/// </summary>
 		public static void ActivateUserInput(bool active)

@@ -661,7 +661,7 @@ namespace PuzzleCore
         {
         }
 
-        public virtual void Trigger(Entity subject, TriggerType type, Match match)
+        public virtual void Trigger(Entity subject, TriggerType type, Match match = null)
         {
         }
 
@@ -681,7 +681,7 @@ namespace PuzzleCore
         {
         }
 
-        public virtual void PushItem(Entity subject, Match match)
+        public virtual void PushItem(Entity subject, Match match = null)
         {
         }
 

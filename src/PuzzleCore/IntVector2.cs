@@ -32,9 +32,27 @@ namespace PuzzleCore
 		public static IntVector2 operator *(int s, IntVector2 a) { return new IntVector2(a.x * s, a.y * s); }
 		public static bool operator ==(IntVector2 a, IntVector2 b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator !=(IntVector2 a, IntVector2 b) { return !(a == b); }
+		public static IntVector2 operator /(IntVector2 a, int s) { return new IntVector2(a.x / s, a.y / s); }
+
+		/// <summary>
+		/// Length of the vector, as Vector2.magnitude.
+		/// </summary>
+		public float magnitude
+		{
+			get { return Mathf.Sqrt(x * x + y * y); }
+		}
+
+		public IntVector2 NewWithDeltaY(int dy) { return new IntVector2(x, y + dy); }
+
+		/// <summary>
+		/// Chebyshev distance: the larger of the two axis distances (neighbours, diagonals too, are 1 apart).
+		/// </summary>
+		public int CrudeDistance(IntVector2 other) { return Math.Max(Math.Abs(x - other.x), Math.Abs(y - other.y)); }
 
 		public static implicit operator Vector2(IntVector2 v) { return new Vector2(v.x, v.y); }
 		public static implicit operator Vector3(IntVector2 v) { return new Vector3(v.x, v.y, 0); }
+		public static explicit operator IntVector2(Vector2 v) { return new IntVector2(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y)); }
+		public static explicit operator IntVector2(Vector3 v) { return new IntVector2(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y)); }
 
 		public bool Equals(IntVector2 other) { return this == other; }
 		public override bool Equals(object obj) { return obj is IntVector2 && this == (IntVector2)obj; }

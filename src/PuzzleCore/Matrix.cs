@@ -52,5 +52,25 @@ namespace PuzzleCore
 		{
 			return new Matrix<T>(cells);
 		}
+
+		public static implicit operator T[,](Matrix<T> matrix)
+		{
+			return matrix.cells;
+		}
+
+		/// <summary>
+		/// Every cell, x within y, as a foreach over T[,] gives them.
+		/// </summary>
+		public System.Collections.Generic.IEnumerator<T> GetEnumerator()
+		{
+			if (cells == null)
+			{
+				yield break;
+			}
+			foreach (T cell in cells)
+			{
+				yield return cell;
+			}
+		}
 	}
 }
