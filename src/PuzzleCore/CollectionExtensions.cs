@@ -191,6 +191,11 @@ namespace PuzzleCore
 			return pos.x >= 0 && pos.y >= 0 && pos.x < array.GetLength(0) && pos.y < array.GetLength(1);
 		}
 
+		public static bool InBounds<T>(this T[,] array, int x, int y)
+		{
+			return x >= 0 && y >= 0 && x < array.GetLength(0) && y < array.GetLength(1);
+		}
+
 		/// <summary>
 		/// Whether the position lies outside the array (the array is smaller than it needs).
 		/// </summary>
