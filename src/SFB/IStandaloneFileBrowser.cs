@@ -1,4 +1,3 @@
-// Stand-in for the Standalone File Browser plug-in's platform interface (SFB.IStandaloneFileBrowser), whose per-platform wrappers are not part of src/.
 namespace SFB
 {
     public interface IStandaloneFileBrowser

@@ -1,14 +1,12 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
 {
     using System;
-    using ScrollView;
     using Tacticsoft;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
     using Core;
-    using ImageProcessing;
-    using Services.ImageCache;
+    using Alsanor.DiamondDash.Services.ImageCache;
     using UnityEngine.SceneManagement;
     using CharmsOverview;
     using Foundation.Utils;
