@@ -14,6 +14,7 @@ using Alsanor.DiamondDash.CoreGame.UiElements;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
+using Injector = Alsanor.DiamondDash.Foundation.Injection.Injector;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.Boosts;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;

@@ -288,6 +288,12 @@ namespace UnityEngine
 
 		public void CrossFade(string animation) { Play(animation); }
 
+		public AnimationState PlayQueued(string animation)
+		{
+			if (!isPlaying) Play(animation);
+			return State(animation, null);
+		}
+
 		public void Stop() { _playing = null; }
 
 		public void Stop(string name) { _playing = null; }
