@@ -12,6 +12,15 @@ namespace Alsanor.DiamondDash.Services.ImageCache
         private IImageCacheService _imageCacheService;
         private string _imageId;
 
+        /// <summary>
+        /// The Image this behaviour draws into; cells also set its sprite directly for avatars
+        /// that are not cached pictures.
+        /// </summary>
+        public Image image
+        {
+            get { return GetComponent<Image>(); }
+        }
+
         public void Configure(IImageCacheService imageCacheService, string imageId)
         {
             RemoveListener();
