@@ -10,6 +10,7 @@ namespace PuzzleCore
 	{
 		public Vector2 position;
 		public TouchPhase phase;
+		public int id;
 		internal int servedFrame = -1;
 	}
 
