@@ -32,6 +32,8 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
+	public class ParticleSystemRenderer : Renderer { }
+
 	public class TrailRenderer : Renderer
 	{
 		public float time { get; set; }
