@@ -157,7 +157,7 @@ namespace PuzzleCore {
 			return Load(LoadLater<T>(id, extension), assertLoaded);
 		}
 
-		public static  T Load<T>(AssetProxy<T> proxy, bool assertLoaded) where T : Object {
+		public static  T Load<T>(AssetProxy<T> proxy, bool assertLoaded = true) where T : Object {
 			if (!proxy.finishedLoading) {
 				if (logWarningWhenLoadingSync) {
 					Debug.LogWarningFormat("Asset {0} (type: {1}) hasn't been preloaded, will try to load it synchronosuly", proxy.assetId, proxy.type);

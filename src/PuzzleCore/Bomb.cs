@@ -178,7 +178,7 @@ namespace PuzzleCore {
             subject.hitpoints = 1;
 
             subject.destroyOnZeroHitpoints = true;
-            explosions.Explode(subject, scaleTime: scaleTime);
+            explosions.Explode(subject, hitDelay: scaleTime);
 
             IntVector2[] pattern = bombPatterns[subject.bomb.radius];
             foreach (IntVector2 pos in pattern) {
@@ -189,7 +189,7 @@ namespace PuzzleCore {
                     if (item.bomb.radius > 0) {
                         item.trickling = false;
                     }
-                    explosions.Explode(item, scaleTime: scaleTime, match: match);
+                    explosions.Explode(item, hitDelay: scaleTime, match: match);
                 }
             }
             sounds.explosion.Play();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace PuzzleCore {
@@ -94,7 +95,7 @@ namespace PuzzleCore {
             AssetLoader.RegisterEntityViewAssetProxy("BombGem");
         }
 
-        public void Execute(Entity bombEntity, Match match) {
+        public void Execute(Entity bombEntity, Match match = null) {
             List<IntVector2> blockingPropagation = new List<IntVector2>();
 
             // A matched bomb gem is already removed by the match, so only an unmatched one hits

@@ -25,7 +25,7 @@ namespace PuzzleCore
 		{
 			// Case-insensitive; removes one "Brushgroup" occurrence, e.g. "TileBrushGroupRed"
 			// gives "TileRed".
-			Match match = BRUSHGROUP_REGEX.Match(brushGroupName);
+			var match = BRUSHGROUP_REGEX.Match(brushGroupName);
 			if (match.Success)
 			{
 				return match.Groups[1].Value + match.Groups[3].Value;

@@ -15,6 +15,11 @@ namespace PuzzleCore
 			return AddSimpleBrushGroup(brushGroups, entityLayer, type, definition, false, additionalBrush, filters); // default spawnable false for Field Entities
 		}
 
+		public static BrushGroup AddSimpleBrushGroup(this List<BrushGroup> brushGroups, Layer entityLayer, string type, string definition, bool hasHitPoints, bool spawnable = false)
+		{
+			return AddSimpleBrushGroup(brushGroups, entityLayer, type, definition, spawnable, (ABrush)null); // with hit points the sprite-indexed brushes paint configurations 1..n-1 as hit points
+		}
+
 		public static BrushGroup AddSimpleBrushGroup(this List<BrushGroup> brushGroups, Layer entityLayer, string type, string definition, bool spawnable, params FilterRule[] filters)
 		{
 			return AddSimpleBrushGroup(brushGroups, entityLayer, type, definition, spawnable, null, filters);

@@ -218,7 +218,7 @@ namespace PuzzleCore {
 		public void TriggerColorRemoval(Entity subject, TriggerType type, int targetCount = -1) {
 			EntityColor colorToRemove = EntityColor.None;
 			Entity triggeredWith = null;
-			if(type == TriggerType.Hit && subject.swap.active && subject.swap.partner.type != EntityType.Placeholder) {
+			if(type == TriggerType.Swap && subject.swap.active && subject.swap.partner.type != EntityType.Placeholder) {
 				// When triggered by swap, use the color of the item used to trigger
 				Entity from = grid.GetItemIfValid(subject.swap.from); // Use GetItemIfValid as swapped items are temporarily removed from the grid
 				if(from != null) {

@@ -117,7 +117,7 @@ namespace PuzzleCore {
 		private void TriggerColorReplacer(Entity triggeredEntity, TriggerType type, int targetCount = -1) {
 			EntityColor colorToReplace = EntityColor.None;
 			Entity triggeredWith = null;
-			if(type == TriggerType.Hit && triggeredEntity.swap.active && triggeredEntity.swap.partner.type != EntityType.Placeholder) {
+			if(type == TriggerType.Swap && triggeredEntity.swap.active && triggeredEntity.swap.partner.type != EntityType.Placeholder) {
 				// When triggered by swap, use the color of the item used to trigger
 				Entity from = grid.GetItemIfValid(triggeredEntity.swap.from); // Use GetItemIfValid as swapped items are temporarily removed from the grid
 				if(from != null) {

@@ -11,7 +11,7 @@ namespace PuzzleCore {
 		public List<Entity> items = new List<Entity>();
 		private List<int> randomIndices = new List<int>();
 
-		void System.IDisposable.Dispose() {
+		public void Dispose() {
 			items.Clear();
 			randomIndices.Clear();
 		}

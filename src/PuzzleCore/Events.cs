@@ -854,7 +854,7 @@ namespace PuzzleCore
             return resourcesLoader.OnLoadAssets();
         }
         
-        public virtual IEnumerator PreloadAssetBundles(DownloadMonitor monitor)
+        public virtual IEnumerator PreloadAssetBundles(DownloadMonitor monitor = null)
         {
             return resourcesLoader.OnPreloadAssetBundles(monitor);
         }

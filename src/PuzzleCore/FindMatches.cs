@@ -489,7 +489,7 @@ namespace PuzzleCore
 			potentiallyMatchingEntities.Add(currentEntity);
 
 			// Block patterns pass no direction, so they are always tagged Vertical.
-			Match.Pattern.LineDirection lineDirection = Math.Abs(searchDirection.x) == 1 ? Match.Pattern.LineDirection.Horizontal : Match.Pattern.LineDirection.Vertical;
+			Match.Pattern.LineDirection lineDirection = Math.Abs(searchDirection.x) == 1 ? Match.Pattern.LineDirection.Right : Match.Pattern.LineDirection.Up;
 
 			match.patterns.Ensure(new Match.Pattern
 			{

@@ -11,7 +11,8 @@ namespace PuzzleCore {
 			TriggerBySwap,
 			TriggerByTap,
 			ChainReaction,
-			ColorRemoval
+			ColorRemoval,
+			Unknown
 		}
 
 		public struct Pattern {

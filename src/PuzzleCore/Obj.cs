@@ -13,24 +13,9 @@ namespace PuzzleCore
 			return Create(prefab, parent, Vector3.zero, Quaternion.identity);
 		}
 
-		public static T Create<T>(T prefab, Component parent) where T : Component
-		{
-			return Create(prefab, parent.gameObject, Vector3.zero, Quaternion.identity);
-		}
-
 		public static T Create<T>(T prefab, GameObject parent, Vector3 localPosition) where T : Component
 		{
 			return Create(prefab, parent, localPosition, Quaternion.identity);
-		}
-
-		public static T Create<T>(T prefab, Component parent, Vector3 localPosition) where T : Component
-		{
-			return Create(prefab, parent.gameObject, localPosition, Quaternion.identity);
-		}
-
-		public static T Create<T>(T prefab, Component parent, Vector3 localPosition, Quaternion localRotation) where T : Component
-		{
-			return Create(prefab, parent.gameObject, localPosition, localRotation);
 		}
 
 		public static T Create<T>(T prefab, GameObject parent, Vector3 localPosition, Quaternion localRotation) where T : Component
@@ -53,34 +38,14 @@ namespace PuzzleCore
 			return go.AddComponent<T>();
 		}
 
-		public static T Create<T>(Component parent) where T : Component
-		{
-			return Create<T>(parent.gameObject);
-		}
-
 		public static GameObject CreateGameObject(GameObject prefab, GameObject parent)
 		{
 			return CreateGameObject(prefab, parent, Vector3.zero, Quaternion.identity);
 		}
 
-		public static GameObject CreateGameObject(GameObject prefab, Component parent)
-		{
-			return CreateGameObject(prefab, parent.gameObject, Vector3.zero, Quaternion.identity);
-		}
-
 		public static GameObject CreateGameObject(GameObject prefab, GameObject parent, Vector3 localPosition)
 		{
 			return CreateGameObject(prefab, parent, localPosition, Quaternion.identity);
-		}
-
-		public static GameObject CreateGameObject(GameObject prefab, Component parent, Vector3 localPosition)
-		{
-			return CreateGameObject(prefab, parent.gameObject, localPosition, Quaternion.identity);
-		}
-
-		public static GameObject CreateGameObject(GameObject prefab, Component parent, Vector3 localPosition, Quaternion localRotation)
-		{
-			return CreateGameObject(prefab, parent.gameObject, localPosition, localRotation);
 		}
 
 		public static GameObject CreateGameObject(GameObject prefab, GameObject parent, Vector3 localPosition, Quaternion localRotation)
@@ -99,7 +64,7 @@ namespace PuzzleCore
 			Object.Destroy(component != null ? component.gameObject : obj);
 		}
 
-		public static void DestroyChildren(GameObject parent)
+		public static void DestroyChildren(this GameObject parent)
 		{
 			DestroyChildren(parent.transform);
 		}

@@ -22,7 +22,7 @@ namespace PuzzleCore
         [Inject] private BoardView boardView;
 
         private readonly AssetProxy<GameObject> indicateEffectPrefab =
-            AssetLoader.LoadLater("FX/IndicateEffect", required: false);
+            AssetLoader.LoadLater("FX/IndicateEffect", ignoreAssetNotFound: true);
 
         /// <summary>
         /// Offsets hit per radius. The centre cell is never listed, and radius 1 covers only the

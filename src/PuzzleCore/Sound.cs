@@ -38,5 +38,14 @@ namespace PuzzleCore
 				source.PlayOneShot(clip);
 			}
 		}
+
+		/// <summary>
+		/// Plays the sound for something at a board position; the board's sounds are 2D, so the
+		/// position does not change how it sounds.
+		/// </summary>
+		public void Play(Vector3 position)
+		{
+			Play();
+		}
 	}
 }

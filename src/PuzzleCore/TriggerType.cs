@@ -10,5 +10,6 @@ public enum TriggerType
     Swap,
     Tap,
     Destroyed,
-    Hitpoint
+    Hitpoint,
+    Init
 }

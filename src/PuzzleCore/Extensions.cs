@@ -8,7 +8,7 @@ namespace PuzzleCore
 	/// Small helpers over lists and board arrays. Random picks use UnityEngine.Random, so a seeded
 	/// game repeats.
 	/// </summary>
-	public static class CollectionExtensions
+	public static class Extensions
 	{
 		/// <summary>
 		/// A random element; default(T) for an empty list.
@@ -243,17 +243,171 @@ namespace PuzzleCore
 		/// <summary>
 		/// A new array of the given size holding the old cells that fit.
 		/// </summary>
-		public static T[,] CreateResizedArrayAndCopyElements<T>(this T[,] array, IntVector2 size)
+		public static T[,] CreateResizedArrayAndCopyElements<T>(this T[,] array, int width, int height)
 		{
-			var result = new T[size.x, size.y];
-			for (int x = 0; x < Math.Min(size.x, array.GetLength(0)); x++)
+			var result = new T[width, height];
+			for (int x = 0; x < Math.Min(width, array.GetLength(0)); x++)
 			{
-				for (int y = 0; y < Math.Min(size.y, array.GetLength(1)); y++)
+				for (int y = 0; y < Math.Min(height, array.GetLength(1)); y++)
 				{
 					result[x, y] = array[x, y];
 				}
 			}
 			return result;
+		}
+			/// <summary>
+		/// Every cell that matches, x within y, in a new list.
+		/// </summary>
+		public static List<T> Find<T>(this T[,] array, Predicate<T> match)
+		{
+			var result = new List<T>();
+			foreach (T cell in array)
+			{
+				if (match(cell))
+				{
+					result.Add(cell);
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The matching cells inside the bound (and the array), x within y.
+		/// </summary>
+		public static List<T> Find<T>(this T[,] array, IntBound bound, Predicate<T> match)
+		{
+			var result = new List<T>();
+			for (int y = Math.Max(0, bound.min.y); y <= Math.Min(bound.max.y, array.GetLength(1) - 1); y++)
+			{
+				for (int x = Math.Max(0, bound.min.x); x <= Math.Min(bound.max.x, array.GetLength(0) - 1); x++)
+				{
+					if (match(array[x, y]))
+					{
+						result.Add(array[x, y]);
+					}
+				}
+			}
+			return result;
+		}
+
+		public static bool Any<T>(this T[,] array, Func<T, bool> predicate)
+		{
+			foreach (T cell in array)
+			{
+				if (predicate(cell))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public static bool All<T>(this T[,] array, Func<T, bool> predicate)
+		{
+			foreach (T cell in array)
+			{
+				if (!predicate(cell))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Calls func(x, y, direction) for every cell of the area inside the array and tells whether
+		/// any call answered true. The direction is the area's trickling direction, or its reverse
+		/// when reverse is set; lines (across that direction) are visited from the end the
+		/// direction points to back against it, so a whole column moves one step in one pass.
+		/// skipFirstLine leaves out that first line (nothing lies beyond it). Within a line the
+		/// cells run from the side the area's secondary direction names (the diagonal side with
+		/// useSecondaryDirection).
+		/// </summary>
+		public static bool Iterate<T>(this T[,] array, TricklingArea area, bool useSecondaryDirection, bool reverse, bool skipFirstLine, Func<int, int, Direction, bool> func)
+		{
+			Direction direction = reverse ? area.reverseDirection : area.direction;
+			Direction side = area.GetSecondaryDirection(useSecondaryDirection);
+			int minX = Math.Max(0, area.bound.min.x);
+			int minY = Math.Max(0, area.bound.min.y);
+			int maxX = Math.Min(area.bound.max.x, array.GetLength(0) - 1);
+			int maxY = Math.Min(area.bound.max.y, array.GetLength(1) - 1);
+			bool vertical = direction != Direction.Left && direction != Direction.Right;
+			// Main axis: lines from the end the direction points to (Down starts at the lowest row).
+			bool mainFromMax = direction == Direction.Up || direction == Direction.Right;
+			bool sideFromMax = side == Direction.Up || side == Direction.Right;
+			int mainMin = vertical ? minY : minX;
+			int mainMax = vertical ? maxY : maxX;
+			int sideMin = vertical ? minX : minY;
+			int sideMax = vertical ? maxX : maxY;
+			bool somethingHappened = false;
+			for (int m = skipFirstLine ? 1 : 0; m <= mainMax - mainMin; m++)
+			{
+				int line = mainFromMax ? mainMax - m : mainMin + m;
+				for (int s = 0; s <= sideMax - sideMin; s++)
+				{
+					int cross = sideFromMax ? sideMax - s : sideMin + s;
+					somethingHappened |= vertical ? func(cross, line, direction) : func(line, cross, direction);
+				}
+			}
+			return somethingHappened;
+		}
+
+		public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+		{
+			foreach (T item in items)
+			{
+				action(item);
+			}
+		}
+
+		/// <summary>
+		/// The array itself, or an empty one for null.
+		/// </summary>
+		public static T[] AsEmptyIfNull<T>(this T[] array)
+		{
+			return array ?? Array<T>.Empty;
+		}
+
+		/// <summary>
+		/// A copy of the array grown to length; new slots hold fill. A null array counts as empty.
+		/// </summary>
+		public static T[] CreateExpandedArray<T>(this T[] array, int length, T fill)
+		{
+			var result = new T[length];
+			int kept = array == null ? 0 : Math.Min(array.Length, length);
+			for (int i = 0; i < length; i++)
+			{
+				result[i] = i < kept ? array[i] : fill;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// A copy of the array without its last count elements.
+		/// </summary>
+		public static T[] CreateShrinkedArray<T>(this T[] array, int count)
+		{
+			var result = new T[Math.Max(0, array.Length - count)];
+			System.Array.Copy(array, result, result.Length);
+			return result;
+		}
+
+		/// <summary>
+		/// The path with one separator at its end (added unless it already ends in one).
+		/// </summary>
+		public static string EnsureTrailingDirectorySeparatorChar(this string path, char separator)
+		{
+			return path.EndsWith(separator.ToString()) ? path : path + separator;
+		}
+
+		public static IntVector2 RoundToIntVector2(this UnityEngine.Vector3 v)
+		{
+			return new IntVector2(UnityEngine.Mathf.RoundToInt(v.x), UnityEngine.Mathf.RoundToInt(v.y));
+		}
+
+		public static IntVector2 Round(this UnityEngine.Vector2 v)
+		{
+			return new IntVector2(UnityEngine.Mathf.RoundToInt(v.x), UnityEngine.Mathf.RoundToInt(v.y));
 		}
 	}
 }
