@@ -11,7 +11,7 @@ namespace Alsanor.DiamondDash
 	{
 		private const string CONFIGS_ROOT_PATH = "FontsLocalization/";
 		
-		private LocalizationConstants.CharsetType _activeCharset = LocalizationConstants.CharsetType.LATIN;
+		private LocalizationConstants.CharsetType _activeCharset = LocalizationConstants.CharsetType.standard;
 		private FontsLocalizationConfig _activeConfig = null;
 
 		private bool _isInitialized = false;
@@ -49,7 +49,7 @@ namespace Alsanor.DiamondDash
 
 		private void LoadConfig()
 		{
-		    if (_activeCharset != LocalizationConstants.CharsetType.LATIN)
+		    if (_activeCharset != LocalizationConstants.CharsetType.standard)
 			{
 				// A non-Latin charset loads "FontsLocalization/" plus the charset enum name. If no
 				// such asset exists, the config is null and labels keep their originals.
@@ -105,7 +105,7 @@ namespace Alsanor.DiamondDash
 				return;
 			}
 			// Coming from Latin, the label's current font and material are already the originals.
-			if(oldCharset == LocalizationConstants.CharsetType.LATIN)
+			if(oldCharset == LocalizationConstants.CharsetType.standard)
 			{
 				LocalizeLabel(label);
 			}

@@ -227,6 +227,7 @@ namespace UnityEngine
 		public void Clear(bool withChildren) { }
 		public void Emit(int count) { }
 		public void Simulate(float t) { }
+		public void Simulate(float t, bool withChildren, bool restart) { }
 		public bool IsAlive() { return _playing; }
 		public bool IsAlive(bool withChildren) { return _playing; }
 	}

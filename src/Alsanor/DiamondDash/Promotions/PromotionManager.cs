@@ -185,7 +185,7 @@ namespace Alsanor.DiamondDash.Promotions
 
         IEnumerator RefreshFromBackendEnumerator()
         {
-            Backend.Calls.PromotionsCall promoCall = new Backend.Calls.PromotionsCall();
+            DiamondDash.Backend.Calls.PromotionsCall promoCall = new DiamondDash.Backend.Calls.PromotionsCall();
             yield return _backend.Request(promoCall);
 
             // On error the cached promotion and the saved file stay untouched and no update is
@@ -222,7 +222,7 @@ namespace Alsanor.DiamondDash.Promotions
 
             if (jsonTextAsset != null)
             {
-                var responseItem = Backend.Calls.PromotionsCall.ParsePromotionResponseFromString(jsonTextAsset.text);
+                var responseItem = DiamondDash.Backend.Calls.PromotionsCall.ParsePromotionResponseFromString(jsonTextAsset.text);
 
                 if (responseItem != null && responseItem.IsValid)
                 {

@@ -46,7 +46,7 @@ namespace Alsanor.DiamondDash.SpinningWheel
 
 			if (spinResult.JackpotDelta != null)
 			{
-				_missionsManager.ProgressTracker.TrackProgress((wheelType == WheelType.DiamondWheel ? MissionType.DiamondWheelJackpot : MissionType.WoodWheelJackpot), 1);
+				_missionsManager.ProgressTracker.TrackProgress((wheelType == WheelType.DiamondWheel ? MissionType.MissionSpinDiamondJackpot : MissionType.MissionSpinWoodJackpot), 1);
 				_missionsManager.SaveIfDirty();
 
 				_mainPlayer.ExecuteTransaction(new SpinningWheelRewardsTransaction(spinResult.JackpotDelta));

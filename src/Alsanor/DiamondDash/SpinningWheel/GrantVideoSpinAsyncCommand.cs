@@ -42,7 +42,7 @@ namespace Alsanor.DiamondDash.SpinningWheel
 			ShowVideoAdCommand watchVideoCommand = _commandFactory.Get<ShowVideoAdCommand>();
 			yield return watchVideoCommand.ExecuteAsync("spinner");
 
-			if (watchVideoCommand.Result == ShowVideoAdResult.Finished)
+			if (watchVideoCommand.Result == ShowVideoAdCommand.ShowResult.End)
 			{
 				DateTime now = DateTime.UtcNow;
 				DateTime nextVideoSpinTime = now.AddSeconds(NormalVideoSpinCooldown);
@@ -55,8 +55,8 @@ namespace Alsanor.DiamondDash.SpinningWheel
 					L.Format("income_earned"),
 					RewardTypeLocalizer.GetSubheaderText(RewardType.WoodSpin, 1),
 					new System.Collections.Generic.Dictionary<RewardType, int> { { RewardType.WoodSpin, 1 } },
-					showIncomeLabelBeforePopup: true,
-					findAndAnimateRewardIcons: true
+					playIntroSound: true,
+					playOutroSound: true
 				);
 
 				SpinGranted = true;

@@ -47,11 +47,11 @@ namespace Alsanor.DiamondDash.SpinningWheel
             
             // Mission progress and the local transaction are applied only after the grant
             // succeeds. On failure nothing local changes and Successful stays false.
-            yield return grantRewardCommand.Run(jackpotRewardsDelta, wheelType, timeoutBehaviourType);
+            yield return grantRewardCommand.Run(jackpotRewardsDelta, jackpotRewardsDelta, wheelType, timeoutBehaviourType);
             if(grantRewardCommand.Successful)
             {
                 // Any wheel type other than DiamondWheel counts as a gold wheel spin.
-                MissionType missionType = (wheelType == WheelType.DiamondWheel) ? MissionType.SpinWheelDiamond : MissionType.SpinWheelGold;
+                MissionType missionType = (wheelType == WheelType.DiamondWheel) ? MissionType.MissionSpinWheelDiamond : MissionType.MissionSpinWheelWood;
                 _missionsManager.ProgressTracker.TrackProgress(missionType, 1);
                 // Saves right after tracking so the one-spin progress is stored together with the
                 // granted rewards.

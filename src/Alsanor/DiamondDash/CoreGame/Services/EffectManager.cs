@@ -22,6 +22,44 @@ namespace Alsanor.DiamondDash.CoreGame.Services
         [Inject]
         ViewModelController _viewModelC = null;
 
+        static EffectManager _instance;
+
+        void Awake ()
+        {
+            _instance = this;
+        }
+
+        /// <summary>
+        /// True while an EffectManager lives, so the static flights have one to run on.
+        /// </summary>
+        public static bool CanAnimate ()
+        {
+            return _instance != null;
+        }
+
+        /// <summary>
+        /// One icon, sized as the counter, flies from a world position to the resource's HUD
+        /// counter, on the live EffectManager.
+        /// </summary>
+        public static IEnumerator AnimateResourceToHudFrom ( ResourceType resType, Vector3 from, CanvasScaler canvasScaler )
+        {
+            if ( !CanAnimate() )
+            {
+                yield break;
+            }
+
+            _instance._viewModelC.Update( resType );
+
+            var to = _instance._hudController.GetResourcePosition( resType );
+            if ( to == null )
+            {
+                yield break;
+            }
+
+            Vector2 toSize = new Vector2( to.rect.width, to.rect.height );
+            yield return _instance.AnimateResource( resType, from, toSize, _instance.CenterInWorld( to ), toSize );
+        }
+
         public IEnumerator AnimateResourceFromHudTo ( ResourceType resType, Transform to, int loops = 1 )
         {
             // The view model is updated before the flight starts, so the header shows the new

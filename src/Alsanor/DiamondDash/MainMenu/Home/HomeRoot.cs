@@ -281,7 +281,7 @@ namespace Alsanor.DiamondDash.MainMenu.Home
             bool meetsMinRequirements = _tbModel.MeetsMinimumRequirements();
             // Relies on TeamBattleState ordering: every state at or after Ongoing counts as
             // ongoing.
-            bool isOngoing = _tbModel.GetState() >= TeamBattleState.Ongoing;
+            bool isOngoing = _tbModel.GetState() >= TeamBattleModel.State.Active;
             _buttonTeamBattle.interactable = unlocked;
             _imageTeamBattleArrow.gameObject.SetActive(meetsMinRequirements && isOngoing);
             _labelTeamBattleRank.gameObject.SetActive(false);

@@ -12,6 +12,14 @@ namespace Alsanor.DiamondDash.Services.ImageCache
         private IImageCacheService _imageCacheService;
         private string _imageId;
 
+        /// <summary>
+        /// The Image on this object that shows the sprite.
+        /// </summary>
+        public Image image
+        {
+            get { return GetComponent<Image>(); }
+        }
+
         public void Configure(IImageCacheService imageCacheService, string imageId)
         {
             RemoveListener();
@@ -34,7 +42,6 @@ namespace Alsanor.DiamondDash.Services.ImageCache
 
         private void UpdateSprite()
         {
-            var image = GetComponent<Image>();
             if (image != null && _imageCacheService.HasSprite(_imageId))
             {
                 image.sprite = _imageCacheService.GetSprite(_imageId);

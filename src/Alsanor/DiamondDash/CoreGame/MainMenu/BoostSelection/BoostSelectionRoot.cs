@@ -262,7 +262,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
                 GameConfigurationModel gameConfiguration = CommandFactory.Get<CreateGameConfigurationCommand>().Execute(TournamentMode, usedBoosts, _isQualificationRound);
 
                 // The ad offer is only tried for default-mode games, before the game scene loads.
-                if (gameConfiguration.Mode == GameScenario.GameState.DEFAULT)
+                if (gameConfiguration.Mode == GameMode.Normal)
                 {
                     TryShowAdOfferAsyncCommand tryShowAdOfferAsyncCommand = CommandFactory.Get<TryShowAdOfferAsyncCommand>();
                     yield return tryShowAdOfferAsyncCommand.Run();
@@ -299,7 +299,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
                             // selections.
                             boostEntry.State = resource.Amount == 0 && !resource.IsUnlimited() ||
                                                MainPlayer.LastSelectedBoostIndices.Contains(index)
-                                ? BoostEntry.ViewState.Selected
+                                ? BoostEntry.ViewState.Active
                                 : BoostEntry.ViewState.Unselected;
                         }
                         break;
@@ -311,7 +311,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
                         for (int index = 0; index < _boosterEntries.Count; index++)
                         {
                             _boosterEntries[index].State = MainPlayer.LastSelectedBoostIndices.Contains(index)
-                                ? BoostEntry.ViewState.Deselected
+                                ? BoostEntry.ViewState.Deselect
                                 : BoostEntry.ViewState.NotSelectable;
                         }
                         break;
@@ -341,7 +341,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
         public void OnPlayDevScenario(int scenarioIndex)
         {
             GameScenario.ScenarioType scenario = (GameScenario.ScenarioType)scenarioIndex;
-            GameConfigurationModel gameConfig = GameScenario.CreateGameConfigurationForScenario(scenario, BoostType.BuildEmptyBoosts());
+            GameConfigurationModel gameConfig = GameScenario.CreateGameConfigurationForScenario(scenario, BoostType.BuildEmptyBoosts(), false, false, false);
 
             LoadIngameAsyncCommand loadIngameAsyncCommand = CommandFactory.Get<LoadIngameAsyncCommand>();
             loadIngameAsyncCommand.ExecuteAsync(gameConfig);

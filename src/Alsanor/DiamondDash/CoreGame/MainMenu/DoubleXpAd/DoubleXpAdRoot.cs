@@ -117,7 +117,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.DoubleXpAd {
             yield return showVideoAdCommand.ExecuteAsync(DoubleXpTrackingSTring);
 
             switch (showVideoAdCommand.Result) {
-                case ShowVideoAdCommand.ShowResult.Success: {
+                case ShowVideoAdCommand.ShowResult.End: {
                     Debug.Log("Ads callback: Finished ads movie");
                     // On success the boost date is stored and the reward consumption is recorded
                     // before the view switches to feedback.

@@ -31,6 +31,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
 		[Header("NavBar")]
 		[SerializeField] private NewHomeButtonSettings	_buttonSettings;
 		public GameObject[] _navigationButtons;
+		public Button _homeButton;
 		[SerializeField] private Image _missionsFill;
 		[SerializeField] private Image _missionsFillHighlighted;
 		[SerializeField] private NewHomeButtonSettings _tournamentButtonSettings;
@@ -177,6 +178,11 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
 					break;
 				}
 			}
+		}
+
+		public void UpdateView()
+		{
+			Refresh();
 		}
 
 		private void Refresh()

@@ -36,7 +36,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 			var scoreResultScreenType = InferScoreResultScreenType(gameStatistics.GameConfigurationModel.TournamentMode);
 			switch (scoreResultScreenType)
 			{
-				case ScoreResultScreenType.Default:
+				case ScoreResultScreenType.Common:
 					{
 						var scoreResultCommand = CommandFactory.Get<LoadModalSceneCommand<ScoreResultCommonRoot>>();
 						yield return scoreResultCommand.ExecuteAsync(UnityEngine.SceneManagement.LoadSceneMode.Additive);
@@ -76,7 +76,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 
 		private ScoreResultScreenType InferScoreResultScreenType(TournamentMode tournamentMode)
 		{
-			return (tournamentMode == TournamentMode.TeamBattle) ? ScoreResultScreenType.TeamBattle : ScoreResultScreenType.Default;
+			return (tournamentMode == TournamentMode.TeamBattle) ? ScoreResultScreenType.TeamBattle : ScoreResultScreenType.Common;
 		}
 	}
 }

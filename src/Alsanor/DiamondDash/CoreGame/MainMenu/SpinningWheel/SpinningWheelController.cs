@@ -136,7 +136,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
             
             var woodenWheelUnlocked = _gameFeatures.IsUnlocked(GameFeature.WoodenWheel);
             var diamondWheelUnlocked = _gameFeatures.IsUnlocked(GameFeature.DiamondWheel);
-            if (type == WheelType.WoodWheel && !diamondWheelUnlocked)
+            if (type == WheelType.WoodenWheel && !diamondWheelUnlocked)
             {
                 // If only wooden wheel is available, we can hide the buttons.
                 _changeWheelButton.gameObject.SetActive(false);
@@ -393,7 +393,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
         {
             var woodenWheelUnlocked = _gameFeatures.IsUnlocked(GameFeature.WoodenWheel);
             var diamondWheelUnlocked = _gameFeatures.IsUnlocked(GameFeature.DiamondWheel);
-            if (_wheelType == WheelType.WoodWheel && !diamondWheelUnlocked)
+            if (_wheelType == WheelType.WoodenWheel && !diamondWheelUnlocked)
             {
                 // If only wooden wheel is available, we can hide the buttons.
                 _changeWheelButton.gameObject.SetActive(false);

@@ -296,7 +296,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 
 			//instant update local inventory
 			_mainPlayer.ExecuteTransaction(new SpinningWheelSpinTransaction(wheelType, spinType));
-			_missionsManager.ProgressTracker.TrackProgress(wheelType == WheelType.DiamondWheel ? MissionType.PlayMiniGameDiamondWheel : MissionType.PlayMiniGameWoodenWheel, 1);
+			_missionsManager.ProgressTracker.TrackProgress(wheelType == WheelType.DiamondWheel ? MissionType.MissionSpinWheelDiamond : MissionType.MissionSpinWheelWood, 1);
 			_missionsManager.SaveIfDirty();
 
 			AudioManager.PlayOneShot(AudioManager.AvailableSounds.HighcoreGain);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.MainPlayer;

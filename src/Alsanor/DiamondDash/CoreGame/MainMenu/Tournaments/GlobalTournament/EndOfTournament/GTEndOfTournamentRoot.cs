@@ -107,7 +107,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.End
         {
             // Refreshes all view models before closing so the menu reflects the reset results and
             // new league.
-            _viewModelC.UpdateAll();
+            _viewModelC.UpdateAll(false);
             base.Dismiss();
         }
     }
