@@ -13,8 +13,12 @@ namespace Alsanor.DiamondDash.Services.ImageCache
         private string _imageId;
 
         /// <summary>
+<<<<<<< HEAD
         /// The Image this behaviour draws into; cells also set its sprite directly for avatars
         /// that are not cached pictures.
+=======
+        /// The Image on this object that shows the sprite.
+>>>>>>> menufix
         /// </summary>
         public Image image
         {
@@ -43,7 +47,6 @@ namespace Alsanor.DiamondDash.Services.ImageCache
 
         private void UpdateSprite()
         {
-            var image = GetComponent<Image>();
             if (image != null && _imageCacheService.HasSprite(_imageId))
             {
                 image.sprite = _imageCacheService.GetSprite(_imageId);
