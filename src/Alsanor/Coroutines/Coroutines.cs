@@ -168,6 +168,11 @@ public static class RoutineExtensions
         return WithResult(source, next);
     }
 
+    public static IEnumerator<R> ContinueWith<R>(this IEnumerator source, Func<R> next)
+    {
+        return new Routine<R>(Chain(source, () => Coroutines.Yield(next())));
+    }
+
     public static IEnumerator<R> ContinueWith<T, R>(this IEnumerator<T> source, Func<T, R> next)
     {
         return new Routine<R>(WithResult(source, (T result) => Coroutines.Yield(next(result))));
@@ -176,6 +181,14 @@ public static class RoutineExtensions
     public static IEnumerator<R> ContinueWith<T, R>(this IEnumerator<T> source, Func<T, IEnumerator<R>> next)
     {
         return new Routine<R>(WithResult(source, next));
+    }
+
+    /// <summary>
+    /// The value as a routine that results in it (Coroutines.Yield as an extension).
+    /// </summary>
+    public static IEnumerator<T> Yield<T>(this T value)
+    {
+        return Coroutines.Yield(value);
     }
 
     /// <summary>
@@ -192,6 +205,11 @@ public static class RoutineExtensions
     public static IEnumerator<T> Catch<TException, T>(this IEnumerator<T> source, Func<TException, T> handler) where TException : Exception
     {
         return new Routine<T>(CatchRoutine(source, (TException e) => (object)handler(e)));
+    }
+
+    public static IEnumerator Catch(this IEnumerator source, Action<Exception> handler)
+    {
+        return source.Catch<Exception>(handler);
     }
 
     public static IEnumerator Catch<TException>(this IEnumerator source, Action<TException> handler) where TException : Exception

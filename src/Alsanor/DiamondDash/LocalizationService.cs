@@ -250,7 +250,7 @@ namespace Alsanor.DiamondDash
 			return LocalizationService.Format(key, parameters);
 		}
         
-		public static string FormatNumber(int number)
+		public static string FormatNumber(this int number)
 		{
 			return LocalizationService.FormatNumber(number);
 		}

@@ -22,9 +22,9 @@ namespace Alsanor.Services
 			Debug.Log("SBS: init " + gameId);
 		}
 
-		public static IEnumerator<SbsConfigService> GetConfigService()
+		public static SbsConfigService GetConfigService()
 		{
-			yield return _configService ?? (_configService = new SbsConfigService());
+			return _configService ?? (_configService = new SbsConfigService());
 		}
 
 		public static class Authentication

@@ -91,19 +91,27 @@ namespace UnityEngine
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+
+		public RenderTextureFormat format { get; set; }
+
+		public bool autoGenerateMips { get; set; } = true;
 
 		public static RenderTexture active { get; set; }
 
 		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
 
-		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth); }
+		public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
+
+		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth, format); }
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
 		public bool Create() { return true; }
 
 		public void Release() { }
+
+		public void DiscardContents() { }
 	}
 
 	public class Sprite : Object

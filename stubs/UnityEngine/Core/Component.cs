@@ -182,6 +182,17 @@ namespace UnityEngine
 			PlayerLoop.After(time, () => { if (Alive(this)) PlayerLoop.Call(this, methodName); });
 		}
 
+		/// <summary>Calls the method after time seconds, then every repeatRate seconds while the component lives.</summary>
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			PlayerLoop.After(time, () =>
+			{
+				if (!Alive(this)) return;
+				PlayerLoop.Call(this, methodName);
+				InvokeRepeating(methodName, repeatRate, repeatRate);
+			});
+		}
+
 		public void CancelInvoke() { }
 
 		public static void print(object message) { Debug.Log(message); }

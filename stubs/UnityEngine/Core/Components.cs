@@ -32,6 +32,8 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer { }
 
+	public class ParticleSystemRenderer : Renderer { }
+
 	public class TrailRenderer : Renderer
 	{
 		public float time { get; set; }
@@ -218,6 +220,7 @@ namespace UnityEngine
 		public bool isEmitting { get { return _playing; } }
 		public int particleCount { get { return 0; } }
 		public float time { get; set; }
+		public bool loop { get; set; }
 		public void Play() { _playing = true; _paused = false; }
 		public void Play(bool withChildren) { _playing = true; _paused = false; }
 		public void Stop() { _playing = false; }
@@ -368,6 +371,7 @@ namespace UnityEngine
 	{
 		public static void Blit(Texture source, RenderTexture dest) { }
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
 	}
 
 	public static class Caching

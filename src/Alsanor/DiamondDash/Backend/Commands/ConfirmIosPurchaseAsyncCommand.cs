@@ -14,6 +14,7 @@ using Alsanor.DiamondDash.Services.Payment;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Promotions;
+using Alsanor.DiamondDash.Utils;
 
 namespace Alsanor.DiamondDash.Backend.Commands
 {

@@ -60,7 +60,7 @@ namespace Alsanor.DiamondDash.Commands.IAP
                         Debug.Log($"[IAP] Offer - Apply resource: {reward.Key} -> #{reward.Value }");
                     }
 
-                    if (purchasable.Type == PurchasableModel.PurchasableType.Promotion)
+                    if (purchasable.Type == PurchasableModel.PurchaseType.Promotion)
                     {
                         _promotionManager.ConfirmPromotionPurchase(_promotionManager.CurrentPromotion);
                     }

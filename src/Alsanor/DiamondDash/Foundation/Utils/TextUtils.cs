@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using DG.Tweening;
 using DG.Tweening.Core;
 using TMPro;
@@ -31,6 +32,20 @@ namespace Alsanor.DiamondDash.Foundation.Utils
                 amount = value;
                 control.text = amount.FormatNumber();
             }, toAmount, duration);
+        }
+
+        /// <summary>
+        /// Counts from the amount the text shows now (its digits; toAmount when it shows none).
+        /// </summary>
+        public static IEnumerator AnimateAmountChange(this TextMeshProUGUI control, int toAmount, float duration)
+        {
+            var digits = new string((control.text ?? string.Empty).Where(char.IsDigit).ToArray());
+            int fromAmount;
+            if (!int.TryParse(digits, out fromAmount))
+            {
+                fromAmount = toAmount;
+            }
+            return AnimateAmountChange(control, fromAmount, toAmount, duration);
         }
 
         public static void FormatScore(this TextMeshProUGUI control, int amount)

@@ -73,17 +73,17 @@ namespace Alsanor.DiamondDash.Services.VideoAds
 			// unknown ones count as failures.
 			switch (newState)
 			{
-				case VideoAdsService.State.Playing:
+				case VideoAds.VideoAdsService.State.Playing:
 					break;
-				case VideoAdsService.State.CompletedOffer:
+				case VideoAds.VideoAdsService.State.CompletedOffer:
 				    FinishShowingWithResult(ShowResult.End);
 					break;
-				case VideoAdsService.State.AbortedOffer:
+				case VideoAds.VideoAdsService.State.AbortedOffer:
 				    FinishShowingWithResult(ShowResult.Cancel);
 					break;
-				case VideoAdsService.State.OffersUnavailable:
-				case VideoAdsService.State.Error:
-				case VideoAdsService.State.DeviceBlacklisted:
+				case VideoAds.VideoAdsService.State.OffersUnavailable:
+				case VideoAds.VideoAdsService.State.Error:
+				case VideoAds.VideoAdsService.State.DeviceBlacklisted:
 				    FinishShowingWithResult(ShowResult.Fail);
 					break;
 				default:

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using PuzzleCore;
 using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Laser;

@@ -49,6 +49,11 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
 
         public FacebookLoginAsyncCommand.FacebookLoginResult LastLoginResult { get; private set; }
 
+        /// <summary>A gift link waiting to be claimed; null when none is.</summary>
+        public FacebookGetGiftLinkCommand.FbGiftLink GiftLink { get; set; }
+
+        public bool HasGiftLink { get { return GiftLink != null; } }
+
         private CachedData _cachedData;
 
 

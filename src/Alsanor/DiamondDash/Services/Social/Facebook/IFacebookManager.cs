@@ -39,6 +39,8 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
         bool IsMainPlayer(FacebookUserData facebookUserData);
         List<string> GetFacebookFriendIds();
         void HandleGiftLink();
+        bool HasGiftLink { get; }
+        FacebookGetGiftLinkCommand.FbGiftLink GiftLink { get; set; }
         IEnumerator Initialize();
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using PuzzleCore;
 using UnityEngine;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.BlackHole;
