@@ -91,7 +91,11 @@ namespace UnityEngine
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+
+		public RenderTextureFormat format { get; set; }
+
+		public bool autoGenerateMips { get; set; } = true;
 
 		public static RenderTexture active { get; set; }
 
@@ -99,7 +103,11 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
 
+<<<<<<< HEAD
 		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth); }
+=======
+		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth, format); }
+>>>>>>> restfix
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
@@ -110,6 +118,8 @@ namespace UnityEngine
 		public bool Create() { return true; }
 
 		public void Release() { }
+
+		public void DiscardContents() { }
 	}
 
 	public class Sprite : Object
