@@ -103,11 +103,7 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height, int depth) { return new RenderTexture(width, height, depth); }
 
-<<<<<<< HEAD
-		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth); }
-=======
 		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height, depth, format); }
->>>>>>> restfix
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
