@@ -11,7 +11,6 @@ namespace PuzzleCore
 		public int id;
 		public Vector2 position;
 		public TouchPhase phase;
-		public int id;
 		internal int servedFrame = -1;
 	}
 

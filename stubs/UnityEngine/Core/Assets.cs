@@ -107,10 +107,6 @@ namespace UnityEngine
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
-		public bool autoGenerateMips { get; set; }
-
-		public void DiscardContents() { }
-
 		public bool Create() { return true; }
 
 		public void Release() { }
