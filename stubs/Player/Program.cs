@@ -20,6 +20,8 @@ namespace Player
 			string expect = args.SkipWhile(a => a != "--expect").Skip(1).FirstOrDefault();
 			Debug.Logged += (text, type) => { if (type == LogType.Exception) _exceptions++; };
 
+			// The player loads the game's scripts, as Unity loads Assembly-CSharp.
+			Assembly.Load("Assembly-CSharp");
 			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
 			if (frames >= 0)
 			{

@@ -65,13 +65,14 @@ namespace Alsanor.DiamondDash.Foundation.Injection
         }
 
         /// <summary>
-        /// Fills every field and property marked [Inject], private and inherited ones too.
+        /// Fills every field and property marked [Inject], private and inherited ones too; a null
+        /// target (a scene object that is not there) is left alone.
         /// </summary>
         public void Inject(object target)
         {
             if (target == null)
             {
-                throw new InjectorException("Cannot inject into null");
+                return;
             }
             for (Type type = target.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
