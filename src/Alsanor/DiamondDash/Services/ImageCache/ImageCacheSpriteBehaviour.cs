@@ -13,12 +13,7 @@ namespace Alsanor.DiamondDash.Services.ImageCache
         private string _imageId;
 
         /// <summary>
-<<<<<<< HEAD
-        /// The Image this behaviour draws into; cells also set its sprite directly for avatars
-        /// that are not cached pictures.
-=======
         /// The Image on this object that shows the sprite.
->>>>>>> menufix
         /// </summary>
         public Image image
         {

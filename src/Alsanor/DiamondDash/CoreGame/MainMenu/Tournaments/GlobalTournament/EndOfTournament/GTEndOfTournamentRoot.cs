@@ -107,11 +107,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.End
         {
             // Refreshes all view models before closing so the menu reflects the reset results and
             // new league.
-<<<<<<< HEAD
             _viewModelC.UpdateAll(true);
-=======
-            _viewModelC.UpdateAll(false);
->>>>>>> menufix
             base.Dismiss();
         }
     }
