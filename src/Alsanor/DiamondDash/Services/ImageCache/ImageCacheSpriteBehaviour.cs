@@ -13,7 +13,8 @@ namespace Alsanor.DiamondDash.Services.ImageCache
         private string _imageId;
 
         /// <summary>
-        /// The Image on this object that shows the sprite.
+        /// The Image this behaviour draws into; cells also set its sprite directly for avatars
+        /// that are not cached pictures.
         /// </summary>
         public Image image
         {
