@@ -4,13 +4,13 @@ using UnityEngine;
 namespace PuzzleCore
 {
 	/// <summary>
-	/// One touch on the screen: its screen position and phase (Began by default).
+	/// One touch on the screen: its finger id, screen position and phase (Began by default).
 	/// </summary>
 	public class TouchItem
 	{
+		public int id;
 		public Vector2 position;
 		public TouchPhase phase;
-		public int id;
 		internal int servedFrame = -1;
 	}
 
