@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 
 namespace PuzzleCore
 {
@@ -91,14 +93,29 @@ namespace PuzzleCore
 		}
 
 		/// <summary>
-		/// Instantiates the type, registers it (so members that ask for it back while being
-		/// injected get this one), fills its [Inject] members, and hands an IUpdatable to the
+		/// Makes the object, registers it (so members that ask for it back while being injected get
+		/// this one), fills its [Inject] members before its constructor runs (a constructor may use
+		/// them), runs the constructor, fills what it left unset, and hands an IUpdatable to the
 		/// UpdateManager.
 		/// </summary>
 		public static object Create(Type type)
 		{
-			object instance = Activator.CreateInstance(type, true);
+			object instance = RuntimeHelpers.GetUninitializedObject(type);
 			Set(type, instance);
+			Inject(instance);
+			ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (constructor == null && !type.IsValueType)
+			{
+				throw new MissingMethodException(type.FullName + " has no parameterless constructor");
+			}
+			try
+			{
+				constructor?.Invoke(instance, null);
+			}
+			catch (TargetInvocationException e)
+			{
+				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
 			Inject(instance);
 			var updatable = instance as IUpdatable;
 			if (updatable != null)
