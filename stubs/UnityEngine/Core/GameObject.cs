@@ -88,6 +88,14 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			if (typeof(Transform).IsAssignableFrom(type)) return _transform;
+			// As Unity does, the components a [RequireComponent] names are added first when missing.
+			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				{
+					if (required != null && GetComponent(required) == null) AddComponent(required);
+				}
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.name = name;
 			Attach(c);
