@@ -1,0 +1,116 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Alsanor.DiamondDash;
+using Alsanor.DiamondDash.CoreGame;
+using Alsanor.DiamondDash.CoreGame.Models;
+using System.Linq;
+using Alsanor.DiamondDash.Commands;
+using Alsanor.DiamondDash.Commands.GlobalTournament;
+using Alsanor.DiamondDash.Commands.WeeklyTournament;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
+using Alsanor.DiamondDash.Foundation.Commands;
+using Alsanor.DiamondDash.Foundation.Injection;
+using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
+using Alsanor.DiamondDash.MainPlayer;
+using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.TrackingCalls;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	public class TournamentTests : PlayerTest
+	{
+		private class Game
+		{
+			[Inject] public CommandFactory Factory;
+			[Inject] public CoroutineRunner Runner;
+			[Inject] public IMainPlayer MainPlayer;
+			[Inject] public GameFeatures Features;
+			[Inject] public WeeklyTournamentModel Wt;
+			[Inject] public GlobalTournamentModel Gt;
+			[Inject] public TeamBattleConfiguration TbConfiguration;
+			[Inject] public TeamBattleModel Tb;
+			[Inject] public TournamentTracking Tracking;
+		}
+
+		/// <summary>Starts the application against the server stand-in, then initializes the subsystems the tournaments stand on, in the start command's order, and takes the game state from the server.</summary>
+		private Game Start()
+		{
+			UseServerStandIn();
+			PlayerLoop.ThrowExceptions = false;
+			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
+			PlayerLoop.Run(120);
+			PlayerLoop.ThrowExceptions = true;
+			var game = new Game();
+			UnityEngine.Object.FindObjectOfType<Alsanor.DiamondDash.Application>().Inject(game);
+			game.MainPlayer.Initialize();
+			game.Wt.Initialize();
+			game.Gt.Initialize();
+			game.TbConfiguration.Initialize();
+			game.Tb.Initialize();
+			game.Tracking.Initialize();
+			game.Features.Initialize();
+			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run());
+			return game;
+		}
+
+		private static void Run(Game game, IEnumerator routine)
+		{
+			bool done = false;
+			game.Runner.StartCoroutine(Then(routine, () => done = true));
+			Assert.True(PlayerLoop.RunUntil(() => done, 100000));
+		}
+
+		private static IEnumerator Then(IEnumerator routine, Action after)
+		{
+			yield return routine;
+			after();
+		}
+
+		private static IngameStatisticsModel Round(TournamentMode mode, int score)
+		{
+			var configuration = new GameConfigurationModel(mode, GameMode.Normal, default(IngameUsedGemColors), new List<BoostType>(), default(IngameDiamondTypes), false, false, false, false, false);
+			return new IngameStatisticsModel { GameConfigurationModel = configuration, ScoreWithLevelBonus = score };
+		}
+
+		[Fact]
+		public void WeeklyEndOfRoundReportsTheScore()
+		{
+			Game game = Start();
+			int score = game.MainPlayer.WeekHighscore + 1200;
+			var eor = game.Factory.Get<WtEndOfRoundUpdateCommand>();
+			Run(game, eor.Run(Round(TournamentMode.Weekly, score)));
+			Assert.True(eor.Successful);
+			Assert.Equal(score, game.MainPlayer.WeekHighscore);
+			Assert.Equal(1, game.Wt.GetMainPlayerRank());
+		}
+
+		[Fact]
+		public void GlobalQualificationPlacesThePlayerInALeagueAndTheRoundRaisesTheScore()
+		{
+			Game game = Start();
+			Assert.Equal(GlobalTournamentModel.GtState.NeedsQualification, game.Gt.GetState());
+			Run(game, Then(Wait(game.Gt.RequestQualification(900)), () => { }));
+			Assert.Equal(GlobalTournamentModel.GtState.Active, game.Gt.GetState());
+			Assert.Equal(GlobalTournamentLeague.Bronze, game.Gt.League);
+			Assert.Equal(900, game.Gt.MainPlayerGtModel.BackendUserData.Score);
+
+			var eor = game.Factory.Get<GtEndOfRoundUpdateCommand>();
+			Run(game, eor.Run(Round(TournamentMode.GlobalTournament, 1500)));
+			Assert.True(eor.Successful);
+			Assert.Equal(1500, game.Gt.MainPlayerGtModel.BackendUserData.Score);
+			Assert.Equal(1, game.Gt.GetMainPlayerRank());
+		}
+
+		private static IEnumerator Wait(Coroutine coroutine)
+		{
+			yield return coroutine;
+		}
+	}
+}
