@@ -17,6 +17,8 @@ using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.Services.Social.Facebook;
+using Alsanor.DiamondDash.Commands.TeamBattle;
 using Alsanor.DiamondDash.TrackingCalls;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,6 +39,7 @@ namespace Tests
 			[Inject] public TeamBattleConfiguration TbConfiguration;
 			[Inject] public TeamBattleModel Tb;
 			[Inject] public TournamentTracking Tracking;
+			[Inject] public IFacebookManager Facebook;
 		}
 
 		/// <summary>Starts the application against the server stand-in, then initializes the subsystems the tournaments stand on, in the start command's order, and takes the game state from the server.</summary>
@@ -106,6 +109,25 @@ namespace Tests
 			Assert.True(eor.Successful);
 			Assert.Equal(1500, game.Gt.MainPlayerGtModel.BackendUserData.Score);
 			Assert.Equal(1, game.Gt.GetMainPlayerRank());
+		}
+
+		[Fact]
+		public void TeamBattleSetupThenTheRoundEntersTheBattleAndAddsToTheTeamScore()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Facebook.Login()));
+			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
+			int score = game.Tb.GetTeam(TeamBattleTeam.Color.Blue).GetScore() + 2000;
+
+			IngameStatisticsModel round = Round(TournamentMode.TeamBattle, score);
+			round.ScoreWithTBCharmAndTeamBonus = score;
+			var eor = game.Factory.Get<TbEndOfRoundUpdateCommand>();
+			Run(game, eor.Run(round));
+			Assert.True(eor.Successful);
+			Assert.Equal(TeamBattleModel.State.Active, game.Tb.GetState());
+			Assert.Equal(TeamBattleTeam.Color.Blue, game.Tb.GetMainPlayerTeamColor());
+			Assert.Equal(score, game.Tb.GetTeam(TeamBattleTeam.Color.Blue).GetScore());
+			Assert.Equal(1, game.Tb.GetMainPlayerRank());
 		}
 
 		private static IEnumerator Wait(Coroutine coroutine)

@@ -21,6 +21,7 @@ namespace BackendServer
 		public int GtScore;
 		public string TbBattleId;
 		public int TbScore;
+		public int TbRounds;
 		public long TermsVersion;
 		public readonly Dictionary<string, int> Boosts = new Dictionary<string, int> { { "bomb", 0 }, { "time", 0 }, { "color", 0 }, { "hole", 0 }, { "sort", 0 } };
 
@@ -166,14 +167,17 @@ namespace BackendServer
 					case "/tb/eor":
 						EndOfRound(player, body);
 						if (Json.Str(body, "battle_id") != null) player.TbBattleId = Json.Str(body, "battle_id");
+						// A qualification round (no battle id) enters the player into this week's battle.
+						if (player.TbBattleId == null) player.TbBattleId = "battle-" + System.Globalization.ISOWeek.GetWeekOfYear(DateTime.UtcNow);
 						player.TbScore = Math.Max(player.TbScore, Json.Int(body, "total_score"));
-						return Ok(new JsonObject { ["battle_id"] = player.TbBattleId, ["remaining_time"] = SecondsToWeekEnd(), ["users"] = new JsonObject() });
+						player.TbRounds++;
+						return Ok(new JsonObject { ["battle_id"] = player.TbBattleId, ["remaining_time"] = SecondsToWeekEnd(), ["users"] = Teams(userId, player) });
 					case "/tb/setup":
 						return Ok(new JsonObject
 						{
 							["battle_id"] = player.TbBattleId,
 							["remaining_time"] = SecondsToWeekEnd(),
-							["users"] = new JsonObject(),
+							["users"] = Teams(userId, player),
 							["reward"] = false,
 							["played_today"] = false
 						});
@@ -290,6 +294,14 @@ namespace BackendServer
 						return new Response(404, Json.Error("unknown path " + request.Path));
 				}
 			}
+		}
+
+		/// <summary>The battle's teams as the team battle calls read them: the player alone in the blue team once entered.</summary>
+		private static JsonObject Teams(string userId, Player player)
+		{
+			if (player.TbBattleId == null) return new JsonObject();
+			var user = new JsonObject { ["user_id"] = userId, ["score"] = player.TbScore, ["round_count"] = player.TbRounds, ["boost_count"] = 0, ["daily_count"] = player.TbRounds > 0 ? 1 : 0 };
+			return new JsonObject { ["blue"] = new JsonArray(user), ["red"] = new JsonArray() };
 		}
 
 		private static JsonObject Wheel()
