@@ -1,8 +1,16 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash.Backend.Calls.WeeklyTournament;
 using Alsanor.DiamondDash.Commands;
+using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
@@ -10,6 +18,7 @@ using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.Social.Facebook;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -115,6 +124,106 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => discardedResumed() && keptResumed(), 600));
 			Assert.True(discarded.Response.IsTimeout && kept.Response.IsTimeout);
 			Assert.Equal(1, _backend.QueueCount);
+		}
+
+		// A call to a path of the test's choosing.
+		private sealed class PathCall : BackendCall
+		{
+			private readonly string _path;
+
+			public PathCall(string path) { _path = path; }
+
+			public override string BasePath { get { return _path; } }
+
+			public override bool Mergable { get { return false; } }
+		}
+
+		[Fact]
+		public void RequestUrlSignsTheQueuedTimestampUserAndBodyAlsoAfterARestart()
+		{
+			var container = new BackendCallContainer(new BuyLifeCall(10, 2)) { SendTimestamp = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc) };
+			string body = container.ConvertCallToJson();
+			string url = container.GetRequestUrl("user", container, body);
+			string signature = BackendSignatureProvider.GenerateRequestSignature("1577836800user" + body);
+			Assert.Equal("http://backend.example/game/use_currency?timestamp=1577836800&signature=" + signature + "&api_version=2.2", url);
+			Assert.DoesNotContain('+', signature);
+			Assert.DoesNotContain('/', signature);
+			Assert.NotEqual(signature, BackendSignatureProvider.GenerateRequestSignature("1577836800other" + body));
+			// As Backend keeps its queue: the restored call is sent with the same signed URL.
+			var settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+			var restored = JsonConvert.DeserializeObject<BackendCallContainer>(JsonConvert.SerializeObject(container, settings), settings);
+			Assert.Equal(url, restored.GetRequestUrl("user", restored, restored.ConvertCallToJson()));
+		}
+
+		[Fact]
+		public void MergeKeepsNonMergeableCallsDropsAnEmptyMergeAndCarriesLevelAndXp()
+		{
+			_player.SetLevel(7);
+			_player.SetExperience(1234);
+			var merge = _factory.Get<MergeBackendCallsCommand>();
+			var setup = new GameSetupCall();
+			BackendCallContainers merged = merge.RunMergeCalls(new BackendCallContainers
+			{
+				new BackendCallContainer(setup),
+				new BackendCallContainer(new BuyLifeCall(10, 2)),
+				new BackendCallContainer(new MissionCurrencySpendCall(ResourceType.Coins, 30)),
+				new BackendCallContainer(new WeeklyTournamentStartOfRoundCall(new List<BoostType>(), false)), // takes no life
+			});
+			var call = Assert.IsType<MergeCall>(merged[0].Call);
+			Assert.Same(setup, merged[1].Call);
+			Assert.Equal((7, 1234L, 2, -10, -30, 1), (call.CurrentLevel, call.CurrentXp, call.LivesDelta, call.GoldDelta, call.CoinsDelta, call.RoundsPlayedDelta));
+			Assert.Equal(TimeoutBehaviourType.KeepInQueue, merged[0].TimeoutBehaviour);
+			Assert.Same(setup, Assert.Single(merge.RunMergeCalls(new BackendCallContainers { new BackendCallContainer(setup), new BackendCallContainer(new EventsCall()) })).Call);
+		}
+
+		[Fact]
+		public void HttpErrorsAndRefusedPurchaseConfirmationsEndTheirCalls()
+		{
+			var unknown = new PathCall("/nowhere");
+			var apple = new AppleConfirmPurchaseCall(DateTime.UtcNow, "receipt", 1, "EUR", "1.0", "0.99", "gold_1", "t1");
+			var android = new AndroidPaymentCall("0.99", "1.0", "EUR", new AndroidPaymentCall.Receipt { SignedData = "data", Signature = "sig" }, "user");
+			var facebook = new FacebookConfirmPurchaseCall("t2");
+			List<Func<bool>> resumed = new BackendCall[] { unknown, apple, android, facebook }.Select(c => Request(c)).ToList();
+			Assert.True(PlayerLoop.RunUntil(() => resumed.All(r => r()), 120));
+			Assert.True(unknown.IsError && unknown.Response.ResponseCode == 404);
+			Assert.True(apple.IsError);
+			Assert.Equal(AppleConfirmBaseCall.ResponseStatus.Error, apple.GetResponseStatus());
+			Assert.Equal(AndroidPaymentCall.Status.Rejected, android.ParseResponse().Status);
+			Assert.Null(facebook.ParseResponse().TransactionId);
+			Assert.Equal(0, _backend.QueueCount);
+		}
+
+		[Fact]
+		public void InvalidJsonIsAnErrorAndAnUnreachableServerKeepsTheCallQueued()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+			Task.Run(() =>
+			{
+				using (TcpClient client = listener.AcceptTcpClient())
+				{
+					NetworkStream stream = client.GetStream();
+					var read = new StringBuilder();
+					var buffer = new byte[65536];
+					while (!read.ToString().EndsWith("}")) read.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 9\r\nConnection: close\r\n\r\nnot json!");
+					stream.Write(answer, 0, answer.Length);
+				}
+				listener.Stop();
+			});
+			var invalid = new GameSetupCall();
+			Assert.True(PlayerLoop.RunUntil(Request(invalid), 60));
+			Assert.True(invalid.IsError && invalid.Response.Text == "not json!");
+
+			var queued = new GameSetupCall();
+			Func<bool> resumed = Request(queued);
+			PlayerLoop.Run(60);
+			Assert.False(resumed());
+			Assert.Equal(1, _backend.QueueCount);
+			UseServerStandIn();
+			Assert.True(PlayerLoop.RunUntil(resumed, 600));
+			Assert.False(queued.IsError);
 		}
 	}
 }

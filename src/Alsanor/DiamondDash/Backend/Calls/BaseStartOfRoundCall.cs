@@ -8,7 +8,7 @@ namespace Alsanor.DiamondDash.Backend.Calls
 {
     /// <summary>
     /// Starts a round and reports the boosts in use. In a merge, each base boost costs one charge,
-    /// plus one life and one round.
+    /// plus one round, and one life unless it is a tutorial round.
     /// </summary>
     public abstract class BaseStartOfRoundCall : BackendCall
     {
@@ -75,8 +75,8 @@ namespace Alsanor.DiamondDash.Backend.Calls
         }
 
         /// <summary>
-        /// Counts down one of each base boost found in the original list. Life and round counts
-        /// change every time, even for tutorial rounds.
+        /// Counts down one of each base boost found in the original list. The round count changes
+        /// every time; a life only when the round takes one.
         /// </summary>
         public override void Merge(MergeCall mergeCall)
         {
@@ -100,8 +100,8 @@ namespace Alsanor.DiamondDash.Backend.Calls
             {
                 mergeCall.SuperCubeBoostsDelta--;
             }
-            // One life is taken on every merge, whatever shouldSubtractLives was.
-            mergeCall.LivesDelta--;
+            // A life is taken only where the round takes one (not in a tutorial round), as the player and the server do.
+            if (!_isTutorialRound) mergeCall.LivesDelta--;
             mergeCall.RoundsPlayedDelta++;
         }
 
