@@ -16,6 +16,7 @@ namespace Tests
 			PlayerLoop.ThrowExceptions = true;
 			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "alsanor-tests", Guid.NewGuid().ToString("N"));
 			PlayerPrefs.Reload();
+			Facebook.Unity.FB.LogOut();
 		}
 
 		private static int _serverPort;

@@ -15,6 +15,7 @@ namespace UnityEngine
 		private readonly MonoBehaviour _owner;
 		private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		private object _waitingOn;
+		private float _resumeAt;
 		private bool _stepping;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -42,7 +43,7 @@ namespace UnityEngine
 		{
 			if (Finished || _stepping || LastFrame == Time.frameCount) return;
 			LastFrame = Time.frameCount;
-			if (_waitingOn != null && Waiting(_waitingOn)) return;
+			if (_waitingOn is WaitForSeconds ? Time.time + 1e-5f < _resumeAt : _waitingOn != null && Waiting(_waitingOn)) return;
 			_waitingOn = null;
 			_stepping = true;
 			try
@@ -72,7 +73,7 @@ namespace UnityEngine
 						_stack.Push(nested);
 						continue;
 					}
-					Waiting(current);
+					if (current is WaitForSeconds wait) _resumeAt = Time.time + wait.Seconds;
 					_waitingOn = current;
 					return;
 				}
@@ -97,20 +98,10 @@ namespace UnityEngine
 
 	public sealed class WaitForSeconds : YieldInstruction
 	{
-		private readonly float _seconds;
-		private float _end = -1f;
+		public WaitForSeconds(float seconds) { Seconds = seconds; }
 
-		public WaitForSeconds(float seconds) { _seconds = seconds; }
-
-		internal override bool KeepWaiting
-		{
-			get
-			{
-				if (_end < 0f) _end = Time.time + _seconds;
-				if (Time.time + 1e-5f >= _end) { _end = -1f; return false; }
-				return true;
-			}
-		}
+		/// <summary>The coroutine that yields it keeps the end time, so one instance can be shared.</summary>
+		internal float Seconds { get; }
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
