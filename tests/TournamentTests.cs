@@ -17,6 +17,7 @@ using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.Services.Achievements;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Commands.TeamBattle;
 using Alsanor.DiamondDash.TrackingCalls;
@@ -40,6 +41,7 @@ namespace Tests
 			[Inject] public TeamBattleModel Tb;
 			[Inject] public TournamentTracking Tracking;
 			[Inject] public IFacebookManager Facebook;
+			[Inject] public IAchievementManager Achievements;
 		}
 
 		/// <summary>Starts the application against the server stand-in, then initializes the subsystems the tournaments stand on, in the start command's order, and takes the game state from the server.</summary>
@@ -57,6 +59,7 @@ namespace Tests
 			game.Gt.Initialize();
 			game.TbConfiguration.Initialize();
 			game.Tb.Initialize();
+			game.Achievements.Initialize();
 			game.Tracking.Initialize();
 			game.Features.Initialize();
 			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run());
