@@ -44,7 +44,7 @@ namespace Tests
 			[Inject] public IAchievementManager Achievements;
 		}
 
-		/// <summary>Starts the application against the server stand-in, then initializes the subsystems the tournaments stand on, in the start command's order, and takes the game state from the server.</summary>
+		/// <summary>Starts the application against the server stand-in. Its start command stops yet at the missions settings (not in Resources), so the subsystems the tournaments stand on are then initialized here in that command's order, and the game state is taken from the server.</summary>
 		private Game Start()
 		{
 			UseServerStandIn();
@@ -102,7 +102,7 @@ namespace Tests
 		{
 			Game game = Start();
 			Assert.Equal(GlobalTournamentModel.GtState.NeedsQualification, game.Gt.GetState());
-			Run(game, Then(Wait(game.Gt.RequestQualification(900)), () => { }));
+			Run(game, Wait(game.Gt.RequestQualification(900)));
 			Assert.Equal(GlobalTournamentModel.GtState.Active, game.Gt.GetState());
 			Assert.Equal(GlobalTournamentLeague.Bronze, game.Gt.League);
 			Assert.Equal(900, game.Gt.MainPlayerGtModel.BackendUserData.Score);
