@@ -88,6 +88,14 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			if (typeof(Transform).IsAssignableFrom(type)) return _transform;
+			// As in Unity, the components a [RequireComponent] names are added first when missing.
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+				{
+					if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
+				}
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.name = name;
 			Attach(c);

@@ -157,8 +157,11 @@ namespace UnityEngine.SceneManagement
 			sceneLoaded?.Invoke(scene, mode);
 		}
 
-		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type, one level deep.</summary>
-		public static void FillReferences(Component component, GameObject root)
+		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type; a blank script's own
+		/// references are filled in turn (three levels deep), as a scene's objects hold theirs.</summary>
+		public static void FillReferences(Component component, GameObject root) { FillReferences(component, root, 3); }
+
+		private static void FillReferences(Component component, GameObject root, int depth)
 		{
 			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
@@ -167,12 +170,12 @@ namespace UnityEngine.SceneManagement
 					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly) continue;
 					if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
 					if (!ReferenceEquals(f.GetValue(component), null)) continue;
-					f.SetValue(component, Blank(f.FieldType, f.Name, root));
+					f.SetValue(component, Blank(f.FieldType, f.Name, root, depth - 1));
 				}
 			}
 		}
 
-		private static Object Blank(Type type, string name, GameObject root)
+		private static Object Blank(Type type, string name, GameObject root, int depth)
 		{
 			if (type == typeof(GameObject))
 			{
@@ -184,7 +187,11 @@ namespace UnityEngine.SceneManagement
 			{
 				var go = new GameObject(name);
 				go.transform.SetParent(root.transform, false);
-				return go.AddComponent(type);
+				Component c = go.AddComponent(type);
+				if (c is MonoBehaviour && depth > 0) FillReferences(c, go, depth);
+				// A scene's canvas that renders through a camera holds that camera.
+				if (c is Canvas canvas) canvas.worldCamera = (Camera)Blank(typeof(Camera), "Camera", go, 0);
+				return c;
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
 			if (type.GetConstructor(Type.EmptyTypes) == null) return null;
