@@ -241,7 +241,7 @@ namespace BackendServer
 						return Ok(new JsonObject
 						{
 							["country"] = null,
-							["profile_image"] = null,
+							["profile_image"] = "default",
 							["score"] = player.GtScore,
 							["league_id"] = null,
 							["league"] = placeMe ? "bronze" : null,

@@ -189,8 +189,12 @@ namespace UnityEngine.SceneManagement
 				go.transform.SetParent(root.transform, false);
 				Component c = go.AddComponent(type);
 				if (c is MonoBehaviour && depth > 0) FillReferences(c, go, depth);
-				// A scene's canvas that renders through a camera holds that camera.
-				if (c is Canvas canvas) canvas.worldCamera = (Camera)Blank(typeof(Camera), "Camera", go, 0);
+				// A scene's canvas holds its scaler, and the camera it renders through.
+				if (c is Canvas canvas)
+				{
+					go.AddComponent<UI.CanvasScaler>();
+					canvas.worldCamera = (Camera)Blank(typeof(Camera), "Camera", go, 0);
+				}
 				return c;
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return ScriptableObject.CreateInstance(type);
