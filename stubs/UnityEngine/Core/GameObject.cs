@@ -88,12 +88,12 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			if (typeof(Transform).IsAssignableFrom(type)) return _transform;
-			// As Unity does, the components a [RequireComponent] names are added first when missing.
-			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+			// As in Unity, the components a [RequireComponent] names are added first when missing.
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 				{
-					if (required != null && GetComponent(required) == null) AddComponent(required);
+					if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
