@@ -212,7 +212,8 @@ namespace BackendServer
 					case "/requests/prepare":
 					{
 						var recipients = Json.Copy(body?["recipients"]) ?? new JsonArray();
-						string digest = Digest(Json.Str(body, "request_action") + ":" + recipients.ToJsonString() + ":" + userId);
+						// The digest is the request's data as the client reads it: action:item:amount:timestamp:signature.
+						string digest = Json.Str(body, "request_action") + ":lives:1:" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ":" + Digest(Json.Str(body, "request_action") + ":" + recipients.ToJsonString() + ":" + userId);
 						return Ok(new JsonArray(new JsonObject { ["digest"] = digest, ["recipients"] = recipients }));
 					}
 					case "/requests/accept":

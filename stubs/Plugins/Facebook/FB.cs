@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity): signed out until FB.LogIn* is called, which answers a plain successful login with a stand-in token and user id; FB.API answers plain JSON made from the request.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): signed out until FB.LogIn* is called, which answers a plain successful login with a stand-in token and user id; FB.API answers plain JSON made from the request (one friend who plays, one life from them in the inbox).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,6 +68,7 @@ namespace Facebook.Unity
 			}
 			Debug.Log("[FB stand-in] LogInWithReadPermissions " + string.Join(",", granted));
 			AccessToken.CurrentAccessToken = new AccessToken("stand-in-access-token", StandInUserId, granted);
+			GraphAnswer.SignedIn();
 			var result = new Result();
 			result.ResultDictionary["user_id"] = StandInUserId;
 			result.ResultDictionary["access_token"] = AccessToken.CurrentAccessToken.TokenString;

@@ -7,6 +7,23 @@ namespace Facebook.Unity
 {
 	internal static class GraphAnswer
 	{
+		/// <summary>The signed-in user's one friend who plays.</summary>
+		public const string FriendId = "100000000000002";
+
+		/// <summary>The signed-in user's app requests: at each sign-in, one life sent by the friend waits there until deleted.</summary>
+		internal static readonly List<object> Inbox = new List<object>();
+
+		internal static void SignedIn()
+		{
+			Inbox.Clear();
+			Inbox.Add(new Dictionary<string, object>
+			{
+				{ "id", "stand-in-request-1" },
+				{ "from", new Dictionary<string, object> { { "id", FriendId }, { "name", "Player " + FriendId } } },
+				{ "data", "send_life:lives:1:" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ":stand-in" }
+			});
+		}
+
 		public static Result For(string query, HttpMethod method)
 		{
 			var result = new Result();
@@ -20,6 +37,10 @@ namespace Facebook.Unity
 			}
 			string[] segments = path.Trim().Trim('/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
+			if (method == HttpMethod.DELETE && segments.Length == 1)
+			{
+				Inbox.RemoveAll(r => (string)((IDictionary<string, object>)r)["id"] == segments[0]);
+			}
 			if (method != HttpMethod.GET)
 			{
 				result.ResultDictionary["success"] = true;
@@ -28,6 +49,11 @@ namespace Facebook.Unity
 			if (segments.Length >= 2 && segments[segments.Length - 1] == "picture")
 			{
 				result.Texture = new Texture2D(128, 128);
+				return result;
+			}
+			if (segments.Length == 2 && segments[1] == "apprequests")
+			{
+				result.ResultDictionary["data"] = new List<object>(Inbox);
 				return result;
 			}
 			if (segments.Length != 1)
@@ -51,8 +77,8 @@ namespace Facebook.Unity
 					case "friends":
 						result.ResultDictionary[name] = new Dictionary<string, object>
 						{
-							{ "data", new List<object>() },
-							{ "summary", new Dictionary<string, object> { { "total_count", 0 } } }
+							{ "data", new List<object> { new Dictionary<string, object> { { "id", FriendId }, { "name", "Player " + FriendId }, { "first_name", "Player" }, { "last_name", FriendId }, { "installed", true } } } },
+							{ "summary", new Dictionary<string, object> { { "total_count", 1 } } }
 						};
 						break;
 				}
