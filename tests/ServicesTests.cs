@@ -10,6 +10,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.Backend;
+using Alsanor.DiamondDash.CoreGame.Models;
+using Alsanor.DiamondDash.MainPlayer.Transactions;
+using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.Services.Notifications;
+using Alsanor.Notifications;
+using Alsanor.DiamondDash.Utils;
+using Newtonsoft.Json;
 using Alsanor.DiamondDash.Services.ImageCache;
 using Alsanor.DiamondDash.Commands.Facebook;
 using Alsanor.DiamondDash.MainPlayer;
@@ -28,6 +35,7 @@ namespace Tests
 			[Inject] public IFacebookManager Facebook;
 			[Inject] public ILifeRequestsService LifeRequests;
 			[Inject] public IBackend Backend;
+			[Inject] public UserSettings UserSettings;
 			[Inject] public IImageCacheService ImageCache;
 		}
 
@@ -70,6 +78,43 @@ namespace Tests
 			Assert.Equal(new[] { "100000000000002" }, game.Facebook.GetFacebookFriendIds());
 			Assert.True(game.ImageCache.HasSprite(FacebookManager.GetImageCacheIdForUser("100000000000002")));
 			Assert.True(game.LifeRequests.InboxData.HasRequests());
+		}
+
+		[Fact]
+		public void LocalNotificationsAreScheduledAndCancelled()
+		{
+			NotificationService.CancelAll();
+			DateTime start = DateTime.UtcNow;
+			Game game = Start();
+			NotificationSettings daily = NotificationService.Scheduled[(int)LocalNotifications.Type.DailyNot];
+			Assert.InRange(daily.FireDate, start.AddHours(23.5), DateTime.UtcNow.AddHours(23.5));
+			Assert.False(NotificationService.Scheduled.ContainsKey((int)LocalNotifications.Type.LivesRefilled));
+
+			// A round takes a life: the refill loop starts the cooldown and the lives-full notification is set for it,
+			// then the server's setup (which took no life) sets the lives back to full and the notification is cancelled.
+			game.MainPlayer.ExecuteTransaction(new StartOfRoundTransaction(new List<BoostType>(), true));
+			const int livesRefilled = (int)LocalNotifications.Type.LivesRefilled;
+			Assert.True(PlayerLoop.RunUntil(() => NotificationService.Scheduled.ContainsKey(livesRefilled), 120));
+			Assert.Equal(game.MainPlayer.DateTimeOfNewLife.Value, NotificationService.Scheduled[livesRefilled].FireDate.ToUniversalTime());
+			Assert.True(PlayerLoop.RunUntil(() => !NotificationService.Scheduled.ContainsKey(livesRefilled), 600));
+			Assert.Equal(5, game.MainPlayer.Lives.Amount);
+
+			game.UserSettings.SetNotifications(false);
+			Assert.Empty(NotificationService.Scheduled);
+			game.MainPlayer.ExecuteTransaction(new SetLifeRefillOriginalCooldownTransaction());
+			Assert.Empty(NotificationService.Scheduled);
+		}
+
+		[Fact]
+		public void DailyReminderLastSetOnTheSameDayOfAnEarlierYearIsSetAgain()
+		{
+			NotificationService.CancelAll();
+			DateTime now = DateTime.UtcNow;
+			DateTime yearAgo = new DateTime(now.Year - 1, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddDays(now.DayOfYear - 1);
+			PlayerPrefs.SetString("ddu_DailyLocalNotificationPlayerPrefsKey", VersionedData.Serialize(JsonConvert.SerializeObject(new { _lastDailyLoginLimitedDate = yearAgo }), 1));
+			PlayerPrefs.Save();
+			Start();
+			Assert.True(NotificationService.Scheduled.ContainsKey((int)LocalNotifications.Type.DailyNot));
 		}
 
 		[Fact]

@@ -41,7 +41,8 @@ namespace Alsanor.DiamondDash.Services
                 DateTime now = DateTime.UtcNow;
                 // Compares only the day of the year in UTC, so the same date a year later would
                 // match and skip scheduling.
-                if (!_lastDailyLoginLimitedDate.HasValue || now.DayOfYear != _lastDailyLoginLimitedDate.Value.DayOfYear)
+                // Mended: compared DayOfYear alone, so a reminder last set on the same day of an earlier year was not set again.
+                if (!_lastDailyLoginLimitedDate.HasValue || now.Date != _lastDailyLoginLimitedDate.Value.Date)
                 {
                     ScheduleNotificationForTomorrow();
                 }
