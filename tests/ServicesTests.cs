@@ -9,6 +9,7 @@ using Xunit;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Alsanor.DiamondDash;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.MainPlayer.Transactions;
@@ -115,6 +116,23 @@ namespace Tests
 			PlayerPrefs.Save();
 			Start();
 			Assert.True(NotificationService.Scheduled.ContainsKey((int)LocalNotifications.Type.DailyNot));
+		}
+
+		[Fact]
+		public void ScriptErrorIsReportedThroughTheErrorService()
+		{
+			Game game = Start();
+			PlayerLoop.ThrowExceptions = false;
+			game.Runner.StartCoroutine(Failing());
+			PlayerLoop.Run(2);
+			Assert.Contains(Alsanor.Services.ErrorAnalytics.ErrorAnalytics.Breadcrumbs, b => b.StartsWith("ERR : ") && b.Contains("InvalidOperationException"));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<ErrorOverlay>());
+		}
+
+		private static IEnumerator Failing()
+		{
+			yield return null;
+			throw new InvalidOperationException("stand-in failure");
 		}
 
 		[Fact]

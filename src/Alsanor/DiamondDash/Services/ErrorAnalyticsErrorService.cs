@@ -124,6 +124,8 @@ namespace Alsanor.DiamondDash.Services
             {
                 errorBuilder.Append(exception.errorMessage);
             }
+            // Mended: the breadcrumb was built but never added.
+            AddBreadcrumb(errorBuilder.ToString());
         }
     }
 
