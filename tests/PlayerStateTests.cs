@@ -1,0 +1,148 @@
+using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash;
+using Alsanor.DiamondDash.Backend;
+using Alsanor.DiamondDash.Boosts;
+using Alsanor.DiamondDash.Commands;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments;
+using Alsanor.DiamondDash.CoreGame.Models;
+using Alsanor.DiamondDash.CoreGame.Services;
+using Alsanor.DiamondDash.CoreGame.Start;
+using Alsanor.DiamondDash.CoreGame.UiElements;
+using Alsanor.DiamondDash.Foundation.Commands;
+using Alsanor.DiamondDash.Foundation.Injection;
+using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
+using Alsanor.DiamondDash.Foundation;
+using Alsanor.DiamondDash.GameResources;
+using Alsanor.DiamondDash.MainPlayer.Transactions;
+using Alsanor.DiamondDash.MainPlayer;
+using Alsanor.DiamondDash.Missions.Core;
+using Alsanor.DiamondDash.Missions;
+using Alsanor.DiamondDash.Offers;
+using Alsanor.DiamondDash.Promotions;
+using Alsanor.DiamondDash.RegularEvents.Core;
+using Alsanor.DiamondDash.RegularEvents;
+using Alsanor.DiamondDash.Services.Achievements;
+using Alsanor.DiamondDash.Services.FreeBoostsGranting;
+using Alsanor.DiamondDash.Services.GameTracking;
+using Alsanor.DiamondDash.Services.Helpshift;
+using Alsanor.DiamondDash.Services.ImageCache;
+using Alsanor.DiamondDash.Services.InterstitialAds;
+using Alsanor.DiamondDash.Services.Notifications;
+using Alsanor.DiamondDash.Services.Payment;
+using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
+using Alsanor.DiamondDash.Services.Social.Facebook;
+using Alsanor.DiamondDash.Services.Social;
+using Alsanor.DiamondDash.Services.SpinningWheel;
+using Alsanor.DiamondDash.Services.VideoAds;
+using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.TrackingCalls;
+using Alsanor.DiamondDash.Utils;
+using System.Collections.Generic;
+using System.Collections;
+using System;
+using UnityEngine;
+using Xunit;
+using Player = Alsanor.DiamondDash.MainPlayer.MainPlayer;
+
+namespace Tests
+{
+	public class PlayerStateTests : PlayerTest
+	{
+		private Injector _injector;
+		private CommandFactory _factory;
+		private Player _player;
+
+		// Binds every service as Application.BindApplication does (the DontEverDestroyServices ones as
+		// ApplicationLauncher makes them), then initializes those of these jobs in InitializeSubsystemsAsyncCommand's
+		// order and runs the start's backend sync (GameSetupUpdateCommand).
+		private void StartApplication()
+		{
+			UseServerStandIn();
+			_injector = new Injector(null);
+			_factory = new CommandFactory(_injector);
+			_player = new Player();
+			var app = new GameObject("Application");
+			Bind(new AppVersionService(), app.AddComponent<CoroutineRunner>(), app.AddComponent<Scheduler>(), _factory, app.AddComponent<EffectManager>(),
+				new ViewModelController(), new TournamentNavigation(), new WeeklyTournamentModel(), new GlobalTournamentModel(), new TeamBattleModel(),
+				new TeamBattleConfiguration(), new TeamBattleCharmUpgradeAnimations(), new ModalSceneManager(), new ExperienceCalculator(), new GameFeatures(),
+				new IAPModel(), new IAPController(), new SpinningWheelConfiguration(), new TournamentTracking(), new TrackingService(), new LifeRefillManager(),
+				new UpdateChecker(), new GameSynchronizationTracker(), new NetworkStateChangeManager(), new BackendSyncUpdates(), new LocalNotifications(),
+				new DailyLocalNotification(), new UserSettings(), new TournamentModelMapping(), new PaymentTrackingCalls(), new Cooldowns(),
+				new HudControllerService(), new AbTestingService(), new ApplicationPauseManager());
+			_injector.Bind<IHelpshiftService>(app.AddComponent<HelpshiftService>());
+			_injector.Bind<IBlockInputEngine>(app.AddComponent<BlockInputEngine>());
+			_injector.Bind<IBackend>(new Backend(string.Empty));
+			_injector.Bind<IMainPlayer>(_player);
+			_injector.Bind<IPendingNotifications>(new PendingNotifications());
+			_injector.Bind<IMissionsManager>(new MissionsManager());
+			_injector.Bind<IRegularEventsModel>(new RegularEventsModel());
+			_injector.Bind<IPromotionManager>(new PromotionManager());
+			_injector.Bind<IOfferManager>(new OfferManager());
+			_injector.Bind<IImageCacheService>(new ImageCacheService());
+			_injector.Bind<ILifeRequestsService>(new LifeRequestsService());
+			_injector.Bind<IMissionPurchasesManager>(new MissionPurchasesManager());
+			_injector.Bind<IVideoAdsService>(new VideoAdsService());
+			_injector.Bind<IVideoAdsManager>(new VideoAdsManager());
+			_injector.Bind<IBoostConfigurations>(new BoostConfigurations());
+			_injector.Bind<IFacebookIntegrationService>(new FacebookIntegrationService());
+			_injector.Bind<IFacebookManager>(new FacebookManager());
+			_injector.Bind<IFreeBoostsGrantingService>(new FreeBoostsGrantingService());
+			_injector.Bind<IInterstitialAdsService>(new InterstitialAdsService());
+			_injector.Bind<IAdjustService>(null); // the launcher leaves DontEverDestroyServices.AdjustService unset
+			_injector.Bind<IAchievementManager>(new AchievementManager());
+			_injector.Bind<IFunnelTracking>(new FunnelTracking());
+			_injector.PostBindings();
+			_injector.Get<IBackend>().Initialize();
+			_injector.Get<IBoostConfigurations>().Initialize();
+			_player.Initialize();
+			_injector.Get<WeeklyTournamentModel>().Initialize();
+			_injector.Get<ExperienceCalculator>().Initialize();
+			_injector.Get<GameFeatures>().Initialize();
+			_injector.Get<LifeRefillManager>().Initialize();
+			Run(_factory.Get<GameSetupUpdateCommand>().ExecuteAsync());
+		}
+
+		private void Bind(params object[] services)
+		{
+			foreach (object service in services) _injector.Bind(service.GetType(), service);
+		}
+
+		// Runs frames until the command's coroutine has finished.
+		private void Run(Coroutine routine)
+		{
+			bool done = false;
+			_injector.Get<CoroutineRunner>().StartCoroutine(Then(routine, () => done = true));
+			Assert.True(PlayerLoop.RunUntil(() => done, 1200));
+		}
+
+		private static IEnumerator Then(Coroutine routine, Action done)
+		{
+			yield return routine;
+			done();
+		}
+
+		[Fact]
+		public void TransactionsChangeResourcesAndAreKeptAcrossARestart()
+		{
+			StartApplication();
+			var rewards = new Dictionary<RewardType, int> { { RewardType.Coins, 250 }, { RewardType.Gold, 7 }, { RewardType.Lives, 2 }, { RewardType.Bomb, 3 } };
+			_player.ExecuteTransaction(new SpinningWheelRewardsTransaction(RewardsDeltaHelper.GetRewardsDeltaByRewardTypeDictionary(rewards)));
+			_player.ExecuteTransaction(new UpdateFromGameStateTransaction(new UpdateFromGameStateTransaction.GameState { Experience = 120 }, "test"));
+			PlayerLoop.Run(150); // the player saves itself within two seconds
+
+			PlayerPrefs.Reload();
+			var restarted = new Player();
+			_injector.Inject(restarted);
+			restarted.Initialize();
+			Assert.Equal(250, restarted.Coins.Amount);
+			Assert.Equal(7, restarted.Gold.Amount);
+			Assert.Equal(7, restarted.Lives.Amount);
+			Assert.Equal(3, restarted.GetBoost(BoostType.BaseType.MysticBomb).Amount);
+			Assert.Equal(120, restarted.Experience);
+		}
+	}
+}
