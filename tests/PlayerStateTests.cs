@@ -100,10 +100,12 @@ namespace Tests
 			_injector.Get<IBoostConfigurations>().Initialize();
 			_player.Initialize();
 			_injector.Get<WeeklyTournamentModel>().Initialize();
+			_injector.Get<TournamentTracking>().Initialize();
 			_injector.Get<ExperienceCalculator>().Initialize();
 			_injector.Get<GameFeatures>().Initialize();
 			_injector.Get<LifeRefillManager>().Initialize();
 			Run(_factory.Get<GameSetupUpdateCommand>().ExecuteAsync());
+			PlayerLoop.Run(90); // a second or so until the menu, as LifeRefillManager ticks once a second
 		}
 
 		private void Bind(params object[] services)
@@ -143,6 +145,24 @@ namespace Tests
 			Assert.Equal(7, restarted.Lives.Amount);
 			Assert.Equal(3, restarted.GetBoost(BoostType.BaseType.MysticBomb).Amount);
 			Assert.Equal(120, restarted.Experience);
+		}
+
+		[Fact]
+		public void ARoundStartUsesALifeAndLivesRefillByTheCooldown()
+		{
+			StartApplication();
+			var noBoosts = new List<BoostType>();
+			Run(_factory.Get<StartOfRoundUpdateCommand>().ExecuteAsync(TournamentMode.Weekly, noBoosts));
+			Run(_factory.Get<StartOfRoundUpdateCommand>().ExecuteAsync(TournamentMode.Weekly, noBoosts));
+			Assert.Equal(3, _player.Lives.Amount);
+			PlayerLoop.Run(120); // LifeRefillManager starts the cooldown and syncs
+			Assert.Equal(3, _player.Lives.Amount);
+			Assert.InRange((_player.DateTimeOfNewLife.Value - DateTime.UtcNow).TotalSeconds, 475, 490);
+
+			_player.SetDateTimeOfNewLife(_player.DateTimeOfNewLife.Value.AddMinutes(-10)); // ten minutes pass
+			PlayerLoop.Run(180);
+			Assert.Equal(4, _player.Lives.Amount); // one life was due; the next comes 483 s after it
+			Assert.InRange((_player.DateTimeOfNewLife.Value - DateTime.UtcNow).TotalSeconds, 355, 370);
 		}
 	}
 }
