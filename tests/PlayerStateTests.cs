@@ -62,6 +62,7 @@ namespace Tests
 		private void StartApplication()
 		{
 			UseServerStandIn();
+			PlayerPrefs.SetString("ddu_device_id", Guid.NewGuid().ToString("N")); // each test: a new device, so a new server user
 			_injector = new Injector(null);
 			_factory = new CommandFactory(_injector);
 			_player = new Player();
@@ -163,6 +164,34 @@ namespace Tests
 			PlayerLoop.Run(180);
 			Assert.Equal(4, _player.Lives.Amount); // one life was due; the next comes 483 s after it
 			Assert.InRange((_player.DateTimeOfNewLife.Value - DateTime.UtcNow).TotalSeconds, 355, 370);
+		}
+
+		[Fact]
+		public void BuyingABoostOrALifeSpendsTheResourceWhenItIsThereAndRefusesWhenNot()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 5));
+			var boost = _factory.Get<BuyBoostAsyncCommand>();
+			Run(boost.BuyBoost(TournamentMode.Weekly, BoostType.BaseType.SuperCube)); // 3 gold in BoostSettings
+			Assert.True(boost.Successful);
+			Assert.Equal(2, _player.Gold.Amount);
+			Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount);
+			boost = _factory.Get<BuyBoostAsyncCommand>();
+			Run(boost.BuyBoost(TournamentMode.Weekly, BoostType.BaseType.SuperCube));
+			Assert.False(boost.Successful);
+			Assert.Equal(2, _player.Gold.Amount);
+			Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount);
+
+			var life = _factory.Get<BuyLifeAsyncCommand>();
+			Run(life.ExecuteAsync()); // 5 lives for 3 gold: not enough
+			Assert.False(life.Successful);
+			Assert.Equal(5, _player.Lives.Amount);
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 1));
+			life = _factory.Get<BuyLifeAsyncCommand>();
+			Run(life.ExecuteAsync());
+			Assert.True(life.Successful);
+			Assert.Equal(0, _player.Gold.Amount);
+			Assert.Equal(10, _player.Lives.Amount);
 		}
 	}
 }
