@@ -157,7 +157,7 @@ namespace UnityEngine.SceneManagement
 			sceneLoaded?.Invoke(scene, mode);
 		}
 
-		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type, one level deep.</summary>
+		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type, one level deep; null serialized arrays and lists become empty.</summary>
 		public static void FillReferences(Component component, GameObject root)
 		{
 			for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -165,6 +165,12 @@ namespace UnityEngine.SceneManagement
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly) continue;
+					if ((f.FieldType.IsArray || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(component) == null)
+					{
+						// As Unity deserializes them: a serialized array or list is empty, never null.
+						f.SetValue(component, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+						continue;
+					}
 					if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
 					if (!ReferenceEquals(f.GetValue(component), null)) continue;
 					f.SetValue(component, Blank(f.FieldType, f.Name, root));

@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using Alsanor.DiamondDash;
+using Alsanor.DiamondDash.Backend;
+using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
+using Alsanor.DiamondDash.CoreGame.UiElements;
+using Alsanor.DiamondDash.Foundation.Commands;
+using Alsanor.DiamondDash.Foundation.Injection;
+using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
+using Alsanor.DiamondDash.MainPlayer;
+using Alsanor.DiamondDash.Offers;
+using Alsanor.DiamondDash.Promotions;
+using Alsanor.DiamondDash.RegularEvents;
+using Alsanor.DiamondDash.RegularEvents.Core;
+using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.Services.ImageCache;
+using Alsanor.DiamondDash.Services.Social.Facebook;
+using Alsanor.DiamondDash.Services.Payment;
+using Alsanor.DiamondDash.Services.SpinningWheel;
+using Alsanor.DiamondDash.Services.VideoAds;
+using Alsanor.DiamondDash.TrackingCalls;
+using Alsanor.DiamondDash.Utils;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Tests
+{
+	public class ShopTests : PlayerTest
+	{
+		private Injector _injector;
+		private CommandFactory _factory;
+		private MainPlayer _player;
+
+		/// <summary>The services the shop reaches, bound as Application.BindApplication binds them; those the jobs run are injected.</summary>
+		private void Bind()
+		{
+			UseServerStandIn();
+			StandInStore.PaysPurchases = false;
+			_injector = new Injector(null);
+			var services = new GameObject("Services");
+			_factory = new CommandFactory(_injector);
+			_injector.Bind(_injector);
+			_injector.Bind(_factory);
+			_injector.Bind(services.AddComponent<CoroutineRunner>());
+			_injector.Bind<IBlockInputEngine>(services.AddComponent<BlockInputEngine>());
+			_injector.Bind<IAdjustService>(services.AddComponent<AdjustService>());
+			_injector.Bind<IBackend>(new Backend(string.Empty));
+			_injector.Bind<IMainPlayer>(_player = new MainPlayer());
+			_injector.Bind<IRegularEventsModel>(new RegularEventsModel());
+			_injector.Bind<IPromotionManager>(new PromotionManager());
+			_injector.Bind<IOfferManager>(new OfferManager());
+			_injector.Bind<IImageCacheService>(new ImageCacheService());
+			_injector.Bind<IVideoAdsService>(new FakeVideoAdsService());
+			_injector.Bind<IVideoAdsManager>(new VideoAdsManager());
+			_injector.Bind<IFacebookManager>(new FacebookManager());
+			_injector.Bind<IFacebookIntegrationService>(new FacebookIntegrationService());
+			object[] services2 =
+			{
+				new AppVersionService(), new ModalSceneManager(), new HudControllerService(), new NetworkStateChangeManager(), new IAPModel(),
+				new IAPController(), new PaymentTrackingCalls(), new GameFeatures(),
+			};
+			foreach (object o in services2) _injector.Bind(o.GetType(), o);
+			foreach (object o in new object[] { new ViewModelController(), new WeeklyTournamentModel(), new AbTestingService(), new UpdateChecker() }) _injector.Bind(o.GetType(), o);
+			foreach (object o in services2.Concat(new object[] { _player, _injector.Get<IPromotionManager>(), _injector.Get<IOfferManager>(), _injector.Get<IVideoAdsManager>(), _injector.Get<IRegularEventsModel>(), _injector.Get<IBackend>(), _injector.Get<IFacebookManager>(), _injector.Get<IFacebookIntegrationService>() })) _injector.Inject(o);
+			services.AddComponent<DontEverDestroyServices>().UiCamera = services.AddComponent<Camera>();
+			_injector.Get<NetworkStateChangeManager>().Initialize();
+			_injector.Get<IBackend>().Initialize();
+			_player.Initialize();
+			_injector.Get<IAPController>().Initialize();
+		}
+
+		[Fact]
+		public void OfferIsGeneratedAndRejectedThroughItsCalls()
+		{
+			Bind();
+			var offers = (OfferManager) _injector.Get<IOfferManager>();
+			offers.Initialize();
+			OfferModel rejected = null;
+			offers.LevelUpOfferRejected.AddListener(o => rejected = o);
+
+			offers.GenerateLevelUpOffer();
+			Assert.True(PlayerLoop.RunUntil(() => offers.CurrentOffer != null, 300));
+			OfferModel offer = offers.CurrentOffer;
+			offers.RejectLevelUpOffer(offer);
+			Assert.True(PlayerLoop.RunUntil(() => rejected != null, 300));
+
+			Assert.Same(offer, rejected);
+			Assert.Null(offers.CurrentOffer);
+		}
+
+		[Fact]
+		public void RewardedVideoGrantsItsRewardWithinTheDailyLimit()
+		{
+			Bind();
+			var ads = _injector.Get<IVideoAdsManager>();
+			ads.Initialize(null);
+			_factory.Get<RefreshVideoAdsCommand>().Execute();
+			Assert.True(PlayerLoop.RunUntil(() => ads.IsRewardButtonAvailable(RewardType.Coins), 600));
+			int coins = _player.Coins.Amount;
+
+			var show = _factory.Get<ShowVideoAdCommand>();
+			show.ExecuteAsync("test");
+			Assert.True(PlayerLoop.RunUntil(() => show.Result == ShowVideoAdCommand.ShowResult.End, 600));
+			_factory.Get<ShowVideoAdRewardCommand>().ExecuteAsync(show.Result, RewardType.Coins, 100);
+			Assert.True(PlayerLoop.RunUntil(() => _player.Coins.Amount == coins + 100, 600));
+			Assert.Equal(1, ads.CurrentDailyViews);
+
+			for (int i = 1; i < 8; i++) ads.PersistRewardConsumption(RewardType.Coins);
+			Assert.False(ads.IsRewardButtonAvailable(RewardType.Coins));
+		}
+
+		private class Promo : PurchasableModel
+		{
+			public override PurchaseType Type { get { return PurchaseType.Promotion; } }
+			public override string BuyIdentifier { get { return "p"; } }
+			public override bool IsAvailable() { return true; }
+			public override MissionEoRCall.RewardsDelta GetRewards() { return new MissionEoRCall.RewardsDelta { CoinsDelta = 7 }; }
+			public override string GetFullStorePackageIdentifier() { return "offer_2"; }
+			public override int GetPackageNumber() { return 3; }
+			public override double GetPrice() { return 1; }
+			public override double GetRealPrice() { return 2; }
+		}
+
+		[Fact]
+		public void PendingPurchaseSurvivesARestartAndIsGoneOnceRemoved()
+		{
+			PendingPurchaseCache.LoadOrCreate().AddAndSave("offer_2", new Promo());
+			PlayerPrefs.Reload();
+
+			PendingPurchase pending = PendingPurchaseCache.LoadOrCreate().Get("offer_2");
+			Assert.Equal(3, pending.PackageNumber);
+			Assert.Equal(7, pending.Rewards.CoinsDelta);
+
+			PendingPurchaseCache.LoadOrCreate().RemoveAndSave("offer_2");
+			PlayerPrefs.Reload();
+			Assert.Null(PendingPurchaseCache.LoadOrCreate().Get("offer_2"));
+		}
+
+		[Theory]
+		[InlineData(-2, -1)]
+		[InlineData(1, 2)]
+		public void PromotionOutsideItsTimeRangeIsNotInRange(int startDays, int endDays)
+		{
+			string json = "{\"id\":\"p\",\"starts_at\":\"" + DateTime.UtcNow.AddDays(startDays).ToString("o") + "\",\"ends_at\":\"" + DateTime.UtcNow.AddDays(endDays).ToString("o") + "\",\"filter\":{},\"package\":{},\"images\":{}}";
+			var promotion = new PromotionModel(PromotionsCall.ParsePromotionResponseFromString(json));
+
+			Assert.False(promotion.IsInTimeRange);
+			Assert.Equal(TimeSpan.Zero, promotion.TimeLeft);
+		}
+
+		[Fact]
+		public void DailyLimitStopsAtEightViewsAndAnExpiredCountIsReset()
+		{
+			var limits = new DailyLimits();
+			for (int i = 0; i < 8; i++) limits.UpdateWatchCount(RewardType.Gold);
+			Assert.True(limits.IsLimitReached(RewardType.Gold));
+			Assert.False(limits.IsLimitReached(RewardType.Coins));
+
+			limits.ResetTimes[RewardType.Gold] = DateTime.Now.AddSeconds(-1);
+			Assert.False(limits.IsLimitReached(RewardType.Gold));
+		}
+	}
+}
