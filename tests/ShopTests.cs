@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Alsanor.DiamondDash;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.UiElements;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
@@ -23,7 +26,9 @@ using Alsanor.DiamondDash.TrackingCalls;
 using Alsanor.DiamondDash.Utils;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -67,8 +72,60 @@ namespace Tests
 			services.AddComponent<DontEverDestroyServices>().UiCamera = services.AddComponent<Camera>();
 			_injector.Get<NetworkStateChangeManager>().Initialize();
 			_injector.Get<IBackend>().Initialize();
+			new GameObject("SpriteDatabase").AddComponent<SpriteDatabase>();
+			bool ready = false;
+			_injector.Get<CoroutineRunner>().StartRoutine(Then(_injector.Get<ModalSceneManager>().Initialize(), () => ready = true));
+			PlayerLoop.RunUntil(() => ready, 60);
 			_player.Initialize();
 			_injector.Get<IAPController>().Initialize();
+		}
+
+		private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)
+		{
+			yield return routine;
+			done();
+		}
+
+		private static T Field<T>(object target, string name)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (f != null) return (T) f.GetValue(target);
+			}
+			throw new MissingFieldException(name);
+		}
+
+		/// <summary>What the scene file holds beyond the blank references the stand-in fills: the given number of cells in a root's list.</summary>
+		private static void OnLoaded<TRoot, TCell>(string listField, int count) where TRoot : MonoBehaviour where TCell : MonoBehaviour
+		{
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				TRoot owner = Object.FindObjectOfType<TRoot>();
+				if (owner == null || Field<System.Collections.IList>(owner, listField).Count > 0) return;
+				for (int i = 0; i < count; i++)
+				{
+					TCell cell = new GameObject(typeof(TCell).Name + i).AddComponent<TCell>();
+					SceneManager.FillReferences(cell, cell.gameObject);
+					Field<System.Collections.IList>(owner, listField).Add(cell);
+				}
+			};
+		}
+
+		[Fact]
+		public void ShopListsTheConfiguredCoinPacksWithTheirPrices()
+		{
+			Bind();
+			OnLoaded<ShopCoinsRoot, ShopCoinsOrGoldEntryController>("goldLaneControllers", 4);
+
+			_factory.Get<ShowShopCoinsAsyncCommand>().ExecuteAsync();
+			Assert.True(PlayerLoop.RunUntil(() => Object.FindObjectOfType<ShopCoinsOrGoldEntryController>() != null, 120));
+			PlayerLoop.Run(2);
+
+			var lanes = Object.FindObjectsOfType<ShopCoinsOrGoldEntryController>();
+			Assert.Equal(4, lanes.Length);
+			Assert.All(lanes, l => Assert.Equal("$0.99", Field<TMPro.TextMeshProUGUI>(l, "_priceText").text));
+			Assert.Contains(lanes, l => Field<GameObject>(l, "_extraHighlightGameObject").activeSelf);
 		}
 
 		[Fact]
