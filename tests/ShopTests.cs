@@ -4,6 +4,7 @@ using System.Reflection;
 using Alsanor.DiamondDash;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Sales;
 using Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.UiElements;
@@ -126,6 +127,31 @@ namespace Tests
 			Assert.Equal(4, lanes.Length);
 			Assert.All(lanes, l => Assert.Equal("$0.99", Field<TMPro.TextMeshProUGUI>(l, "_priceText").text));
 			Assert.Contains(lanes, l => Field<GameObject>(l, "_extraHighlightGameObject").activeSelf);
+		}
+
+		[Fact]
+		public void SaleShowsItsItemsAndCountdownWhileInItsTimeRange()
+		{
+			Bind();
+			var promotions = _injector.Get<IPromotionManager>();
+			promotions.Initialize();
+			promotions.RefreshFromMockData();
+			PlayerLoop.Run(2);
+			OnLoaded<SalesRoot, SalesItemController>("_salesItemControllerList", 4);
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				// The reward sprites asset maps every reward type.
+				foreach (var cell in Object.FindObjectsOfType<SalesItemController>())
+					Field<RewardSprites>(cell, "_rewardSprites").RewardSpriteMappings = Enum.GetValues(typeof(RewardType)).Cast<RewardType>().Select(t => new RewardSprites.RewardSpriteMapping { RewardType = t }).ToList();
+			};
+
+			_factory.Get<ShowSaleAsyncCommand>().ExecuteAsync(promotions.CurrentPromotion);
+			Assert.True(PlayerLoop.RunUntil(() => Object.FindObjectOfType<SalesItemController>() != null, 120));
+			PlayerLoop.Run(2);
+
+			var sale = Object.FindObjectOfType<SalesRoot>();
+			Assert.Equal(3, Object.FindObjectsOfType<SalesItemController>().Count(c => c.gameObject.activeSelf));
+			Assert.True(Field<MonoBehaviour>(sale, "_countdownTimer").gameObject.activeSelf);
 		}
 
 		[Fact]
