@@ -158,7 +158,8 @@ namespace UnityEngine.SceneManagement
 		}
 
 		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type; a blank script's own
-		/// references are filled in turn (three levels deep), as a scene's objects hold theirs.</summary>
+		/// references are filled in turn (three levels deep), as a scene's objects hold theirs;
+		/// null serialized arrays and lists become empty.</summary>
 		public static void FillReferences(Component component, GameObject root) { FillReferences(component, root, 3); }
 
 		private static void FillReferences(Component component, GameObject root, int depth)
@@ -168,6 +169,12 @@ namespace UnityEngine.SceneManagement
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly) continue;
+					if ((f.FieldType.IsArray || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(component) == null)
+					{
+						// As Unity deserializes them: a serialized array or list is empty, never null.
+						f.SetValue(component, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+						continue;
+					}
 					if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
 					if (!ReferenceEquals(f.GetValue(component), null)) continue;
 					f.SetValue(component, Blank(f.FieldType, f.Name, root, depth - 1));
