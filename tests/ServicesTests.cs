@@ -11,6 +11,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Alsanor.DiamondDash;
 using Alsanor.DiamondDash.Backend;
+using Alsanor.DiamondDash.Cheats;
+using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.MainPlayer.Transactions;
 using Alsanor.DiamondDash.Services;
@@ -116,6 +118,21 @@ namespace Tests
 			PlayerPrefs.Save();
 			Start();
 			Assert.True(NotificationService.Scheduled.ContainsKey((int)LocalNotifications.Type.DailyNot));
+		}
+
+		[Fact]
+		public void CheatMenuOpensAndItsButtonsGiveResources()
+		{
+			Game game = Start();
+			var open = game.Factory.Get<LoadModalSceneCommand<CheatMenuRoot>>();
+			Run(game, open.Run());
+			game.Runner.StartCoroutine(open.ShowModal(false));
+			PlayerLoop.Run(60);
+			int coins = game.MainPlayer.Coins.Amount, gold = game.MainPlayer.Gold.Amount;
+			open.LoadedSceneRoot.OnGiveCoinsPressed();
+			open.LoadedSceneRoot.OnGiveGoldPressed();
+			Assert.True(PlayerLoop.RunUntil(() => game.MainPlayer.Gold.Amount == gold + 40, 600));
+			Assert.Equal(coins + 4000, game.MainPlayer.Coins.Amount);
 		}
 
 		[Fact]
