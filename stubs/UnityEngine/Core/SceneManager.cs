@@ -167,12 +167,33 @@ namespace UnityEngine.SceneManagement
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly) continue;
-					if (!typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract) continue;
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized) continue;
 					if (!ReferenceEquals(f.GetValue(component), null)) continue;
-					f.SetValue(component, Blank(f.FieldType, f.Name, root, depth - 1));
+					object value = Serialized(f.FieldType, 3);
+					if (value == null && typeof(Object).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) value = Blank(f.FieldType, f.Name, root, depth - 1);
+					if (value != null) f.SetValue(component, value);
 				}
 			}
+		}
+
+		/// <summary>As Unity's serializer leaves no serialized string, array, list or [Serializable] class null: "", empty, or a new instance
+		/// whose own such fields are filled the same way.</summary>
+		private static object Serialized(Type type, int depth)
+		{
+			if (type == typeof(string)) return "";
+			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (depth <= 0 || !type.IsClass || type.IsAbstract || !type.IsSerializable || typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)) return null;
+			if ((type.Namespace ?? "").StartsWith("System") || type.GetConstructor(Type.EmptyTypes) == null) return null;
+			object instance = Activator.CreateInstance(type);
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized) continue;
+				if (!ReferenceEquals(f.GetValue(instance), null)) continue;
+				object value = Serialized(f.FieldType, depth - 1);
+				if (value != null) f.SetValue(instance, value);
+			}
+			return instance;
 		}
 
 		private static Object Blank(Type type, string name, GameObject root, int depth)
