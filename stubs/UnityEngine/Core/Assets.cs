@@ -13,6 +13,7 @@ namespace UnityEngine
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
 			so.name = type.Name;
+			SceneManagement.SceneManager.FillSerialized(so);
 			PlayerLoop.Call(so, "Awake");
 			PlayerLoop.Call(so, "OnEnable");
 			return so;

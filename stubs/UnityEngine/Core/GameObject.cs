@@ -101,6 +101,7 @@ namespace UnityEngine
 			Attach(c);
 			if (c is MonoBehaviour mb)
 			{
+				SceneManager.FillSerialized(mb);
 				PlayerLoop.Register(mb);
 				if (activeInHierarchy) mb.Activate();
 			}

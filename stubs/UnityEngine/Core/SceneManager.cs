@@ -186,14 +186,24 @@ namespace UnityEngine.SceneManagement
 			if (depth <= 0 || !type.IsClass || type.IsAbstract || !type.IsSerializable || typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type)) return null;
 			if ((type.Namespace ?? "").StartsWith("System") || type.GetConstructor(Type.EmptyTypes) == null) return null;
 			object instance = Activator.CreateInstance(type);
-			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized) continue;
-				if (!ReferenceEquals(f.GetValue(instance), null)) continue;
-				object value = Serialized(f.FieldType, depth - 1);
-				if (value != null) f.SetValue(instance, value);
-			}
+			FillSerialized(instance, depth - 1);
 			return instance;
+		}
+
+		/// <summary>Gives a new script or asset its serialized defaults, as Unity does before Awake: no serialized string, array, list or
+		/// [Serializable] class field stays null.</summary>
+		internal static void FillSerialized(object target, int depth = 3)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsInitOnly || f.IsNotSerialized) continue;
+					if (!ReferenceEquals(f.GetValue(target), null)) continue;
+					object value = Serialized(f.FieldType, depth);
+					if (value != null) f.SetValue(target, value);
+				}
+			}
 		}
 
 		private static Object Blank(Type type, string name, GameObject root, int depth)
