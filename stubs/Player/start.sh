@@ -6,7 +6,10 @@ cd "$(dirname "$0")/../.."
 port=${BACKEND_SERVER_PORT:-8085}
 dotnet build stubs/Server/Server.csproj -v:q -nologo >/dev/null
 dotnet build stubs/Player/Player.csproj -v:q -nologo >/dev/null
-dotnet stubs/Server/bin/Debug/net10.0/BackendServer.dll "$port" >/dev/null &
+# The server keeps its players beside the player's PlayerPrefs, so quitting and starting again keeps the state on both sides.
+data=${UNITY_PERSISTENT_DATA_PATH:-${TMPDIR:-/tmp}/AlsanorPlayer}
+mkdir -p "$data"
+dotnet stubs/Server/bin/Debug/net10.0/BackendServer.dll "$port" "$data/ServerStandIn.json" >/dev/null &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/"$port") 2>/dev/null && break; sleep 0.1; done

@@ -1,4 +1,5 @@
-// Stand-in for the game's server logic: one in-memory game state per user (plain defaults), changed by what each call reports; purchase confirmations are always refused.
+// Stand-in for the game's server logic: one game state per user (plain defaults), changed by what each call reports, kept in a file when one is named
+// (as a server keeps its players across the game's restarts); purchase confirmations are always refused.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -60,6 +61,24 @@ namespace BackendServer
 	{
 		private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
 		private readonly object _lock = new object();
+		private static readonly System.Text.Json.JsonSerializerOptions StateFormat = new System.Text.Json.JsonSerializerOptions { IncludeFields = true, PreferredObjectCreationHandling = System.Text.Json.Serialization.JsonObjectCreationHandling.Populate };
+
+		/// <summary>The file the players are kept in across restarts (none: in memory only).</summary>
+		public static string StatePath;
+
+		public Game()
+		{
+			if (StatePath != null && System.IO.File.Exists(StatePath))
+			{
+				_players = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Player>>(System.IO.File.ReadAllText(StatePath), StateFormat);
+			}
+		}
+
+		public void Save()
+		{
+			if (StatePath == null) return;
+			lock (_lock) System.IO.File.WriteAllText(StatePath, System.Text.Json.JsonSerializer.Serialize(_players, StateFormat));
+		}
 
 		private Player PlayerOf(string id)
 		{

@@ -19,10 +19,11 @@ namespace BackendServer
 		public static int Main(string[] args)
 		{
 			int port = 8085;
+			if (args.Length > 1) Game.StatePath = args[1];
 			string setting = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("BACKEND_SERVER_PORT");
 			if (!string.IsNullOrEmpty(setting) && !int.TryParse(setting, out port))
 			{
-				Console.Error.WriteLine("usage: BackendServer [port]");
+				Console.Error.WriteLine("usage: BackendServer [port [state-file]]");
 				return 2;
 			}
 			Console.WriteLine("backend stand-in listening on 127.0.0.1:" + Listen(port));
@@ -120,6 +121,7 @@ namespace BackendServer
 					try
 					{
 						response = _game.Answer(request);
+						_game.Save();
 					}
 					catch (Exception e)
 					{
