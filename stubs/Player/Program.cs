@@ -46,7 +46,7 @@ namespace Player
 						PlayerLoop.Run(words.Length > 1 ? int.Parse(words[1]) : 1);
 						break;
 					case "tap":
-						if (words.Length > 1) Tap(words[1]);
+						if (words.Length > 1) Tap(words[1], words.Skip(2).ToArray());
 						PlayerLoop.Run(1);
 						break;
 					case "scenes":
@@ -80,8 +80,9 @@ namespace Player
 			return SceneManager.LoadedScenes.SelectMany(s => s.GetRootGameObjects()).SelectMany(g => g.GetComponents<MonoBehaviour>());
 		}
 
-		/// <summary>Taps a button that a loaded root holds: "HomeRoot._playButton" invokes that field's onClick.</summary>
-		private static void Tap(string target)
+		/// <summary>Taps a button that a loaded root holds: "HomeRoot._playButton" invokes that field's onClick. A button the scene wires to one of
+		/// the root's methods is tapped by that method's name and arguments: "MainMenuHudRoot.OnLivesPressed".</summary>
+		private static void Tap(string target, string[] arguments)
 		{
 			string[] parts = target.Split('.');
 			MonoBehaviour root = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == parts[0]);
@@ -95,9 +96,17 @@ namespace Player
 			{
 				FieldInfo field = null;
 				for (Type t = value.GetType(); t != null && field == null; t = t.BaseType) field = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
+				MethodInfo method = field == null ? value.GetType().GetMethods(Fields).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == arguments.Length) : null;
+				if (method != null)
+				{
+					ParameterInfo[] parameters = method.GetParameters();
+					try { method.Invoke(value, arguments.Select((a, i) => parameters[i].ParameterType.IsEnum ? Enum.Parse(parameters[i].ParameterType, a) : Convert.ChangeType(a, parameters[i].ParameterType)).ToArray()); }
+					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+					return;
+				}
 				if (field == null)
 				{
-					Console.WriteLine("no field " + name + " on " + value.GetType().Name);
+					Console.WriteLine("no field or method " + name + " on " + value.GetType().Name);
 					return;
 				}
 				value = field.GetValue(value);
