@@ -24,10 +24,12 @@ namespace TMPro
 	public abstract class TMP_Text : MaskableGraphic
 	{
 		private Material _fontSharedMaterial;
+		private TMP_FontAsset _font;
 
 		public virtual string text { get; set; } = "";
 
-		public TMP_FontAsset font { get; set; }
+		// A scene's label holds its font asset.
+		public TMP_FontAsset font { get { return _font ?? (_font = ScriptableObject.CreateInstance<TMP_FontAsset>()); } set { _font = value; } }
 
 		public virtual Material fontSharedMaterial { get { return _fontSharedMaterial ?? (_fontSharedMaterial = new Material()); } set { _fontSharedMaterial = value; } }
 

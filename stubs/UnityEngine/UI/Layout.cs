@@ -5,9 +5,20 @@ namespace UnityEngine.UI
 {
 	public class ScrollRect : UIBehaviour
 	{
-		public RectTransform content { get; set; }
+		private RectTransform _content;
+		private RectTransform _viewport;
 
-		public RectTransform viewport { get; set; }
+		// A scene's scroll view holds its viewport and content.
+		public RectTransform content { get { return _content ?? (_content = Child("Content")); } set { _content = value; } }
+
+		public RectTransform viewport { get { return _viewport ?? (_viewport = Child("Viewport")); } set { _viewport = value; } }
+
+		private RectTransform Child(string childName)
+		{
+			var child = new GameObject(childName);
+			child.transform.SetParent(transform, false);
+			return (RectTransform)child.transform;
+		}
 
 		public float horizontalNormalizedPosition { get; set; }
 
