@@ -169,7 +169,8 @@ namespace UnityEngine.SceneManagement
 		}
 
 		/// <summary>Fills each null serialized reference of a UnityEngine.Object type with a blank object of the field's type; a blank script's own
-		/// references are filled in turn (three levels deep), as a scene's objects hold theirs.</summary>
+		/// references are filled in turn (three levels deep), as a scene's objects hold theirs;
+		/// null serialized arrays and lists become empty.</summary>
 		public static void FillReferences(Component component, GameObject root) { FillReferences(component, root, 3); }
 
 		private static void FillReferences(Component component, GameObject root, int depth)
