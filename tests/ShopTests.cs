@@ -4,6 +4,8 @@ using System.Reflection;
 using Alsanor.DiamondDash;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash.Commands.IAP;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Sales;
 using Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
@@ -21,6 +23,7 @@ using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.Services.ImageCache;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Services.Payment;
+using Alsanor.DiamondDash.Services.PopupMappings;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using Alsanor.DiamondDash.Services.VideoAds;
 using Alsanor.DiamondDash.TrackingCalls;
@@ -127,6 +130,27 @@ namespace Tests
 			Assert.Equal(4, lanes.Length);
 			Assert.All(lanes, l => Assert.Equal("$0.99", Field<TMPro.TextMeshProUGUI>(l, "_priceText").text));
 			Assert.Contains(lanes, l => Field<GameObject>(l, "_extraHighlightGameObject").activeSelf);
+		}
+
+		[Fact]
+		public void UnpaidPurchaseGrantsNothing()
+		{
+			Bind();
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				// The popup sprites asset maps every popup type.
+				foreach (var popup in Object.FindObjectsOfType<PopupRoot>())
+					Field<PopupSprites>(popup, "_popupSprites").PopupSpriteMappings = Enum.GetValues(typeof(PopupType)).Cast<PopupType>().Select(p => new PopupSprites.PopupSpriteMapping { PopupType = p }).ToList();
+			};
+			int coins = _player.Coins.Amount;
+
+			var purchase = _factory.Get<PerformIapPurchaseAsyncCommand>();
+			purchase.ExecuteAsync("coins_1");
+			PlayerLoop.Run(120);
+
+			Assert.Equal(coins, _player.Coins.Amount);
+			Assert.NotNull(Object.FindObjectOfType<PopupRoot>());
+			Assert.False(_injector.Get<IAPController>().IsStorePurchasing);
 		}
 
 		[Fact]
