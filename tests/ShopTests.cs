@@ -6,6 +6,7 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.Commands.IAP;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
+using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Sales;
 using Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
@@ -151,6 +152,41 @@ namespace Tests
 			Assert.Equal(coins, _player.Coins.Amount);
 			Assert.NotNull(Object.FindObjectOfType<PopupRoot>());
 			Assert.False(_injector.Get<IAPController>().IsStorePurchasing);
+		}
+
+		[Fact]
+		public void PaidPromotionPurchaseIsConfirmedGrantedOnceAndItsPendingPurchaseCleared()
+		{
+			Bind();
+			var promotions = _injector.Get<IPromotionManager>();
+			promotions.Initialize();
+			promotions.RefreshFromMockData();
+			PlayerLoop.Run(2);
+			int coins = _player.Coins.Amount;
+			StandInStore.PaysPurchases = true;
+			bool consumed = false;
+			_injector.Get<IAPController>().ProductConsumedSignal.AddListener(() => consumed = true);
+
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				// The reward popup scene: a slot layout per reward count and the reward item prefab.
+				foreach (var popup in Object.FindObjectsOfType<RewardPopupRoot>())
+				{
+					var states = Enumerable.Range(1, 4).Select(n => new GameObject("State" + n).AddComponent<ItemState>()).ToArray();
+					foreach (var state in states) state.items = Enumerable.Range(0, Array.IndexOf(states, state) + 1).Select(k => new GameObject("Slot" + k).transform).ToArray();
+					var item = new GameObject("RewardItem").AddComponent<RewardItemController>();
+					SceneManager.FillReferences(item, item.gameObject);
+					Field<RewardSprites>(item, "_rewardSprites").RewardSpriteMappings = Enum.GetValues(typeof(RewardType)).Cast<RewardType>().Select(r => new RewardSprites.RewardSpriteMapping { RewardType = r }).ToList();
+					typeof(RewardPopupRoot).GetField("rewardStates", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, states);
+					typeof(RewardPopupRoot).GetField("_rewardItemPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, item.gameObject);
+				}
+			};
+			_factory.Get<PerformIapPurchaseAsyncCommand>().ExecuteAsync(promotions.CurrentPromotion);
+			Assert.True(PlayerLoop.RunUntil(() => consumed, 600));
+
+			Assert.Equal(coins + 5000, _player.Coins.Amount);
+			Assert.Null(PendingPurchaseCache.LoadOrCreate().Get("offer_1"));
+			Assert.Null(promotions.CurrentPromotion);
 		}
 
 		[Fact]
