@@ -8,6 +8,8 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments;
+using Alsanor.DiamondDash.CoreGame;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
 using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.CoreGame.Services;
 using Alsanor.DiamondDash.CoreGame.Start;
@@ -101,6 +103,7 @@ namespace Tests
 			_injector.Get<IBoostConfigurations>().Initialize();
 			_player.Initialize();
 			_injector.Get<WeeklyTournamentModel>().Initialize();
+			_injector.Get<IRegularEventsModel>().Initialize();
 			_injector.Get<TournamentTracking>().Initialize();
 			_injector.Get<ExperienceCalculator>().Initialize();
 			_injector.Get<GameFeatures>().Initialize();
@@ -192,6 +195,26 @@ namespace Tests
 			Assert.True(life.Successful);
 			Assert.Equal(0, _player.Gold.Amount);
 			Assert.Equal(10, _player.Lives.Amount);
+		}
+
+		[Fact]
+		public void TheEndOfARoundAddsTheScoresCoinsAndXpAndLevelsUp()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateFromGameStateTransaction(new UpdateFromGameStateTransaction.GameState { Level = 3, Experience = 700 }, "test"));
+			var xp = _injector.Get<ExperienceCalculator>();
+			// As FinishNormalGameAsyncCommand fills the round's statistics.
+			var stats = new IngameStatisticsModel { GameConfigurationModel = new GameConfigurationModel(GameMode.Normal, new List<BoostType>(), default), ScoreWithLevelBonus = 50000 };
+			stats.BaseExperience = xp.CalculateXp(0); // the first game of a new player: 230
+			stats.GainedBonusExperience = xp.CalculateBonusXp();
+			stats.ObtainedCoins = CoinsCalculator.CalculateCoins(stats.ScoreWithLevelBonus, _player.AverageScore);
+			_player.ExecuteTransaction(new EndOfRoundTransaction(stats));
+
+			Assert.Equal(65, _player.Coins.Amount);
+			Assert.Equal(930, _player.Experience);
+			Assert.Equal(4, _player.Level); // 810 XP reach level 4, worth 1 gold
+			Assert.Equal(1, _player.Gold.Amount);
+			Assert.Equal(50000, _player.WeekHighscore);
 		}
 	}
 }
