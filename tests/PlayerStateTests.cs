@@ -216,5 +216,23 @@ namespace Tests
 			Assert.Equal(1, _player.Gold.Amount);
 			Assert.Equal(50000, _player.WeekHighscore);
 		}
+
+		[Fact]
+		public void AGameStateMergeFromTheServerUpdatesThePlayer()
+		{
+			StartApplication();
+			Run(_factory.Get<StartOfRoundUpdateCommand>().ExecuteAsync(TournamentMode.Weekly, new List<BoostType>()));
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Coins, 100)); // a local change the server never got
+			Assert.Equal(0, _player.GamesCount);
+
+			var setup = _factory.Get<GameSetupUpdateCommand>();
+			Run(setup.ExecuteAsync());
+			Assert.True(setup.Successful);
+			Assert.Equal(1, _player.GamesCount); // counted by the server only
+			Assert.Equal(4, _player.Lives.Amount);
+			Assert.Equal(0, _player.Coins.Amount); // the server's state wins
+			Assert.Equal(1, _player.Level);
+			Assert.InRange((_player.DateTimeOfNewLife.Value - DateTime.UtcNow).TotalSeconds, 480, 490); // 483 s when the server gives none, +3
+		}
 	}
 }
