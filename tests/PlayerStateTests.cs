@@ -234,5 +234,31 @@ namespace Tests
 			Assert.Equal(1, _player.Level);
 			Assert.InRange((_player.DateTimeOfNewLife.Value - DateTime.UtcNow).TotalSeconds, 480, 490); // 483 s when the server gives none, +3
 		}
+
+		[Fact]
+		public void ABoostBoughtOfflineIsKeptAndMergedWhenBackOnline()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 3));
+			UnityEngine.Application.internetReachability = NetworkReachability.NotReachable;
+			try
+			{
+				var boost = _factory.Get<BuyBoostAsyncCommand>();
+				Run(boost.BuyBoost(TournamentMode.Weekly, BoostType.BaseType.SuperCube));
+				Assert.False(boost.Successful); // folded into the game-state merge
+				Assert.Equal(0, _player.Gold.Amount);
+				Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount);
+			}
+			finally
+			{
+				UnityEngine.Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+			var backend = (Backend)_injector.Get<IBackend>();
+			Assert.Equal(1, backend.QueueCount); // one game-state merge call
+			Assert.True(PlayerLoop.RunUntil(() => backend.QueueCount == 0, 900)); // retried every 5 s
+			Run(_factory.Get<GameSetupUpdateCommand>().ExecuteAsync());
+			Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount); // the server has it too
+			Assert.Equal(0, _player.Gold.Amount);
+		}
 	}
 }
