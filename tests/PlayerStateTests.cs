@@ -260,5 +260,15 @@ namespace Tests
 			Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount); // the server has it too
 			Assert.Equal(0, _player.Gold.Amount);
 		}
+
+		[Fact]
+		public void ARoundStartWithoutLivesOrBoostsTakesNothingBelowZero()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateFromGameStateTransaction(new UpdateFromGameStateTransaction.GameState { Lives = 0 }, "test"));
+			_player.ExecuteTransaction(new StartOfRoundTransaction(new List<BoostType> { BoostType.MysticBomb() }, true));
+			Assert.Equal(0, _player.Lives.Amount);
+			Assert.Equal(0, _player.GetBoost(BoostType.BaseType.MysticBomb).Amount);
+		}
 	}
 }
