@@ -173,9 +173,9 @@ namespace Tests
 		public void BuyingABoostOrALifeSpendsTheResourceWhenItIsThereAndRefusesWhenNot()
 		{
 			StartApplication();
-			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 5));
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 17));
 			var boost = _factory.Get<BuyBoostAsyncCommand>();
-			Run(boost.BuyBoost(TournamentMode.Weekly, BoostType.BaseType.SuperCube)); // 3 gold in BoostSettings
+			Run(boost.BuyBoost(TournamentMode.Weekly, BoostType.BaseType.SuperCube)); // 15 gold in BoostSettings
 			Assert.True(boost.Successful);
 			Assert.Equal(2, _player.Gold.Amount);
 			Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount);
@@ -239,7 +239,7 @@ namespace Tests
 		public void ABoostBoughtOfflineIsKeptAndMergedWhenBackOnline()
 		{
 			StartApplication();
-			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 3));
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 15));
 			UnityEngine.Application.internetReachability = NetworkReachability.NotReachable;
 			try
 			{
