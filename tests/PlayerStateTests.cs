@@ -109,6 +109,7 @@ namespace Tests
 			_injector.Get<GameFeatures>().Initialize();
 			_injector.Get<LifeRefillManager>().Initialize();
 			Run(_factory.Get<GameSetupUpdateCommand>().ExecuteAsync());
+			PlayerLoop.RunUntil(() => ((Backend)_injector.Get<IBackend>()).QueueCount == 0, 1200); // a slow first answer lands later
 			PlayerLoop.Run(90); // a second or so until the menu, as LifeRefillManager ticks once a second
 		}
 
