@@ -8,6 +8,8 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments;
+using Alsanor.DiamondDash.CoreGame;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
 using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.CoreGame.Services;
 using Alsanor.DiamondDash.CoreGame.Start;
@@ -101,11 +103,13 @@ namespace Tests
 			_injector.Get<IBoostConfigurations>().Initialize();
 			_player.Initialize();
 			_injector.Get<WeeklyTournamentModel>().Initialize();
+			_injector.Get<IRegularEventsModel>().Initialize();
 			_injector.Get<TournamentTracking>().Initialize();
 			_injector.Get<ExperienceCalculator>().Initialize();
 			_injector.Get<GameFeatures>().Initialize();
 			_injector.Get<LifeRefillManager>().Initialize();
 			Run(_factory.Get<GameSetupUpdateCommand>().ExecuteAsync());
+			PlayerLoop.RunUntil(() => ((Backend)_injector.Get<IBackend>()).QueueCount == 0, 1200); // a slow first answer lands later
 			PlayerLoop.Run(90); // a second or so until the menu, as LifeRefillManager ticks once a second
 		}
 
@@ -192,6 +196,80 @@ namespace Tests
 			Assert.True(life.Successful);
 			Assert.Equal(0, _player.Gold.Amount);
 			Assert.Equal(10, _player.Lives.Amount);
+		}
+
+		[Fact]
+		public void TheEndOfARoundAddsTheScoresCoinsAndXpAndLevelsUp()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateFromGameStateTransaction(new UpdateFromGameStateTransaction.GameState { Level = 3, Experience = 700 }, "test"));
+			var xp = _injector.Get<ExperienceCalculator>();
+			// As FinishNormalGameAsyncCommand fills the round's statistics.
+			var stats = new IngameStatisticsModel { GameConfigurationModel = new GameConfigurationModel(GameMode.Normal, new List<BoostType>(), default), ScoreWithLevelBonus = 50000 };
+			stats.BaseExperience = xp.CalculateXp(0); // the first game of a new player: 230
+			stats.GainedBonusExperience = xp.CalculateBonusXp();
+			stats.ObtainedCoins = CoinsCalculator.CalculateCoins(stats.ScoreWithLevelBonus, _player.AverageScore);
+			_player.ExecuteTransaction(new EndOfRoundTransaction(stats));
+
+			Assert.Equal(65, _player.Coins.Amount);
+			Assert.Equal(930, _player.Experience);
+			Assert.Equal(4, _player.Level); // 810 XP reach level 4, worth 1 gold
+			Assert.Equal(1, _player.Gold.Amount);
+			Assert.Equal(50000, _player.WeekHighscore);
+		}
+
+		[Fact]
+		public void AGameStateMergeFromTheServerUpdatesThePlayer()
+		{
+			StartApplication();
+			Run(_factory.Get<StartOfRoundUpdateCommand>().ExecuteAsync(TournamentMode.Weekly, new List<BoostType>()));
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Coins, 100)); // a local change the server never got
+			Assert.Equal(0, _player.GamesCount);
+
+			var setup = _factory.Get<GameSetupUpdateCommand>();
+			Run(setup.ExecuteAsync());
+			Assert.True(setup.Successful);
+			Assert.Equal(1, _player.GamesCount); // counted by the server only
+			Assert.Equal(4, _player.Lives.Amount);
+			Assert.Equal(0, _player.Coins.Amount); // the server's state wins
+			Assert.Equal(1, _player.Level);
+			Assert.InRange((_player.DateTimeOfNewLife.Value - DateTime.UtcNow).TotalSeconds, 480, 490); // 483 s when the server gives none, +3
+		}
+
+		[Fact]
+		public void ABoostBoughtOfflineIsKeptAndMergedWhenBackOnline()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateResourcesTransaction(RewardType.Gold, 15));
+			UnityEngine.Application.internetReachability = NetworkReachability.NotReachable;
+			try
+			{
+				var boost = _factory.Get<BuyBoostAsyncCommand>();
+				Run(boost.BuyBoost(TournamentMode.Weekly, BoostType.BaseType.SuperCube));
+				Assert.False(boost.Successful); // folded into the game-state merge
+				Assert.Equal(0, _player.Gold.Amount);
+				Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount);
+			}
+			finally
+			{
+				UnityEngine.Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+			var backend = (Backend)_injector.Get<IBackend>();
+			Assert.Equal(1, backend.QueueCount); // one game-state merge call
+			Assert.True(PlayerLoop.RunUntil(() => backend.QueueCount == 0, 900)); // retried every 5 s
+			Run(_factory.Get<GameSetupUpdateCommand>().ExecuteAsync());
+			Assert.Equal(1, _player.GetBoost(BoostType.BaseType.SuperCube).Amount); // the server has it too
+			Assert.Equal(0, _player.Gold.Amount);
+		}
+
+		[Fact]
+		public void ARoundStartWithoutLivesOrBoostsTakesNothingBelowZero()
+		{
+			StartApplication();
+			_player.ExecuteTransaction(new UpdateFromGameStateTransaction(new UpdateFromGameStateTransaction.GameState { Lives = 0 }, "test"));
+			_player.ExecuteTransaction(new StartOfRoundTransaction(new List<BoostType> { BoostType.MysticBomb() }, true));
+			Assert.Equal(0, _player.Lives.Amount);
+			Assert.Equal(0, _player.GetBoost(BoostType.BaseType.MysticBomb).Amount);
 		}
 	}
 }
