@@ -6,6 +6,10 @@ using Alsanor.DiamondDash.CoreGame.Ingame;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.Flow;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Score;
 using Alsanor.DiamondDash.CoreGame.Ingame.Utils;
+using Alsanor.DiamondDash.CoreGame.Ingame.Boosts;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts;
+using Alsanor.DiamondDash.CoreGame.Ingame.Gems;
+using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.Missions.Core;
@@ -22,6 +26,8 @@ namespace Tests
 	public class BoardTests : PlayerTest
 	{
 		private Grid grid;
+
+		private GameConfigurationModel configuration = GameScenario.CreateBasicGameConfiguration();
 
 		/// <summary>
 		/// Joins the engine as the Ingame scene does: the scene's BoardView, the menu-side services the
@@ -49,7 +55,7 @@ namespace Tests
 			PuzzleCore.Injector.Get<MetagameIngameInjectionProxy>().Injector = meta;
 
 			var config = PuzzleCore.Injector.Get<LevelConfigModel>();
-			config.ConfigureWithGameConfiguration(GameScenario.CreateBasicGameConfiguration());
+			config.ConfigureWithGameConfiguration(configuration);
 			var score = PuzzleCore.Injector.Get<ScoreSystem>();
 			score.GenerateBalanceData(config.BalanceData);
 			score.Configure(true, config.MetagameConfiguration.Mode);
@@ -133,6 +139,34 @@ namespace Tests
 			Assert.Same(stay, grid.items[2, 2]);
 			Assert.Same(above, grid.items[1, 0]); // fell into the freed cell
 			Assert.DoesNotContain(grid.items[0, 2], group); // new gems spawned on top
+		}
+	
+		[Fact]
+		public void MysticBombOnATappedGroupRemovesTheGemsAroundIt()
+		{
+			configuration = new GameConfigurationModel(GameMode.Normal, new List<BoostType> { BoostType.MysticBomb() }, IngameDiamondTypes.None);
+			var prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			var collection = prefabs.AddComponent<PrefabCollection>();
+			typeof(PrefabCollection).GetField("_availablePrefabs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(collection, new[] { new PrefabCollection.PrefabKeyValue { Key = "MysticBombBoostIcon", Prefab = new GameObject("MysticBombBoostIcon") } });
+			prefabs.SetActive(true);
+			Run(Start("o1|o2|o3|o4", "o2|o3|o4|o5", "o1|o1|o1|o4", "o3|o4|o5|o3"));
+			Play();
+			PlayerLoop.Run(2);
+			var gems = PuzzleCore.Injector.Get<GemSystem>();
+			gems.GetOrCreateGemGroups();
+			GemGroup group;
+			Assert.True(gems.IsPartOfGemGroup(grid.items[0, 1], out group));
+			var handler = PuzzleCore.Injector.Get<BoostHandler>();
+			Assert.True(handler.SpawnBoost(PuzzleCore.Injector.Get<BoostSystem>().GetBoostByBaseType(BoostType.BaseType.MysticBomb), group));
+			var hit = new[] { grid.items[0, 2], grid.items[1, 2], grid.items[2, 2], grid.items[0, 0], grid.items[1, 0], grid.items[2, 0], grid.items[3, 1] };
+			var spared = new[] { grid.items[3, 2], grid.items[3, 0], grid.items[0, 3] };
+			Tap(1, 1);
+			PlayerLoop.Run(3);
+			var onBoard = grid.items.Cast<Entity>().ToList();
+			Assert.All(hit.Concat(group.Items), e => Assert.DoesNotContain(e, onBoard));
+			Assert.All(spared, e => Assert.Contains(e, onBoard));
 		}
 	}
 }
