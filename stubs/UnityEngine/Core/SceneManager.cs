@@ -1,12 +1,9 @@
 // Stand-in for UnityEngine.SceneManagement: loading a scene creates one GameObject holding the scene's root component (the type named
-// name + "Root", else name), with each null serialized reference of a UnityEngine.Object type filled by a blank object of the field's type; what a
-// scene holds beyond that (page lists, button lists, settings assets) stands in Resources/Scenes/<name>.json, the root's serialized fields by name.
+// name + "Root", else name), with each null serialized reference of a UnityEngine.Object type filled by a blank object of the field's type.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using System.Reflection;
 
 namespace UnityEngine.SceneManagement
@@ -160,8 +157,6 @@ namespace UnityEngine.SceneManagement
 				root.SetActive(false);
 				Component component = root.AddComponent(rootType);
 				FillReferences(component, root);
-				string sceneFile = Path.Combine(Resources.Folder, "Scenes", sceneName + ".json");
-				if (File.Exists(sceneFile)) Apply(component, JObject.Parse(File.ReadAllText(sceneFile)), root);
 				root.SetActive(true);
 			}
 			if (mode == LoadSceneMode.Additive) _active = previous.handle == 0 ? scene : previous;
@@ -245,47 +240,6 @@ namespace UnityEngine.SceneManagement
 			var asset = (Object)Activator.CreateInstance(type);
 			asset.name = name;
 			return asset;
-		}
-
-		/// <summary>Sets the serialized fields a scene file names: a list of objects makes one blank object a field (a GameObject's "components"
-		/// are added by type name), an object sets the fields of the object the field holds, any other value is the field's value.</summary>
-		private static void Apply(object target, JObject values, GameObject root)
-		{
-			foreach (JProperty p in values.Properties())
-			{
-				if (p.Name == "components") continue;
-				FieldInfo f = null;
-				for (Type t = target.GetType(); t != null && f == null; t = t.BaseType) f = t.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f == null) Debug.LogWarning("Scene file: no field " + p.Name + " on " + target.GetType().Name);
-				else f.SetValue(target, Value(f.FieldType, f.GetValue(target), p.Value, p.Name, root));
-			}
-		}
-
-		private static object Value(Type type, object current, JToken token, string name, GameObject root)
-		{
-			Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-			if (element != null && typeof(Object).IsAssignableFrom(element) && token is JArray items)
-			{
-				var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-				for (int i = 0; i < items.Count; i++) list.Add(Value(element, null, items[i], name + i, root));
-				if (!type.IsArray) return list;
-				Array array = Array.CreateInstance(element, list.Count);
-				list.CopyTo(array, 0);
-				return array;
-			}
-			if (typeof(Object).IsAssignableFrom(type) && token is JObject fields)
-			{
-				object target = (Object)current != null ? current : Blank(type, name, root, 2);
-				GameObject go = target as GameObject;
-				foreach (JToken typeName in fields["components"] as JArray ?? new JArray())
-				{
-					Component c = go.AddComponent(Scripts().First(t => t.Name == (string)typeName));
-					FillReferences(c, go, 2);
-				}
-				Apply(target, fields, root);
-				return target;
-			}
-			return token.ToObject(type);
 		}
 
 		internal static void Reset()
