@@ -168,5 +168,22 @@ namespace Tests
 			Assert.All(hit.Concat(group.Items), e => Assert.DoesNotContain(e, onBoard));
 			Assert.All(spared, e => Assert.Contains(e, onBoard));
 		}
+	
+		[Fact]
+		public void WithNoGroupLeftOneGemIsRecolouredIntoAGroup()
+		{
+			Run(Start("o1|o2|o3|o4", "o3|o4|o1|o2", "o1|o2|o3|o4", "o1|o4|o5|o2"));
+			foreach (var e in grid.items.Cast<Entity>().Where(e => e != null))
+			{
+				e.view = new GameObject("Gem").AddComponent<EntityView>(); // the views ViewFactory gives gems in the scene
+				e.view.entity = e;
+			}
+			var before = grid.items.Cast<Entity>().ToList();
+			Play();
+			var gems = PuzzleCore.Injector.Get<GemSystem>();
+			Assert.True(PlayerLoop.RunUntil(() => gems.AssembleGemGroup(grid.items[0, 0]).Size() >= 3, 10));
+			Assert.Equal(before, grid.items.Cast<Entity>().ToList()); // recoloured in place
+			Assert.Contains(EntityColor.Red, new[] { grid.items[1, 0].color, grid.items[1, 1].color, grid.items[0, 2].color });
+		}
 	}
 }
