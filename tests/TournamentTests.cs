@@ -17,6 +17,9 @@ using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Utils.Coroutines;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services;
+using Alsanor.DiamondDash.Services.Achievements;
+using Alsanor.DiamondDash.Services.Social.Facebook;
+using Alsanor.DiamondDash.Commands.TeamBattle;
 using Alsanor.DiamondDash.TrackingCalls;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,9 +40,11 @@ namespace Tests
 			[Inject] public TeamBattleConfiguration TbConfiguration;
 			[Inject] public TeamBattleModel Tb;
 			[Inject] public TournamentTracking Tracking;
+			[Inject] public IFacebookManager Facebook;
+			[Inject] public IAchievementManager Achievements;
 		}
 
-		/// <summary>Starts the application against the server stand-in, then initializes the subsystems the tournaments stand on, in the start command's order, and takes the game state from the server.</summary>
+		/// <summary>Starts the application against the server stand-in. Its start command stops yet at the missions settings (not in Resources), so the subsystems the tournaments stand on are then initialized here in that command's order, and the game state is taken from the server.</summary>
 		private Game Start()
 		{
 			UseServerStandIn();
@@ -54,6 +59,7 @@ namespace Tests
 			game.Gt.Initialize();
 			game.TbConfiguration.Initialize();
 			game.Tb.Initialize();
+			game.Achievements.Initialize();
 			game.Tracking.Initialize();
 			game.Features.Initialize();
 			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run());
@@ -96,7 +102,7 @@ namespace Tests
 		{
 			Game game = Start();
 			Assert.Equal(GlobalTournamentModel.GtState.NeedsQualification, game.Gt.GetState());
-			Run(game, Then(Wait(game.Gt.RequestQualification(900)), () => { }));
+			Run(game, Wait(game.Gt.RequestQualification(900)));
 			Assert.Equal(GlobalTournamentModel.GtState.Active, game.Gt.GetState());
 			Assert.Equal(GlobalTournamentLeague.Bronze, game.Gt.League);
 			Assert.Equal(900, game.Gt.MainPlayerGtModel.BackendUserData.Score);
@@ -106,6 +112,25 @@ namespace Tests
 			Assert.True(eor.Successful);
 			Assert.Equal(1500, game.Gt.MainPlayerGtModel.BackendUserData.Score);
 			Assert.Equal(1, game.Gt.GetMainPlayerRank());
+		}
+
+		[Fact]
+		public void TeamBattleSetupThenTheRoundEntersTheBattleAndAddsToTheTeamScore()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Facebook.Login()));
+			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
+			int score = game.Tb.GetTeam(TeamBattleTeam.Color.Blue).GetScore() + 2000;
+
+			IngameStatisticsModel round = Round(TournamentMode.TeamBattle, score);
+			round.ScoreWithTBCharmAndTeamBonus = score;
+			var eor = game.Factory.Get<TbEndOfRoundUpdateCommand>();
+			Run(game, eor.Run(round));
+			Assert.True(eor.Successful);
+			Assert.Equal(TeamBattleModel.State.Active, game.Tb.GetState());
+			Assert.Equal(TeamBattleTeam.Color.Blue, game.Tb.GetMainPlayerTeamColor());
+			Assert.Equal(score, game.Tb.GetTeam(TeamBattleTeam.Color.Blue).GetScore());
+			Assert.Equal(1, game.Tb.GetMainPlayerRank());
 		}
 
 		private static IEnumerator Wait(Coroutine coroutine)

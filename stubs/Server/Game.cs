@@ -1,4 +1,5 @@
-// Stand-in for the game's server logic: one in-memory game state per user (plain defaults), changed by what each call reports; purchase confirmations are always refused.
+// Stand-in for the game's server logic: one game state per user (plain defaults), changed by what each call reports, kept in a file when one is named
+// (as a server keeps its players across the game's restarts); purchase confirmations are always refused.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -21,6 +22,7 @@ namespace BackendServer
 		public int GtScore;
 		public string TbBattleId;
 		public int TbScore;
+		public int TbRounds;
 		public long TermsVersion;
 		public readonly Dictionary<string, int> Boosts = new Dictionary<string, int> { { "bomb", 0 }, { "time", 0 }, { "color", 0 }, { "hole", 0 }, { "sort", 0 } };
 
@@ -59,6 +61,24 @@ namespace BackendServer
 	{
 		private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
 		private readonly object _lock = new object();
+		private static readonly System.Text.Json.JsonSerializerOptions StateFormat = new System.Text.Json.JsonSerializerOptions { IncludeFields = true, PreferredObjectCreationHandling = System.Text.Json.Serialization.JsonObjectCreationHandling.Populate };
+
+		/// <summary>The file the players are kept in across restarts (none: in memory only).</summary>
+		public static string StatePath;
+
+		public Game()
+		{
+			if (StatePath != null && System.IO.File.Exists(StatePath))
+			{
+				_players = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Player>>(System.IO.File.ReadAllText(StatePath), StateFormat);
+			}
+		}
+
+		public void Save()
+		{
+			if (StatePath == null) return;
+			lock (_lock) System.IO.File.WriteAllText(StatePath, System.Text.Json.JsonSerializer.Serialize(_players, StateFormat));
+		}
 
 		private Player PlayerOf(string id)
 		{
@@ -166,14 +186,17 @@ namespace BackendServer
 					case "/tb/eor":
 						EndOfRound(player, body);
 						if (Json.Str(body, "battle_id") != null) player.TbBattleId = Json.Str(body, "battle_id");
+						// A qualification round (no battle id) enters the player into this week's battle.
+						if (player.TbBattleId == null) player.TbBattleId = "battle-" + System.Globalization.ISOWeek.GetWeekOfYear(DateTime.UtcNow);
 						player.TbScore = Math.Max(player.TbScore, Json.Int(body, "total_score"));
-						return Ok(new JsonObject { ["battle_id"] = player.TbBattleId, ["remaining_time"] = SecondsToWeekEnd(), ["users"] = new JsonObject() });
+						player.TbRounds++;
+						return Ok(new JsonObject { ["battle_id"] = player.TbBattleId, ["remaining_time"] = SecondsToWeekEnd(), ["users"] = Teams(userId, player) });
 					case "/tb/setup":
 						return Ok(new JsonObject
 						{
 							["battle_id"] = player.TbBattleId,
 							["remaining_time"] = SecondsToWeekEnd(),
-							["users"] = new JsonObject(),
+							["users"] = Teams(userId, player),
 							["reward"] = false,
 							["played_today"] = false
 						});
@@ -208,7 +231,8 @@ namespace BackendServer
 					case "/requests/prepare":
 					{
 						var recipients = Json.Copy(body?["recipients"]) ?? new JsonArray();
-						string digest = Digest(Json.Str(body, "request_action") + ":" + recipients.ToJsonString() + ":" + userId);
+						// The digest is the request's data as the client reads it: action:item:amount:timestamp:signature.
+						string digest = Json.Str(body, "request_action") + ":lives:1:" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ":" + Digest(Json.Str(body, "request_action") + ":" + recipients.ToJsonString() + ":" + userId);
 						return Ok(new JsonArray(new JsonObject { ["digest"] = digest, ["recipients"] = recipients }));
 					}
 					case "/requests/accept":
@@ -290,6 +314,14 @@ namespace BackendServer
 						return new Response(404, Json.Error("unknown path " + request.Path));
 				}
 			}
+		}
+
+		/// <summary>The battle's teams as the team battle calls read them: the player alone in the blue team once entered.</summary>
+		private static JsonObject Teams(string userId, Player player)
+		{
+			if (player.TbBattleId == null) return new JsonObject();
+			var user = new JsonObject { ["user_id"] = userId, ["score"] = player.TbScore, ["round_count"] = player.TbRounds, ["boost_count"] = 0, ["daily_count"] = player.TbRounds > 0 ? 1 : 0 };
+			return new JsonObject { ["blue"] = new JsonArray(user), ["red"] = new JsonArray() };
 		}
 
 		private static JsonObject Wheel()
