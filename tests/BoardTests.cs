@@ -27,6 +27,8 @@ namespace Tests
 	{
 		private Grid grid;
 
+		private List<SpawningSet.Entry> spawnEntries;
+
 		private GameConfigurationModel configuration = GameScenario.CreateBasicGameConfiguration();
 
 		/// <summary>
@@ -60,7 +62,7 @@ namespace Tests
 			score.GenerateBalanceData(config.BalanceData);
 			score.Configure(true, config.MetagameConfiguration.Mode);
 
-			var entries = config.EnabledGemColors.Where(c => c.Value).Select(c => new SpawningSet.Entry
+			var entries = spawnEntries ?? config.EnabledGemColors.Where(c => c.Value).Select(c => new SpawningSet.Entry
 				{ definition = "o", configuration = ((int)c.Key).ToString(), weight = 10, min = 0, max = -1 }).ToList();
 			var level = new Level
 			{
@@ -184,6 +186,33 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => gems.AssembleGemGroup(grid.items[0, 0]).Size() >= 3, 10));
 			Assert.Equal(before, grid.items.Cast<Entity>().ToList()); // recoloured in place
 			Assert.Contains(EntityColor.Red, new[] { grid.items[1, 0].color, grid.items[1, 1].color, grid.items[0, 2].color });
+		}
+	
+		[Fact]
+		public void TappedPairIsNoGroupAndStays()
+		{
+			Run(Start("o1|o2|o3|o5|o4", "o3|o2|o1|o5|o4", "o1|o1|o2|o5|o4"));
+			Play();
+			var before = grid.items.Cast<Entity>().ToList();
+			Tap(0, 0);
+			PlayerLoop.Run(30);
+			Assert.Equal(before, grid.items.Cast<Entity>().ToList());
+		}
+
+		[Fact]
+		public void RefillSpawnsOnlyColoursWithWeight()
+		{
+			spawnEntries = new List<SpawningSet.Entry>
+			{
+				new SpawningSet.Entry { definition = "o", configuration = "3", weight = 0, min = 0, max = -1 },
+				new SpawningSet.Entry { definition = "o", configuration = "4", weight = 10, min = 0, max = -1 },
+			};
+			Run(Start("o1|o2|o3", "o1|o3|o2", "o1|o2|o3"));
+			Play();
+			Tap(0, 0);
+			PlayerLoop.Run(2);
+			Assert.True(PlayerLoop.RunUntil(Settled, 600));
+			Assert.All(Enumerable.Range(0, 3), y => Assert.Equal(EntityColor.Yellow, grid.items[0, y].color)); // the emptied column is all new
 		}
 	}
 }
