@@ -22,7 +22,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Effects
 
 			_teamBattleIntro.SetActive(false);
 			// Tournaments get the Ready-Go texts. Every other mode shows the team battle intro.
-			if(_config.MetagameConfiguration.TournamentMode == TournamentMode.DailyTournament ||
+			if(_config.MetagameConfiguration.TournamentMode == TournamentMode.Weekly ||
 				_config.MetagameConfiguration.TournamentMode == TournamentMode.GlobalTournament )
 			{
 				yield return RunReadyGo();
