@@ -12,7 +12,10 @@ using Alsanor.DiamondDash.Commands;
 using Alsanor.DiamondDash.CoreGame;
 using Alsanor.DiamondDash.CoreGame.Ingame;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.Flow;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.ObjectiveSystem;
 using Alsanor.DiamondDash.CoreGame.MainMenu;
+using Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult;
+using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
@@ -27,6 +30,7 @@ namespace Tests
 {
 	public class IngameTests : PlayerTest
 	{
+		private Alsanor.DiamondDash.Foundation.Injection.Injector _app;
 		private CommandFactory _factory;
 
 		// What the Ingame scene holds: its keyed prefabs ("Type:key,key" as the PrefabLoader callers ask for them) and the views that register themselves.
@@ -81,7 +85,13 @@ namespace Tests
 			store.SetActive(false);
 			var list = Prefabs.Split(' ').Select(e => e.Split(':')).SelectMany(e => e[1].Split(',').Select(key => new PrefabCollection.PrefabKeyValue { Key = key, Prefab = Blank(e[0], key, store.transform).gameObject }));
 			typeof(PrefabCollection).GetField("_availablePrefabs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(holder.AddComponent<PrefabCollection>(), list.ToArray());
+			// The loader's cache and the static proxies hold the prefabs of an earlier test's scene.
 			((System.Collections.IDictionary)typeof(PrefabLoader).GetField("pool", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			foreach (var f in typeof(PrefabLoader).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)).Where(f => typeof(IProxy).IsAssignableFrom(f.FieldType)))
+			{
+				var proxy = (IProxy)f.GetValue(null);
+				if (PrefabCollection.Instance.HasKey(proxy.assetId)) proxy.SetAsset(PrefabCollection.ObjectByKey(proxy.assetId).GetComponent(proxy.type));
+			}
 			PuzzleCore.AssetLoader.LoadLater<EntityView>("Entities/Spawner").SetAsset((EntityView)Blank("EntityView", "Spawner", store.transform)); // a Resources prefab
 			foreach (var view in Views) Blank(view, view, null);
 		}
@@ -93,11 +103,13 @@ namespace Tests
 			PlayerPrefs.SetString("ddu_MainPlayerData", "{\"Data\":\"{\\\"_level\\\":3,\\\"_experience\\\":2000}\",\"FormatVersion\":1}");
 			UseServerStandIn();
 			PrefabLoader.loadProxiesImmediately = true;
+			PuzzleCore.Injector.ClearAll();
 			SceneManager.sceneLoaded -= BuildScene;
 			SceneManager.sceneLoaded += BuildScene;
 			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
 			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<MainMenuRoot>(), 1200));
-			_factory = (CommandFactory)typeof(Alsanor.DiamondDash.Application).GetField("_commandFactory", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<Alsanor.DiamondDash.Application>());
+			_app = ((ApplicationContext)typeof(Alsanor.DiamondDash.Application).GetField("_context", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<Alsanor.DiamondDash.Application>())).Injector;
+			_factory = _app.Get<CommandFactory>();
 			var config = _factory.Get<CreateGameConfigurationCommand>().Execute(TournamentMode.Weekly, boosts.ToList(), false);
 			_factory.Get<LoadIngameAsyncCommand>().ExecuteAsync(config);
 			Assert.True(PlayerLoop.RunUntil(() => PuzzleCore.Injector.Has<DiamondDashFlow>() && PuzzleCore.Injector.Get<DiamondDashFlow>().IsPlaying, 1200));
@@ -129,6 +141,22 @@ namespace Tests
 
 			Assert.All(group.Items, e => Assert.DoesNotContain(e, Get<PuzzleCore.Grid>().items.Cast<Entity>()));
 			Assert.Equal(expected, score.Score);
+		}
+
+		[Fact]
+		public void RoundEndsWhenItsTimeRunsOutAndTheEndOfRoundCallAndScoreResultFollow()
+		{
+			StartRound();
+			var group = Get<GemSystem>().GetOrCreateGemGroups().Values.First();
+			Tap(group.Items[0]);
+			PlayerLoop.Run(3);
+			int score = Get<ScoreSystem>().Score;
+			var time = Get<TimeBasedObjectiveSystem>();
+			Assert.False(PlayerLoop.RunUntil(() => time.Time.CountdownAndBonusTimeInSeconds <= 0, 60 * 30)); // still playing half a minute on
+
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<ScoreResultCommonRoot>(), 60 * 90));
+			Assert.True(PlayerLoop.RunUntil(() => _app.Get<IMainPlayer>().WeekHighscore > 0, 600));
+			Assert.Equal(score, _app.Get<IMainPlayer>().WeekHighscore); // the server stand-in's answer to the end-of-round call
 		}
 
 		// The portrait set of DefaultBalanceDataGenerator.

@@ -62,6 +62,7 @@ namespace UnityEngine
 						PlayerLoop.Report(e);
 						return;
 					}
+					if (Finished) return; // stopped by its own step
 					if (!moved)
 					{
 						_stack.Pop();
