@@ -33,7 +33,7 @@ namespace Player
 				return _exceptions == 0 && reached ? 0 : 1;
 			}
 
-			Console.WriteLine("commands: frames N | tap Root._field | scenes | quit");
+			Console.WriteLine("commands: frames N | tap Root._field | tap Root.Method [args] | scenes | quit");
 			string line;
 			while (!UnityEngine.Application.QuitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -100,7 +100,7 @@ namespace Player
 				if (method != null)
 				{
 					ParameterInfo[] parameters = method.GetParameters();
-					try { method.Invoke(value, arguments.Select((a, i) => parameters[i].ParameterType.IsEnum ? Enum.Parse(parameters[i].ParameterType, a) : Convert.ChangeType(a, parameters[i].ParameterType)).ToArray()); }
+					try { method.Invoke(value, arguments.Select((a, i) => Argument(a, parameters[i].ParameterType)).ToArray()); }
 					catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 					return;
 				}
@@ -118,6 +118,13 @@ namespace Player
 				return;
 			}
 			onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
+		}
+
+		/// <summary>A typed argument: a number, a name of an enum value, "true"/"false"; for a nullable parameter, its value type.</summary>
+		private static object Argument(string text, Type type)
+		{
+			type = Nullable.GetUnderlyingType(type) ?? type;
+			return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type);
 		}
 
 		private static void PrintScenes()
