@@ -42,12 +42,14 @@ namespace Tests
 			[Inject] public TournamentTracking Tracking;
 			[Inject] public IFacebookManager Facebook;
 			[Inject] public IAchievementManager Achievements;
+			[Inject] public Alsanor.DiamondDash.Backend.IBackend Backend;
 		}
 
 		/// <summary>Starts the application against the server stand-in. Its start command stops yet at the missions settings (not in Resources), so the subsystems the tournaments stand on are then initialized here in that command's order, and the game state is taken from the server.</summary>
 		private Game Start()
 		{
 			UseServerStandIn();
+			PlayerPrefs.SetString("ddu_device_id", Guid.NewGuid().ToString("N")); // a server player of its own
 			PlayerLoop.ThrowExceptions = false;
 			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
 			PlayerLoop.Run(120);
@@ -131,6 +133,70 @@ namespace Tests
 			Assert.Equal(TeamBattleTeam.Color.Blue, game.Tb.GetMainPlayerTeamColor());
 			Assert.Equal(score, game.Tb.GetTeam(TeamBattleTeam.Color.Blue).GetScore());
 			Assert.Equal(1, game.Tb.GetMainPlayerRank());
+		}
+
+		[Fact]
+		public void WeeklyFriendsScoresAreRankedWithThePlayers()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Facebook.Login()));
+			int friendScore = game.MainPlayer.WeekHighscore + 500;
+			ReportRound("100000000000002", friendScore); // the friend who plays, from the friend's own device
+			Run(game, game.Factory.Get<SynchronizeBackendAsyncCommand>().Run(true)); // as after the login: the friends, then the tournaments
+			var ranked = game.Wt.GetAllSortedPlayerModels();
+			Assert.Equal(new[] { friendScore, game.MainPlayer.WeekHighscore }, ranked.Select(p => p.BackendPlayerData.WeekHighscore));
+			Assert.Equal(new[] { 1, 2 }, ranked.Select(p => p.Rank));
+			Assert.Equal(2, game.Wt.GetMainPlayerRank());
+		}
+
+		[Fact]
+		public void GlobalEndOfTournamentPromotesAndGrantsThePlaceRewards()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Gt.RequestQualification(900)));
+			int gold = game.MainPlayer.Gold.Amount;
+			BackendServer.Program.Current.EndWeek(game.Backend.GetUserId());
+			Run(game, Wait(game.Gt.RefreshModelFromBackend()));
+			Assert.Equal(GlobalTournamentModel.GtState.TournamentEndedShowResults, game.Gt.GetState());
+			Assert.Equal(GlobalTournamentModel.Result.Promoted, game.Gt.GetEndOfTournamentResultStatus());
+			Assert.Equal(GlobalTournamentLeague.Silver, game.Gt.League);
+
+			var rewards = game.Gt.GetAndResetTournamendResults(out List<Alsanor.DiamondDash.Backend.Calls.GlobalTournament.GlobalTournamentSetupCall.BackendResponse.Reward> won);
+			Assert.Equal(GlobalTournamentLeague.Bronze, rewards.PreviousLeague);
+			Assert.Equal(30, won.Single(r => r.Type == GlobalTournamentReward.Gold).Amount);
+			Assert.Equal(GlobalTournamentModel.GtState.Active, game.Gt.GetState());
+			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run());
+			Assert.Equal(gold + 30, game.MainPlayer.Gold.Amount);
+		}
+
+		[Fact]
+		public void TeamBattleClaimGrantsTheJackpotToTheWinners()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Facebook.Login()));
+			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
+			var eor = game.Factory.Get<TbEndOfRoundUpdateCommand>();
+			Run(game, eor.Run(Round(TournamentMode.TeamBattle, 5000)));
+			TeamBattleJackpot jackpot = game.Tb.CalculateTotalJackpot();
+			int gold = game.MainPlayer.Gold.Amount, coins = game.MainPlayer.Coins.Amount;
+
+			BackendServer.Program.Current.EndWeek(game.Backend.GetUserId());
+			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
+			Assert.Equal(TeamBattleModel.State.TournamentWonShowResults, game.Tb.GetState());
+			TeamBattleTournamentResults results = game.Tb.ApplyTournamentResultsAndReset();
+			Assert.True(results.HasMainPlayerWon);
+			Assert.Equal(gold + jackpot.Gold, game.MainPlayer.Gold.Amount);
+			Assert.Equal(coins + jackpot.Coins, game.MainPlayer.Coins.Amount);
+			Assert.Equal(TeamBattleModel.State.NeedsQualification, game.Tb.GetState());
+		}
+
+		private static void ReportRound(string userId, int score)
+		{
+			using (var http = new System.Net.Http.HttpClient())
+			{
+				var body = new System.Net.Http.StringContent("{\"user_id\":\"" + userId + "\",\"score\":" + score + "}");
+				http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/game/eor", body).Result.EnsureSuccessStatusCode();
+			}
 		}
 
 		private static IEnumerator Wait(Coroutine coroutine)

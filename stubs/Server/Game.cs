@@ -23,6 +23,13 @@ namespace BackendServer
 		public string TbBattleId;
 		public int TbScore;
 		public int TbRounds;
+		public string GtLeague;
+		public string GtResultsLeague;
+		public int? GtResultsRanking;
+		public bool GtEnded;
+		public bool TbEnded;
+		public int TbRewardGold;
+		public int TbRewardCoins;
 		public long TermsVersion;
 		public readonly Dictionary<string, int> Boosts = new Dictionary<string, int> { { "bomb", 0 }, { "time", 0 }, { "color", 0 }, { "hole", 0 }, { "sort", 0 } };
 
@@ -195,13 +202,24 @@ namespace BackendServer
 						return Ok(new JsonObject
 						{
 							["battle_id"] = player.TbBattleId,
-							["remaining_time"] = SecondsToWeekEnd(),
+							["remaining_time"] = player.TbEnded ? -1 : SecondsToWeekEnd(),
 							["users"] = Teams(userId, player),
-							["reward"] = false,
+							["reward"] = player.TbEnded,
 							["played_today"] = false
 						});
 					case "/tb/claim":
-						return Ok(new JsonObject { ["reward"] = new JsonObject() });
+					{
+						// The ended battle's jackpot goes to its winners; the player then waits for the next battle.
+						var reward = new JsonObject();
+						if (player.TbEnded && player.TbRewardGold > 0) reward = new JsonObject { ["gold"] = player.TbRewardGold, ["coins"] = player.TbRewardCoins };
+						if (player.TbEnded)
+						{
+							player.TbEnded = false;
+							player.TbBattleId = null;
+							player.TbScore = player.TbRounds = player.TbRewardGold = player.TbRewardCoins = 0;
+						}
+						return Ok(new JsonObject { ["reward"] = reward });
+					}
 					case "/game/buy_boost":
 						player.AddBoost(Json.Str(body, "item_type"), 1);
 						return Ok(Wrap(player.GameState()));
@@ -262,19 +280,28 @@ namespace BackendServer
 					{
 						bool placeMe = Json.Bool(body, "place_me");
 						if (body?["qualification_score"] != null) player.GtScore = Math.Max(player.GtScore, Json.Int(body, "qualification_score"));
+						// Placement enters a new player into bronze and ends an ended tournament's wait; its results are handed out once, with it.
+						if (placeMe && player.GtLeague == null) player.GtLeague = "bronze";
+						JsonObject results = player.GtResultsRanking == null ? null : new JsonObject { ["previous_league_id"] = player.GtResultsLeague + "-" + userId, ["previous_league"] = player.GtResultsLeague, ["previous_ranking"] = player.GtResultsRanking };
+						bool ended = player.GtEnded && !placeMe;
+						if (placeMe)
+						{
+							player.GtEnded = false;
+							player.GtResultsRanking = null;
+						}
 						return Ok(new JsonObject
 						{
 							["country"] = null,
 							["profile_image"] = "default",
 							["score"] = player.GtScore,
-							["league_id"] = null,
-							["league"] = placeMe ? "bronze" : null,
-							["highest_league"] = null,
-							["tournament_ended"] = false,
+							["league_id"] = player.GtLeague == null ? null : player.GtLeague + "-" + userId,
+							["league"] = player.GtLeague,
+							["highest_league"] = player.GtLeague,
+							["tournament_ended"] = ended,
 							["expired"] = false,
 							["seconds_to_gt_end"] = SecondsToWeekEnd(),
-							["reward_config"] = new JsonObject(),
-							["tournament_results"] = null,
+							["reward_config"] = GtRewardConfig(),
+							["tournament_results"] = results,
 							["opponents"] = new JsonObject()
 						});
 					}
@@ -314,6 +341,72 @@ namespace BackendServer
 						return new Response(404, Json.Error("unknown path " + request.Path));
 				}
 			}
+		}
+
+		private static readonly string[] Leagues = { "bronze", "silver", "gold", "platinum", "diamond" };
+
+		/// <summary>Per league, the rewards of the first three places (plain defaults: more in higher leagues and places).</summary>
+		private static JsonObject GtRewardConfig()
+		{
+			var config = new JsonObject();
+			for (int league = 0; league < Leagues.Length; league++)
+			{
+				var places = new JsonArray();
+				for (int place = 0; place < 3; place++)
+				{
+					int gold = (league + 1) * (3 - place) * 10;
+					places.Add(new JsonArray(new JsonObject { ["type"] = "gold", ["amount"] = gold }, new JsonObject { ["type"] = "coins", ["amount"] = gold * 10 }));
+				}
+				config[Leagues[league]] = places;
+			}
+			return config;
+		}
+
+		/// <summary>Ends this week's tournaments for a user, as the server does when their time runs out. Global tournament: each league group (the player alone) is ranked by score;
+		/// places 1-5 move up a league, 20 and below down, and the places' rewards are granted. Team battle: the battle ends, the winning team shares the jackpot.</summary>
+		public void EndWeek(string userId)
+		{
+			lock (_lock)
+			{
+				{
+					Player player = PlayerOf(userId);
+					if (player.GtLeague != null)
+					{
+						int ranking = 1;
+						int league = Array.IndexOf(Leagues, player.GtLeague);
+						if (GtRewardConfig()[player.GtLeague] is JsonArray places && ranking <= places.Count)
+						{
+							foreach (JsonNode reward in places[ranking - 1].AsArray())
+							{
+								if (Json.Str(reward, "type") == "gold") player.Gold += Json.Int(reward, "amount");
+								else if (Json.Str(reward, "type") == "coins") player.Coins += Json.Int(reward, "amount");
+								else player.AddBoost(Json.Str(reward, "type"), Json.Int(reward, "amount"));
+							}
+						}
+						player.GtResultsLeague = player.GtLeague;
+						player.GtResultsRanking = ranking;
+						player.GtLeague = Leagues[ranking <= 5 ? Math.Min(league + 1, Leagues.Length - 1) : ranking >= 20 ? Math.Max(league - 1, 0) : league];
+						player.GtEnded = true;
+						player.GtScore = 0;
+					}
+					if (player.TbBattleId != null && !player.TbEnded)
+					{
+						// The player is alone in the blue team, which wins against the empty red one: the jackpot is the base plus a share per charm level.
+						int levels = Level(player.TbRounds, 10, 25, 50) + Level(player.TbRounds > 0 ? 1 : 0, 1, 3, 5);
+						player.TbRewardGold = 100 + 2 * levels;
+						player.TbRewardCoins = 1000 + 20 * levels;
+						player.TbEnded = true;
+					}
+				}
+			}
+			Save();
+		}
+
+		private static int Level(int count, params int[] goals)
+		{
+			int level = 0;
+			while (level < goals.Length && count >= goals[level]) level++;
+			return level;
 		}
 
 		/// <summary>The battle's teams as the team battle calls read them: the player alone in the blue team once entered.</summary>

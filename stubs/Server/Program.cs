@@ -32,12 +32,16 @@ namespace BackendServer
 			return 0;
 		}
 
+		/// <summary>The game state of the server last started in this process (a test's handle to end the week).</summary>
+		public static Game Current;
+
 		/// <summary>Starts answering on 127.0.0.1 (port 0 takes a free one) in the background; returns the port.</summary>
 		public static int Listen(int port)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
 			var game = new Game();
+			Current = game;
 			X509Certificate2 certificate = Certificates.Create();
 			Task.Run(() =>
 			{
