@@ -9,7 +9,11 @@ using Alsanor.DiamondDash.Commands;
 using Alsanor.DiamondDash.Commands.GlobalTournament;
 using Alsanor.DiamondDash.Commands.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
+using Alsanor.DiamondDash.CoreGame.MainMenu;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments;
+using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.Foundation.Commands;
@@ -188,6 +192,43 @@ namespace Tests
 			Assert.Equal(gold + jackpot.Gold, game.MainPlayer.Gold.Amount);
 			Assert.Equal(coins + jackpot.Coins, game.MainPlayer.Coins.Amount);
 			Assert.Equal(TeamBattleModel.State.NeedsQualification, game.Tb.GetState());
+		}
+
+		[Theory]
+		[InlineData(TournamentMode.Weekly, typeof(WeeklyTournamentRoot))]
+		[InlineData(TournamentMode.GlobalTournament, typeof(GlobalTournamentRoot))]
+		[InlineData(TournamentMode.TeamBattle, typeof(TeamBattleRoot))]
+		public void EachTournamentPageOpensThroughTheShowCommand(TournamentMode mode, Type page)
+		{
+			Game game = Start();
+			OnLoaded<AllTournamentsRoot>(root =>
+			{
+				root.TournamentIcons = new List<Sprite> { new Sprite(), new Sprite(), new Sprite() }; // the three modes' icons and pages
+				for (int i = 0; i < 3; i++) Field<List<PageScene>>(root, "_pages").Add(new GameObject("Page" + i).AddComponent<PageScene>());
+			});
+			OnLoaded<GlobalTournamentRoot>(root => Field<Animation>(root, "_leagueAnimation").clip = new AnimationClip { name = "leagues", events = Enumerable.Range(0, 5).Select(i => new AnimationEvent { time = i }).ToArray() });
+			game.Runner.StartCoroutine(game.Factory.Get<ShowTournamentAsyncCommand>().Run(mode));
+			Assert.True(PlayerLoop.RunUntil(() => Alsanor.DiamondDash.Foundation.SceneRoot.SceneRoot.GetInstance(page) != null, 100000));
+		}
+
+		/// <summary>Supplies scene content the scene stand-in leaves blank, once the screen's scene is loaded.</summary>
+		private static void OnLoaded<T>(Action<T> fill) where T : MonoBehaviour
+		{
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				T root = UnityEngine.Object.FindObjectOfType<T>();
+				if (root != null && root.name != "filled") { fill(root); root.name = "filled"; }
+			};
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+			{
+				var field = type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+				if (field != null) return (T)field.GetValue(owner);
+			}
+			throw new MissingFieldException(name);
 		}
 
 		private static void ReportRound(string userId, int score)
