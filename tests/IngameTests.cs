@@ -34,7 +34,7 @@ namespace Tests
 		private CommandFactory _factory;
 
 		// What the Ingame scene holds: its keyed prefabs ("Type:key,key" as the PrefabLoader callers ask for them) and the views that register themselves.
-		private const string Prefabs = "EntityView:Gem OneTimeAnimationEffectView:GemExplosion,GemBombExplosionEffect,FiremodeExplosionEffect,LoveBurstDiamondExplosion,SuperNovaExplosionEffect "
+		private const string Prefabs = "EntityView:Gem BoostIconSpriteView:TimeBonusBoostIcon OneTimeAnimationEffectView:GemExplosion,GemBombExplosionEffect,FiremodeExplosionEffect,LoveBurstDiamondExplosion,SuperNovaExplosionEffect "
 			+ "FlyingComponentEffect:GoldDust,FrenzyCoin,ColorSplashBoostIconEffect ReadyGoIntroView+TextMeshProUGUI:IntroTexts OutroTextsView+TextMeshProUGUI:OutroTexts LastHurrayOutroView+TextMeshProUGUI:LastHurrayTexts "
 			+ "GemHighlightEffectView:GemHighlight,LuckyGemHighlight DDExplosionView:DDExplosion LuckyGlimmerPrologView:LuckyGemPrologFrame ShowAvailableGemSetView:ShowAvailableGemSet "
 			+ "BoostSpawnEffectView:BoostSpawnEffect TutorialPandaView:FirstTutorial GemSpriteView:TutorialGem SpriteAnim:LaserCollision LaserDiamondCenterEffectView:LaserDiamondCenterEffect "
@@ -157,6 +157,21 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<ScoreResultCommonRoot>(), 60 * 90));
 			Assert.True(PlayerLoop.RunUntil(() => _app.Get<IMainPlayer>().WeekHighscore > 0, 600));
 			Assert.Equal(score, _app.Get<IMainPlayer>().WeekHighscore); // the server stand-in's answer to the end-of-round call
+		}
+
+		[Fact]
+		public void ChosenTimeBonusBoostAddsItsTimeWhenItsGroupIsTapped()
+		{
+			StartRound(BoostType.TimeBonus());
+			var boosts = Get<Alsanor.DiamondDash.CoreGame.Ingame.Boosts.BoostSystem>();
+			Assert.True(PlayerLoop.RunUntil(() => boosts.SpawnedBoosts.Count > 0, 60 * 20));
+			var time = Get<TimeBasedObjectiveSystem>();
+			float left = time.Time.CountdownAndBonusTimePrecise;
+
+			Tap(Get<GemSystem>().GemGroups[boosts.SpawnedBoosts.Keys.First()].Items[0]);
+			PlayerLoop.Run(3);
+
+			Assert.InRange(time.Time.CountdownAndBonusTimePrecise - left, 1.9f, 2f);
 		}
 
 		// The portrait set of DefaultBalanceDataGenerator.
