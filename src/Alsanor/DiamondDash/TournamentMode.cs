@@ -10,6 +10,5 @@ public enum TournamentMode
     /// <summary>
     /// Count stays last; it equals 3, the number of modes before it.
     /// </summary>
-    Count,
-    DailyTournament
+    Count
 }
