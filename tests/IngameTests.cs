@@ -32,6 +32,7 @@ namespace Tests
 	{
 		private Alsanor.DiamondDash.Foundation.Injection.Injector _app;
 		private CommandFactory _factory;
+		private int _level = 1; // the player's level on the server stand-in, which the game takes over the saved one
 
 		// What the Ingame scene holds: its keyed prefabs ("Type:key,key" as the PrefabLoader callers ask for them) and the views that register themselves.
 		private const string Prefabs = "EntityView:Gem BoostIconSpriteView:TimeBonusBoostIcon OneTimeAnimationEffectView:GemExplosion,GemBombExplosionEffect,FiremodeExplosionEffect,LoveBurstDiamondExplosion,SuperNovaExplosionEffect "
@@ -99,13 +100,16 @@ namespace Tests
 		/// <summary>A returning player on the main menu (as StartTests) starts a round through LoadIngameAsyncCommand with the chosen boosts.</summary>
 		private void StartRound(params BoostType[] boosts)
 		{
-			PlayerPrefs.SetString("ddu_device_id", System.Guid.NewGuid().ToString("N"));
+			string id = System.Guid.NewGuid().ToString("N");
+			PlayerPrefs.SetString("ddu_device_id", id);
 			PlayerPrefs.SetString("ddu_MainPlayerData", "{\"Data\":\"{\\\"_level\\\":3,\\\"_experience\\\":2000}\",\"FormatVersion\":1}");
 			UseServerStandIn();
+			((BackendServer.Player)typeof(BackendServer.Game).GetMethod("PlayerOf", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(BackendServer.Program.Current, new object[] { id })).Level = _level;
 			PrefabLoader.loadProxiesImmediately = true;
 			PuzzleCore.Injector.ClearAll();
 			SceneManager.sceneLoaded -= BuildScene;
 			SceneManager.sceneLoaded += BuildScene;
+			Object.DontDestroyOnLoad(Blank("AudioManager", "AudioManager", null).gameObject); // the sound player that Application injects on waking
 			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
 			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<MainMenuRoot>(), 1200));
 			_app = ((ApplicationContext)typeof(Alsanor.DiamondDash.Application).GetField("_context", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<Alsanor.DiamondDash.Application>())).Injector;
@@ -172,6 +176,50 @@ namespace Tests
 			PlayerLoop.Run(3);
 
 			Assert.InRange(time.Time.CountdownAndBonusTimePrecise - left, 1.9f, 2f);
+		}
+
+		[Fact]
+		public void FireModeStartsWhenGroupsAreTappedInARow()
+		{
+			_level = 2;
+			StartRound();
+			var fire = Get<Alsanor.DiamondDash.CoreGame.Ingame.Features.MagicFire.MagicFiremodeSystem>();
+			Assert.True(fire.IsAvailable); // Firemode is unlocked at level 2
+			for (int i = 0; i <= fire.ClicksToReachFireMode; i++) // the first tap starts the count at zero
+			{
+				Assert.False(fire.IsActive);
+				PlayerLoop.RunUntil(() => !Get<MoveSystem>().HasMovingEntities, 60);
+				Tap(Get<GemSystem>().GetOrCreateGemGroups().Values.First().Items[0]);
+				PlayerLoop.Run(3);
+			}
+			Assert.True(fire.IsActive);
+		}
+
+		[Fact]
+		public void PauseStopsTheClockResumeContinuesItAndQuitLeavesTheRound()
+		{
+			StartRound();
+			var time = Get<TimeBasedObjectiveSystem>();
+			Alsanor.DiamondDash.CoreGame.Ingame.PauseMenu.PauseMenuRoot Pause()
+			{
+				Get<Alsanor.DiamondDash.CoreGame.Ingame.PauseMenu.EnterPauseMenuView>().PauseButtonClicked();
+				Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<Alsanor.DiamondDash.CoreGame.Ingame.PauseMenu.PauseMenuRoot>(), 600));
+				PlayerLoop.Run(60);
+				return SceneRoot.GetInstance<Alsanor.DiamondDash.CoreGame.Ingame.PauseMenu.PauseMenuRoot>();
+			}
+			void Press(Object root, string button) => ((UnityEngine.UI.Button)root.GetType().GetField(button, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(root)).onClick.Invoke();
+
+			var menu = Pause();
+			float left = time.Time.CountdownAndBonusTimePrecise;
+			PlayerLoop.Run(120);
+			Assert.Equal(left, time.Time.CountdownAndBonusTimePrecise);
+			Press(menu, "_resumeButton");
+			PlayerLoop.Run(120);
+			Assert.InRange(left - time.Time.CountdownAndBonusTimePrecise, 1.5f, 2.5f);
+			Assert.True(Get<DiamondDashFlow>().IsPlaying);
+
+			Press(Pause(), "_exitButton");
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<MainMenuRoot>() && !SceneRoot.HasInstance<IngameRoot>(), 1200));
 		}
 
 		// The portrait set of DefaultBalanceDataGenerator.
