@@ -9,6 +9,9 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection;
 using Alsanor.DiamondDash.CoreGame.MainMenu.GetLives;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Progression;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Settings;
+using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
+using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 using Alsanor.DiamondDash.Services.SpinningWheel;
 using TMPro;
@@ -58,6 +61,7 @@ namespace Tests
 		private class Probe : BaseCommand
 		{
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public IMainPlayer Player;
+			[Alsanor.DiamondDash.Foundation.Injection.Inject] public SpinningWheelConfiguration Wheel;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
 		}
 
@@ -170,15 +174,18 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => !SceneRoot.HasInstance<LevelUpRoot>(), 120));
 		}
 
-		[Fact]
-		public void RewardPopupShowsEachRewardAndCloses()
+		private static List<RewardSprites.RewardSpriteMapping> AllRewardSprites()
 		{
-			Start();
+			return Enum.GetValues(typeof(RewardType)).Cast<RewardType>().Select(r => new RewardSprites.RewardSpriteMapping { RewardType = r }).ToList();
+		}
+
+		/// <summary>What the reward popup scenes hold: a slot layout per reward count and the reward item prefab.</summary>
+		private static void RewardPopupScene()
+		{
 			SceneManager.sceneLoaded += (scene, mode) =>
 			{
-				// The reward popup scene: a slot layout per reward count and the reward item prefab.
-				var popup = Object.FindObjectOfType<RewardPopupRoot>();
-				if (popup == null || Field<ItemState[]>(popup, "rewardStates").Length > 0) return;
+				var popup = Object.FindObjectsOfType<RewardPopupRoot>().FirstOrDefault(p => Field<ItemState[]>(p, "rewardStates").Length == 0);
+				if (popup == null) return;
 				var states = Enumerable.Range(1, 4).Select(n => Build<ItemState>(st => st.items = Enumerable.Range(0, n).Select(k => new GameObject("Slot" + k).transform).ToArray())).ToArray();
 				foreach (var st in states)
 				{
@@ -186,11 +193,17 @@ namespace Tests
 					foreach (var slot in st.items) slot.SetParent(st.transform, false);
 				}
 				var item = Build<RewardItemController>();
-				Field<RewardSprites>(item, "_rewardSprites").RewardSpriteMappings = Enum.GetValues(typeof(RewardType)).Cast<RewardType>().Select(r => new RewardSprites.RewardSpriteMapping { RewardType = r }).ToList();
+				Field<RewardSprites>(item, "_rewardSprites").RewardSpriteMappings = AllRewardSprites();
 				SetField(popup, "rewardStates", states);
 				SetField(popup, "_rewardItemPrefab", item.gameObject);
 			};
+		}
 
+		[Fact]
+		public void RewardPopupShowsEachRewardAndCloses()
+		{
+			Start();
+			RewardPopupScene();
 			_factory.Get<ShowRewardPopupAsyncCommand>().ExecuteAsync("Reward", "", new Dictionary<RewardType, int> { { RewardType.Coins, 100 }, { RewardType.Gold, 5 } });
 			Open<RewardPopupRoot>();
 			var root = SceneRoot.GetInstance<RewardPopupRoot>();
@@ -199,6 +212,56 @@ namespace Tests
 
 			root.Dismiss();
 			Assert.True(PlayerLoop.RunUntil(() => !SceneRoot.HasInstance<RewardPopupRoot>(), 120));
+		}
+	
+		[Fact]
+		public void SoundToggleIsKeptInUserSettings()
+		{
+			Start();
+			_factory.Get<ShowSettingsAsyncCommand>().ExecuteAsync();
+			Open<SettingsRoot>();
+			var toggle = Field<Toggle>(SceneRoot.GetInstance<SettingsRoot>(), "_soundsToggle");
+			Assert.True(toggle.isOn);
+
+			toggle.isOn = false;
+			var saved = new UserSettings();
+			saved.Initialize();
+			Assert.False(saved.SoundEnabled);
+		}
+
+		[Fact]
+		public void GoldSpinLandsOnTheCalculatedSliceAndGrantsItsReward()
+		{
+			Start(",\"gold_delta\":10");
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				// The wheel scene: ten segments a wheel and the reward sprite table.
+				var wheel = Object.FindObjectOfType<SpinningWheelRoot>();
+				if (wheel == null) return;
+				Field<RewardSprites>(Field<SpinningWheelJackpotView>(wheel, "_jackpotView"), "_rewardSprites").RewardSpriteMappings = AllRewardSprites();
+				foreach (string name in new[] { "_woodenWheelController", "_diamondWheelController" })
+				{
+					var controller = Field<SpinningWheelController>(wheel, name);
+					if (Field<List<SpinningWheelSegmentBehaviour>>(controller, "_wheelEntryList").Count > 0) continue;
+					for (int i = 0; i < 10; i++) Field<List<SpinningWheelSegmentBehaviour>>(controller, "_wheelEntryList").Add(Build<SpinningWheelSegmentBehaviour>());
+					Field<RewardSprites>(controller, "_rewardSprites").RewardSpriteMappings = AllRewardSprites();
+				}
+			};
+			RewardPopupScene();
+			var config = _factory.Get<Probe>().Wheel;
+			int coins = _player.Coins.Amount, gold = _player.Gold.Amount, lives = _player.Lives.Amount, bombs = _player.GetBoost(BoostType.BaseType.MysticBomb).Amount;
+
+			_factory.Get<ShowSpinningWheelAsyncCommand>().ExecuteAsync(WheelType.WoodenWheel);
+			Open<SpinningWheelRoot>();
+			var wooden = Field<SpinningWheelController>(SceneRoot.GetInstance<SpinningWheelRoot>(), "_woodenWheelController");
+			wooden.OnSpinButtonClicked(SpinningWheelSpinningType.SpendGold);
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<JackpotRewardPopupRoot>(), 1200));
+
+			var reward = config.GetRewardsDelta(WheelType.WoodenWheel, Field<int>(wooden, "_targetSlice"));
+			Assert.Equal(coins + (reward.CoinsDelta ?? 0), _player.Coins.Amount);
+			Assert.Equal(gold - 2 + (reward.GoldDelta ?? 0), _player.Gold.Amount);
+			Assert.Equal(lives + (reward.LivesDelta ?? 0), _player.Lives.Amount);
+			Assert.Equal(bombs + (reward.BombBoostsDelta ?? 0), _player.GetBoost(BoostType.BaseType.MysticBomb).Amount);
 		}
 	}
 }

@@ -231,8 +231,9 @@ namespace UnityEngine
 		public void Emit(int count) { }
 		public void Simulate(float t) { }
 		public void Simulate(float t, bool withChildren, bool restart) { }
-		public bool IsAlive() { return _playing; }
-		public bool IsAlive(bool withChildren) { return _playing; }
+		// A blank system emits no particle: once played, only a looping one stays alive (a one-shot one has ended).
+		public bool IsAlive() { return _playing && loop; }
+		public bool IsAlive(bool withChildren) { return _playing && loop; }
 	}
 
 	public class AnimationState
