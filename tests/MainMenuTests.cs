@@ -11,6 +11,10 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Progression;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Settings;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Missions;
+using Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult;
+using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 using Alsanor.DiamondDash.Services.SpinningWheel;
@@ -26,9 +30,23 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	public class MainMenuTests : PlayerTest
+	public class MainMenuTests : PlayerTest, IDisposable
 	{
 		private CommandFactory _factory;
+		private readonly List<UnityEngine.Events.UnityAction<Scene, LoadSceneMode>> _handlers = new List<UnityEngine.Events.UnityAction<Scene, LoadSceneMode>>();
+
+		/// <summary>Scene content this test builds on loading; removed after the test.</summary>
+		private void OnSceneLoaded(UnityEngine.Events.UnityAction<Scene, LoadSceneMode> handler)
+		{
+			_handlers.Add(handler);
+			SceneManager.sceneLoaded += handler;
+		}
+
+		void IDisposable.Dispose()
+		{
+			foreach (var handler in _handlers) SceneManager.sceneLoaded -= handler;
+			Dispose();
+		}
 		private IMainPlayer _player;
 
 		/// <summary>A returning player (level 20, 2 of each boost) started through the launcher up to the main menu; the app's own command factory.</summary>
@@ -43,13 +61,13 @@ namespace Tests
 			using (var http = new System.Net.Http.HttpClient())
 				http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/ios/merge_gamestate", new System.Net.Http.StringContent(state)).Result.EnsureSuccessStatusCode();
 			Build<Alsanor.DiamondDash.Foundation.SpriteDatabase>(); // a scene object with the shared sprites
-			SceneManager.sceneLoaded += (scene, mode) =>
+			OnSceneLoaded((scene, mode) =>
 			{
 				// The home scene's page slots.
 				var home = Object.FindObjectOfType<NewHomeRoot>();
 				if (home != null && Field<List<PageScene>>(home, "_pages").Count == 0)
 					for (int i = 0; i < 5; i++) Field<List<PageScene>>(home, "_pages").Add(Build<PageScene>());
-			};
+			});
 			SceneManager.LoadScene("ApplicationLauncher", LoadSceneMode.Single);
 			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<MainMenuRoot>(), 1200));
 			PlayerLoop.Run(120);
@@ -62,6 +80,7 @@ namespace Tests
 		{
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public IMainPlayer Player;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public SpinningWheelConfiguration Wheel;
+			[Alsanor.DiamondDash.Foundation.Injection.Inject] public IMissionsManager Missions;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
 		}
 
@@ -106,7 +125,7 @@ namespace Tests
 		public void PlayOpensBoostSelectionAndTheSelectedBoostsStartTheRound()
 		{
 			Start();
-			SceneManager.sceneLoaded += (scene, mode) =>
+			OnSceneLoaded((scene, mode) =>
 			{
 				var root = Object.FindObjectOfType<BoostSelectionRoot>();
 				if (root == null || Field<List<BoostEntry>>(root, "_boosterEntries").Count > 0) return;
@@ -121,7 +140,7 @@ namespace Tests
 						SetField(e, "_unselectedState", WithState<BoostEntryUnselectedState>());
 					}));
 				}
-			};
+			});
 
 			_factory.Get<ShowBoostSelectionAsyncCommand>().ExecuteAsync(TournamentMode.Weekly, false);
 			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<BoostSelectionRoot>(), 120));
@@ -180,23 +199,18 @@ namespace Tests
 		}
 
 		/// <summary>What the reward popup scenes hold: a slot layout per reward count and the reward item prefab.</summary>
-		private static void RewardPopupScene()
+		private void RewardPopupScene()
 		{
-			SceneManager.sceneLoaded += (scene, mode) =>
+			OnSceneLoaded((scene, mode) =>
 			{
 				var popup = Object.FindObjectsOfType<RewardPopupRoot>().FirstOrDefault(p => Field<ItemState[]>(p, "rewardStates").Length == 0);
 				if (popup == null) return;
 				var states = Enumerable.Range(1, 4).Select(n => Build<ItemState>(st => st.items = Enumerable.Range(0, n).Select(k => new GameObject("Slot" + k).transform).ToArray())).ToArray();
-				foreach (var st in states)
-				{
-					st.transform.SetParent(popup.transform, false);
-					foreach (var slot in st.items) slot.SetParent(st.transform, false);
-				}
 				var item = Build<RewardItemController>();
 				Field<RewardSprites>(item, "_rewardSprites").RewardSpriteMappings = AllRewardSprites();
 				SetField(popup, "rewardStates", states);
 				SetField(popup, "_rewardItemPrefab", item.gameObject);
-			};
+			});
 		}
 
 		[Fact]
@@ -207,7 +221,7 @@ namespace Tests
 			_factory.Get<ShowRewardPopupAsyncCommand>().ExecuteAsync("Reward", "", new Dictionary<RewardType, int> { { RewardType.Coins, 100 }, { RewardType.Gold, 5 } });
 			Open<RewardPopupRoot>();
 			var root = SceneRoot.GetInstance<RewardPopupRoot>();
-			var texts = root.GetComponentsInChildren<RewardItemController>(true).Select(c => Field<TextMeshProUGUI>(c, "_itemAmountText").text).ToArray();
+			var texts = Field<ItemState[]>(root, "rewardStates").SelectMany(st => st.items).SelectMany(slot => slot.GetComponentsInChildren<RewardItemController>(true)).Select(c => Field<TextMeshProUGUI>(c, "_itemAmountText").text).ToArray();
 			Assert.Equal(new[] { "x100", "x5" }, texts);
 
 			root.Dismiss();
@@ -233,7 +247,7 @@ namespace Tests
 		public void GoldSpinLandsOnTheCalculatedSliceAndGrantsItsReward()
 		{
 			Start(",\"gold_delta\":10");
-			SceneManager.sceneLoaded += (scene, mode) =>
+			OnSceneLoaded((scene, mode) =>
 			{
 				// The wheel scene: ten segments a wheel and the reward sprite table.
 				var wheel = Object.FindObjectOfType<SpinningWheelRoot>();
@@ -246,7 +260,7 @@ namespace Tests
 					for (int i = 0; i < 10; i++) Field<List<SpinningWheelSegmentBehaviour>>(controller, "_wheelEntryList").Add(Build<SpinningWheelSegmentBehaviour>());
 					Field<RewardSprites>(controller, "_rewardSprites").RewardSpriteMappings = AllRewardSprites();
 				}
-			};
+			});
 			RewardPopupScene();
 			var config = _factory.Get<Probe>().Wheel;
 			int coins = _player.Coins.Amount, gold = _player.Gold.Amount, lives = _player.Lives.Amount, bombs = _player.GetBoost(BoostType.BaseType.MysticBomb).Amount;
@@ -262,6 +276,68 @@ namespace Tests
 			Assert.Equal(gold - 2 + (reward.GoldDelta ?? 0), _player.Gold.Amount);
 			Assert.Equal(lives + (reward.LivesDelta ?? 0), _player.Lives.Amount);
 			Assert.Equal(bombs + (reward.BombBoostsDelta ?? 0), _player.GetBoost(BoostType.BaseType.MysticBomb).Amount);
+		}
+	
+		[Fact]
+		public void MissionsShowTheirProgressAndACompletedOneGrantsItsPoints()
+		{
+			Start();
+			var missions = _factory.Get<Probe>().Missions;
+			MissionModel easy = missions.ActiveMissions[MissionDifficulty.Easy], medium = missions.ActiveMissions[MissionDifficulty.Medium];
+			missions.ProgressTracker.TrackProgress(medium.MissionConfigModel.Type, 1);
+			missions.ProgressTracker.TrackProgress(easy.MissionConfigModel.Type, easy.MissionConfigModel.Goal);
+			Assert.True(easy.Completed);
+			Assert.Equal(1, missions.Points);
+
+			OnSceneLoaded((scene, mode) =>
+			{
+				// The mission cards' reward sprites, one a difficulty.
+				foreach (var state in Object.FindObjectsOfType<MissionStateController>()) SetField(state, "_rewardSprites", new[] { new Sprite(), new Sprite(), new Sprite() });
+			});
+			_factory.Get<Probe>().Runner.StartCoroutine(_factory.Get<ShowMissionsAsyncCommand>().Run());
+			Open<MissionsRoot>();
+			PlayerLoop.Run(60); // the progress tween
+			var root = SceneRoot.GetInstance<MissionsRoot>();
+			Assert.True(Field<MissionStateController>(Field<MissionContainerController>(root, "_easyMissionContainerController"), "_completedStateController").gameObject.activeSelf);
+			var mediumView = Field<InProgressStateController>(Field<MissionContainerController>(root, "_mediumMissionContainerController"), "_inProgressStateController");
+			Assert.True(mediumView.gameObject.activeSelf);
+			Assert.Equal("1/" + medium.MissionConfigModel.Goal, Field<TextMeshProUGUI>(mediumView, "_progressText").text);
+		}
+	
+		[Fact]
+		public void ScoreResultShowsTheRoundsScoreAndItsRewards()
+		{
+			Start();
+			OnSceneLoaded((scene, mode) =>
+			{
+				// The score bonus view on its container; the scene's serialized cheat flag (its initializer, true, would skip the whole configuration).
+				var result = Object.FindObjectOfType<ScoreResultCommonRoot>();
+				if (result != null && result._scoreBonusContainer.GetComponent<ScoreBonus>() == null)
+				{
+					result.cheat = false;
+					var bonus = result._scoreBonusContainer.AddComponent<ScoreBonus>();
+					SetField(bonus, "_sceneRoot", result);
+					SceneManager.FillReferences(bonus, result._scoreBonusContainer);
+				}
+			});
+			var round = new IngameStatisticsModel
+			{
+				GameConfigurationModel = _factory.Get<Alsanor.DiamondDash.Commands.CreateGameConfigurationCommand>().Execute(TournamentMode.Weekly, new List<BoostType>(), false),
+				Score = 100000, ScoreLevelBonus = 0.2f, ScoreWithLevelBonus = 120000, ObtainedCoins = 250, BaseExperience = 300, GainedBonusExperience = 60
+			};
+
+			_factory.Get<ShowScoreResultAsyncCommand>().ExecuteAsync(round);
+			Open<ScoreResultCommonRoot>();
+			var root = SceneRoot.GetInstance<ScoreResultCommonRoot>();
+			var cue = Field<ScoreCueAnimation>(root, "_scoreCue");
+			SetField(cue, "_scoreProgress", 1f); // where the result animation takes the score cue: the score with its level bonus
+			root.AnimateXPAndCoins(); // the animation's event
+			PlayerLoop.Run(300);
+
+			Assert.Equal(L.FormatNumber(120000), Field<TextMeshProUGUI>(cue, "_label").text);
+			Assert.Equal(L.Format("ui_percentage", "20"), Field<TextMeshProUGUI>(root, "_scoreBonusTxt").text);
+			Assert.Equal("250", Field<TextMeshProUGUI>(root, "_rewardCoinsTxt").text);
+			Assert.Equal("360", Field<TextMeshProUGUI>(root, "_rewardExpTxt").text);
 		}
 	}
 }
