@@ -15,6 +15,8 @@ using Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Missions;
 using Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult;
 using Alsanor.DiamondDash.Missions;
+using Alsanor.DiamondDash.Missions.Core;
+using Alsanor.DiamondDash.MainPlayer.Transactions;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
 using Alsanor.DiamondDash.Services.SpinningWheel;
@@ -81,6 +83,7 @@ namespace Tests
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public IMainPlayer Player;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public SpinningWheelConfiguration Wheel;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public IMissionsManager Missions;
+			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.RegularEvents.IRegularEventsModel Events;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
 		}
 
@@ -338,6 +341,75 @@ namespace Tests
 			Assert.Equal(L.Format("ui_percentage", "20"), Field<TextMeshProUGUI>(root, "_scoreBonusTxt").text);
 			Assert.Equal("250", Field<TextMeshProUGUI>(root, "_rewardCoinsTxt").text);
 			Assert.Equal("360", Field<TextMeshProUGUI>(root, "_rewardExpTxt").text);
+		}
+	
+		[Fact]
+		public void ReplacingAMissionCanPickTheOtherMissionOfItsDifficulty()
+		{
+			// Each difficulty has two missions; the pick took the int Range overload (max excluded), so a replacement was always the first one.
+			var missions = new MissionsManager();
+			missions.Initialize();
+			var picked = new HashSet<string>();
+			for (int i = 0; i < 20; i++) picked.Add(missions.ReplaceActiveMissionWithNewMission(missions.ActiveMissions[MissionDifficulty.Easy]).Id);
+
+			Assert.Equal(new[] { "easy_explode_gems", "easy_play_rounds" }, picked.OrderBy(id => id));
+		}
+
+		[Fact]
+		public void ProgressStopsAtTheGoalAndACompletedMissionGrantsItsPointsOnce()
+		{
+			var missions = new MissionsManager();
+			missions.Initialize();
+			MissionModel hard = missions.ActiveMissions[MissionDifficulty.Hard];
+			int goal = hard.MissionConfigModel.Goal;
+
+			missions.ProgressTracker.TrackProgress(hard.MissionConfigModel.Type, goal - 1);
+			Assert.False(hard.Completed);
+			missions.ProgressTracker.TrackProgress(hard.MissionConfigModel.Type, goal);
+			missions.ProgressTracker.TrackProgress(hard.MissionConfigModel.Type, goal);
+
+			Assert.Equal(goal, hard.Count);
+			Assert.Equal(3, missions.Points);
+		}
+
+		[Fact]
+		public void WheelRollsEachSliceByItsRarityWeight()
+		{
+			Start();
+			var config = _factory.Get<Probe>().Wheel;
+			var rewards = config.GetRewards(WheelType.DiamondWheel);
+			float total = rewards.WheelRewards.Sum(r => rewards.GetProbabilityForRarity(r.Rarity));
+			var counts = new int[rewards.WheelRewards.Count];
+			for (int i = 0; i < 40000; i++) counts[config.RollRewardIndex(WheelType.DiamondWheel)]++;
+
+			for (int k = 0; k < counts.Length; k++) Assert.InRange(counts[k] / 40000f, rewards.GetProbabilityForRarity(rewards.WheelRewards[k].Rarity) / total - 0.01f, rewards.GetProbabilityForRarity(rewards.WheelRewards[k].Rarity) / total + 0.01f);
+		}
+
+		[Fact]
+		public void EverySliceGrantsItsRewardToTheResourceItNames()
+		{
+			Start();
+			var config = _factory.Get<Probe>().Wheel;
+			foreach (WheelType wheel in new[] { WheelType.WoodenWheel, WheelType.DiamondWheel })
+			{
+				foreach (var slice in config.GetRewards(wheel).WheelRewards)
+				{
+					RewardType type = slice.GetRewardType(_factory.Get<Probe>().Events);
+					Func<long> amount = type switch
+					{
+						RewardType.Lives => () => _player.Lives.Amount, RewardType.Gold => () => _player.Gold.Amount, RewardType.Coins => () => _player.Coins.Amount,
+						RewardType.Bomb => () => _player.GetBoost(BoostType.BaseType.MysticBomb).Amount, RewardType.Time => () => _player.GetBoost(BoostType.BaseType.TimeBonus).Amount,
+						RewardType.Color => () => _player.GetBoost(BoostType.BaseType.ColorSplash).Amount, RewardType.Hole => () => _player.GetBoost(BoostType.BaseType.BlackHole).Amount,
+						RewardType.Sort => () => _player.GetBoost(BoostType.BaseType.SuperCube).Amount,
+						RewardType.DiamondSpin => () => _player.GetSpinningWheelInventory(WheelType.DiamondWheel).GetSpinTickets(),
+						RewardType.UnlimitedLife => () => (long) (_player.Lives.UnlimitedEndDate ?? DateTime.UtcNow).Subtract(DateTime.UtcNow).TotalSeconds,
+						_ => throw new InvalidOperationException(type.ToString())
+					};
+					long before = amount();
+					_player.ExecuteTransaction(new SpinningWheelRewardsTransaction(slice.RewardsDelta));
+					Assert.InRange(amount() - before, slice.GetRewardValue() - 1, slice.GetRewardValue() + 1);
+				}
+			}
 		}
 	}
 }
