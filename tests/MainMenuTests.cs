@@ -49,14 +49,15 @@ namespace Tests
 			foreach (var handler in _handlers) SceneManager.sceneLoaded -= handler;
 			Dispose();
 		}
+
 		private IMainPlayer _player;
 
-		/// <summary>A returning player (level 20, 2 of each boost) started through the launcher up to the main menu; the app's own command factory.</summary>
-		private void Start(string server = "", string extra = "")
+		/// <summary>A returning player (level 20, 2 of each boost, plus the given server figures) started through the launcher up to the main menu; the app's own command factory.</summary>
+		private void Start(string server = "")
 		{
 			string device = Guid.NewGuid().ToString("N");
 			PlayerPrefs.SetString("ddu_device_id", device);
-			PlayerPrefs.SetString("ddu_MainPlayerData", "{\"Data\":\"{\\\"_level\\\":20,\\\"_experience\\\":200000" + extra + "}\",\"FormatVersion\":1}");
+			PlayerPrefs.SetString("ddu_MainPlayerData", "{\"Data\":\"{\\\"_level\\\":20,\\\"_experience\\\":200000}\",\"FormatVersion\":1}");
 			UseServerStandIn();
 			// The server keeps the same player (the game's setup call reads it back).
 			string state = "{\"user_id\":\"" + device + "\",\"level\":20,\"xp\":200000,\"bomb_boosts_delta\":2,\"time_boosts_delta\":2,\"color_boosts_delta\":2,\"hole_boosts_delta\":2,\"sort_boosts_delta\":2" + server + "}";
@@ -87,25 +88,19 @@ namespace Tests
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
 		}
 
-		private static T Field<T>(object target, string name)
+		private static FieldInfo FieldOf(object target, string name)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
 			{
 				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T) f.GetValue(target);
+				if (f != null) return f;
 			}
 			throw new MissingFieldException(name);
 		}
 
-		private static void SetField(object target, string name, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(name);
-		}
+		private static T Field<T>(object target, string name) { return (T) FieldOf(target, name).GetValue(target); }
+
+		private static void SetField(object target, string name, object value) { FieldOf(target, name).SetValue(target, value); }
 
 		/// <summary>A scene object the scene file holds: built inactive, its fields set, its other references blank, then woken.</summary>
 		private static T Build<T>(Action<T> set = null) where T : MonoBehaviour
