@@ -25,6 +25,7 @@ using Alsanor.DiamondDash.Commands.Facebook;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
+using Alsanor.DiamondDash.Missions;
 
 namespace Tests
 {
@@ -40,6 +41,7 @@ namespace Tests
 			[Inject] public IBackend Backend;
 			[Inject] public UserSettings UserSettings;
 			[Inject] public IImageCacheService ImageCache;
+			[Inject] public IMissionsManager Missions;
 		}
 
 		/// <summary>Starts the application from its launcher scene against the server stand-in and takes its injector's services.</summary>
@@ -133,6 +135,22 @@ namespace Tests
 			open.LoadedSceneRoot.OnGiveGoldPressed();
 			Assert.True(PlayerLoop.RunUntil(() => game.MainPlayer.Gold.Amount == gold + 40, 600));
 			Assert.Equal(coins + 4000, game.MainPlayer.Coins.Amount);
+		}
+
+		[Fact]
+		public void MissionsCheatResetsTheActiveMission()
+		{
+			Game game = Start();
+			IMissionsManager missions = game.Missions;
+			missions.CompleteActiveMission(missions.ActiveMissions[MissionDifficulty.Medium]);
+			game.Factory.Get<ShowMissionsCheatingAsyncCommand>().ExecuteAsync(MissionDifficulty.Medium);
+			PlayerLoop.Run(60);
+			UnityEngine.Object.FindObjectOfType<MissionsCheatingRoot>().OnResetPressed();
+			PlayerLoop.Run(60);
+			MissionModel active = missions.ActiveMissions[MissionDifficulty.Medium];
+			Assert.True(active.Active);
+			Assert.False(active.Completed);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<MissionsCheatingRoot>());
 		}
 
 		[Fact]

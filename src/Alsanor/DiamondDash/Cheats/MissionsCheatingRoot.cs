@@ -47,7 +47,7 @@ namespace Alsanor.DiamondDash.Cheats
 
         public void Configure (MissionDifficulty diff)
         {
-
+            _activeMission = _missionsManager.ActiveMissions[diff];
         }
 
         #endregion
