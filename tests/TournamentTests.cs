@@ -14,6 +14,15 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.JustUnlocked;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.UserProfile;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.CharmsOverview;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.CharmsUpgrade;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.JackpotInfo;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Unlocked;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.ProfileInfo;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.EndOfTournament;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.EndOfTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.Foundation.Commands;
@@ -25,6 +34,7 @@ using Alsanor.DiamondDash.Services.Achievements;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Commands.TeamBattle;
 using Alsanor.DiamondDash.TrackingCalls;
+using Alsanor.DiamondDash.Transitions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -165,9 +175,8 @@ namespace Tests
 			Assert.Equal(GlobalTournamentModel.Result.Promoted, game.Gt.GetEndOfTournamentResultStatus());
 			Assert.Equal(GlobalTournamentLeague.Silver, game.Gt.League);
 
-			var rewards = game.Gt.GetAndResetTournamendResults(out List<Alsanor.DiamondDash.Backend.Calls.GlobalTournament.GlobalTournamentSetupCall.BackendResponse.Reward> won);
-			Assert.Equal(GlobalTournamentLeague.Bronze, rewards.PreviousLeague);
-			Assert.Equal(30, won.Single(r => r.Type == GlobalTournamentReward.Gold).Amount);
+			OnLoaded<GTEndOfTournamentRoot>(root => Field<GlobalTournamentLeagueDataMappings>(root, "_gtLeagueDataMapping").LeagueDataMappings = Leagues());
+			Open<GTEndOfTournamentRoot>(game, game.Factory.Get<ShowGtEndOfTournamentAsyncCommand>().Run());
 			Assert.Equal(GlobalTournamentModel.GtState.Active, game.Gt.GetState());
 			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run());
 			Assert.Equal(gold + 30, game.MainPlayer.Gold.Amount);
@@ -187,8 +196,7 @@ namespace Tests
 			BackendServer.Program.Current.EndWeek(game.Backend.GetUserId());
 			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
 			Assert.Equal(TeamBattleModel.State.TournamentWonShowResults, game.Tb.GetState());
-			TeamBattleTournamentResults results = game.Tb.ApplyTournamentResultsAndReset();
-			Assert.True(results.HasMainPlayerWon);
+			Open<TbEndOfTournamentRoot>(game, game.Factory.Get<ShowTbEndOfTournamentAsyncCommand>().Run());
 			Assert.Equal(gold + jackpot.Gold, game.MainPlayer.Gold.Amount);
 			Assert.Equal(coins + jackpot.Coins, game.MainPlayer.Coins.Amount);
 			Assert.Equal(TeamBattleModel.State.NeedsQualification, game.Tb.GetState());
@@ -208,7 +216,37 @@ namespace Tests
 			});
 			OnLoaded<GlobalTournamentRoot>(root => Field<Animation>(root, "_leagueAnimation").clip = new AnimationClip { name = "leagues", events = Enumerable.Range(0, 5).Select(i => new AnimationEvent { time = i }).ToArray() });
 			game.Runner.StartCoroutine(game.Factory.Get<ShowTournamentAsyncCommand>().Run(mode));
-			Assert.True(PlayerLoop.RunUntil(() => Alsanor.DiamondDash.Foundation.SceneRoot.SceneRoot.GetInstance(page) != null, 100000));
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.GetInstance(page) != null, 100000));
+		}
+
+		[Fact]
+		public void EachTournamentModalOpensThroughItsOwnCommand()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Facebook.Login()));
+			Run(game, Wait(game.Gt.RequestQualification(900)));
+			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
+			Run(game, game.Factory.Get<TbEndOfRoundUpdateCommand>().Run(Round(TournamentMode.TeamBattle, 1000)));
+			var charm = new CharmsOverviewRoot.CharmConfiguration();
+			OnLoaded<GTRewardsInfoRoot>(root => Field<GlobalTournamentLeagueDataMappings>(root, "_globalTournamentLeagueDataMappings").LeagueDataMappings = Leagues());
+			OnLoaded<GtUserProfileRoot>(root =>
+			{
+				Field<GlobalTournamentLeagueDataMappings>(root, "_globalTournamentLeagueDataMappings").LeagueDataMappings = Leagues();
+				Field<GlobalTournamentFlags>(Field<GlobalTournamentFlagsDropdown>(root, "_flagsDropdown"), "_gtFlags").Entries.Add(new GlobalTournamentFlags.Entry { CountryCode = "de" });
+				var avatars = Field<PlayerAvatarDropdown>(root, "_avatarDropdown");
+				avatars.gameObject.AddComponent<UnityEngine.UI.Dropdown>();
+				Field<GlobalTournamentAvatarMapping>(avatars, "_globalTournamentAvatarMapping").Entries = Enum.GetValues<ProfileImage>().Select(p => new GlobalTournamentAvatarMapping.Entry { ProfileImage = p }).ToList();
+			});
+
+			Open<GtJustUnlockedRoot>(game, () => game.Runner.StartCoroutine(game.Factory.Get<ShowGtJustUnlockedAsyncCommand>().Run()));
+			Open<GtUserProfileRoot>(game, () => game.Factory.Get<ShowGtUserProfileAsyncCommand>().ExecuteAsync(game.Gt.MainPlayerGtModel));
+			Open<GTRewardsInfoRoot>(game, () => game.Factory.Get<ShowGTRewardsInfoAsyncCommand>().ExecuteAsync(game.Gt.League, game.Gt.GlobalTournamentRewards.GetRewardsForLeague(game.Gt.League.Value)));
+			Open<TbUnlockedRoot>(game, () => game.Runner.StartCoroutine(game.Factory.Get<ShowTbUnlockedAsyncCommand>().Run()));
+			Open<JackpotInfoRoot>(game, () => game.Factory.Get<ShowJackpotInfoAsyncCommand>().ExecuteAsync(game.Tb.CalculateTotalJackpot()));
+			Open<CharmsOverviewRoot>(game, () => game.Factory.Get<ShowCharmsOverviewAsyncCommand>().ExecuteAsync(new CharmsOverviewRoot.Configuration { DailyCharm = charm, RoundCharm = charm, BoostCharm = charm, TeamBonusCharm = charm }));
+			var before = new Dictionary<TeamBattleCharm, int> { { TeamBattleCharm.Daily, 0 }, { TeamBattleCharm.Round, 0 }, { TeamBattleCharm.Boost, 0 } };
+			Open<CharmsUpgradeRoot>(game, () => game.Factory.Get<ShowUpgradedCharmsAsyncCommand>().ExecuteAsync(before)); // the round's daily charm reached level 1
+			Open<WTProfileInfoRoot>(game, () => game.Factory.Get<ShowWTProfileInfoAsyncCommand>().ExecuteAsync(game.Wt.GetAllSortedPlayerModels()[0], new Sprite()));
 		}
 
 		/// <summary>Supplies scene content the scene stand-in leaves blank, once the screen's scene is loaded.</summary>
@@ -219,6 +257,25 @@ namespace Tests
 				T root = UnityEngine.Object.FindObjectOfType<T>();
 				if (root != null && root.name != "filled") { fill(root); root.name = "filled"; }
 			};
+		}
+
+		/// <summary>Runs a screen's Show command until its scene root is up, then dismisses it.</summary>
+		private static void Open<T>(Game game, IEnumerator show) where T : ModalSceneRoot
+		{
+			Open<T>(game, () => game.Runner.StartCoroutine(show));
+		}
+
+		private static void Open<T>(Game game, Func<Coroutine> show) where T : ModalSceneRoot
+		{
+			show();
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.GetInstance<T>()?.TransitionState == SceneTransition.Show, 100000));
+			SceneRoot.GetInstance<T>().Dismiss();
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.GetInstance<T>() == null, 100000));
+		}
+
+		private static List<GlobalTournamentLeagueDataMappings.LeagueDataMapping> Leagues()
+		{
+			return Enum.GetValues<GlobalTournamentLeague>().Select(l => new GlobalTournamentLeagueDataMappings.LeagueDataMapping { League = l }).ToList();
 		}
 
 		private static T Field<T>(object owner, string name)
