@@ -252,10 +252,11 @@ namespace Tests
 		/// <summary>Supplies scene content the scene stand-in leaves blank, once the screen's scene is loaded.</summary>
 		private static void OnLoaded<T>(Action<T> fill) where T : MonoBehaviour
 		{
+			var filled = new HashSet<T>();
 			SceneManager.sceneLoaded += (scene, mode) =>
 			{
 				T root = UnityEngine.Object.FindObjectOfType<T>();
-				if (root != null && root.name != "filled") { fill(root); root.name = "filled"; }
+				if (root != null && filled.Add(root)) fill(root);
 			};
 		}
 
