@@ -57,6 +57,7 @@ namespace Tests
 			[Inject] public IFacebookManager Facebook;
 			[Inject] public IAchievementManager Achievements;
 			[Inject] public Alsanor.DiamondDash.Backend.IBackend Backend;
+			[Inject] public Injector Injector;
 		}
 
 		/// <summary>Starts the application against the server stand-in. Its start command stops yet at the missions settings (not in Resources), so the subsystems the tournaments stand on are then initialized here in that command's order, and the game state is taken from the server.</summary>
@@ -247,6 +248,29 @@ namespace Tests
 			var before = new Dictionary<TeamBattleCharm, int> { { TeamBattleCharm.Daily, 0 }, { TeamBattleCharm.Round, 0 }, { TeamBattleCharm.Boost, 0 } };
 			Open<CharmsUpgradeRoot>(game, () => game.Factory.Get<ShowUpgradedCharmsAsyncCommand>().ExecuteAsync(before)); // the round's daily charm reached level 1
 			Open<WTProfileInfoRoot>(game, () => game.Factory.Get<ShowWTProfileInfoAsyncCommand>().ExecuteAsync(game.Wt.GetAllSortedPlayerModels()[0], new Sprite()));
+		}
+
+		[Fact]
+		public void GlobalTournamentKeepsItsShownScreensAndLeagueAcrossARestart()
+		{
+			Game game = Start();
+			Assert.True(game.Gt.CanShowJustUnlocked());
+			Open<GtJustUnlockedRoot>(game, game.Factory.Get<ShowGtJustUnlockedAsyncCommand>().Run());
+			Assert.False(Restarted(game).CanShowJustUnlocked());
+
+			Run(game, Wait(game.Gt.RequestQualification(900)));
+			GlobalTournamentModel restarted = Restarted(game);
+			Assert.Equal(GlobalTournamentModel.GtState.Active, restarted.GetState());
+			Assert.Equal(GlobalTournamentLeague.Bronze, restarted.League);
+		}
+
+		/// <summary>The model as the next start of the game builds it, from what this one saved.</summary>
+		private static GlobalTournamentModel Restarted(Game game)
+		{
+			var model = new GlobalTournamentModel();
+			game.Injector.Inject(model);
+			model.Initialize();
+			return model;
 		}
 
 		/// <summary>Supplies scene content the scene stand-in leaves blank, once the screen's scene is loaded.</summary>

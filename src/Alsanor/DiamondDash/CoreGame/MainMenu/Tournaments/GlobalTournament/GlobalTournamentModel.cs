@@ -474,7 +474,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
         /// <summary>
         /// Opt-in serialization: only members marked for Json.NET are persisted.
         /// </summary>
-        [JsonObject(MemberSerialization.OptIn)]
+        [JsonObject(MemberSerialization.Fields)]
         private class CachedData : CommonSerializer<CachedData>
         {
             public bool TournamentEnded;
