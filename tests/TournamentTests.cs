@@ -21,6 +21,7 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.CharmsUpgrade
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.JackpotInfo;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Unlocked;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.ProfileInfo;
+using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament.EndOfTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.EndOfTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament.EndOfTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
@@ -165,12 +166,43 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WeeklyEndOfTournamentShowsLastWeeksRanking()
+		{
+			Game game = Start();
+			Run(game, Wait(game.Facebook.Login()));
+			Run(game, game.Factory.Get<SynchronizeBackendAsyncCommand>().Run(true));
+			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run()); // the signed-in player's own week
+			ReportRound("100000000000002", game.MainPlayer.WeekHighscore + 500);
+			BackendServer.Program.Current.EndWeeklyTournament(game.Backend.GetUserId());
+			Run(game, Wait(game.Wt.RefreshModelFromBackend()));
+			Assert.True(game.Wt.ShouldShowEoT());
+
+			new GameObject("SpriteDatabase").AddComponent<Alsanor.DiamondDash.Foundation.SpriteDatabase>(); // the scenes' sprite holder
+			OnLoaded<WTEndOfTournamentRoot>(root =>
+			{
+				foreach (string prefab in new[] { "_top3MainPlayerCellContainerPrefab", "_top3FriendCellContainerPrefab", "_top3EmptyWTEoTCellContainerPrefab", "_restMainPlayerCellContainerPrefab" })
+				{
+					var cell = Field<GameObject>(root, prefab).AddComponent<WTEoTCellContainer>();
+					SceneManager.FillReferences(cell, cell.gameObject);
+					Field<TournamentCellSprites>(cell, "_cellSprites").TournamentCellSpriteMappings = Enum.GetValues<TournamentCellType>().Select(t => new TournamentCellSprites.TournamentCellSpriteMapping { CellType = t }).ToList();
+				}
+			});
+			game.Runner.StartCoroutine(game.Factory.Get<ShowWtEndOfTournamentAsyncCommand>().Run());
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.GetInstance<WTEndOfTournamentRoot>()?.TransitionState == SceneTransition.Show, 100000));
+			var cells = Field<Transform>(SceneRoot.GetInstance<WTEndOfTournamentRoot>(), "_cellsContainer").GetComponentsInChildren<WTEoTCellContainer>(true);
+			Assert.Equal(new[] { "#1", "#2", "#3" }, cells.Select(c => Field<TMPro.TextMeshProUGUI>(c, "_rankingTxt").text));
+			Assert.Equal(new[] { "Player 100000000000002", game.Facebook.MainUser.Name, null }, cells.Select(c => Field<UnityEngine.UI.Text>(c, "_playerName").text));
+			SceneRoot.GetInstance<WTEndOfTournamentRoot>().Dismiss();
+			Assert.True(PlayerLoop.RunUntil(() => game.Wt.TournamentResults == null, 100000));
+		}
+
+		[Fact]
 		public void GlobalEndOfTournamentPromotesAndGrantsThePlaceRewards()
 		{
 			Game game = Start();
 			Run(game, Wait(game.Gt.RequestQualification(900)));
 			int gold = game.MainPlayer.Gold.Amount;
-			BackendServer.Program.Current.EndWeek(game.Backend.GetUserId());
+			BackendServer.Program.Current.EndGlobalTournament(game.Backend.GetUserId());
 			Run(game, Wait(game.Gt.RefreshModelFromBackend()));
 			Assert.Equal(GlobalTournamentModel.GtState.TournamentEndedShowResults, game.Gt.GetState());
 			Assert.Equal(GlobalTournamentModel.Result.Promoted, game.Gt.GetEndOfTournamentResultStatus());
@@ -194,7 +226,7 @@ namespace Tests
 			TeamBattleJackpot jackpot = game.Tb.CalculateTotalJackpot();
 			int gold = game.MainPlayer.Gold.Amount, coins = game.MainPlayer.Coins.Amount;
 
-			BackendServer.Program.Current.EndWeek(game.Backend.GetUserId());
+			BackendServer.Program.Current.EndTeamBattle(game.Backend.GetUserId());
 			Run(game, Wait(game.Tb.RefreshModelFromBackend()));
 			Assert.Equal(TeamBattleModel.State.TournamentWonShowResults, game.Tb.GetState());
 			Open<TbEndOfTournamentRoot>(game, game.Factory.Get<ShowTbEndOfTournamentAsyncCommand>().Run());

@@ -28,6 +28,8 @@ namespace BackendServer
 		public int? GtResultsRanking;
 		public bool GtEnded;
 		public bool TbEnded;
+		public int? WtLastWeekHighscore;
+		public bool WtEnded;
 		public int TbRewardGold;
 		public int TbRewardCoins;
 		public long TermsVersion;
@@ -318,11 +320,15 @@ namespace BackendServer
 					case "/game/tournament_scores":
 					{
 						var friends = new JsonArray();
+						// After the week's end, last week's results of the player and the friends asked about, once.
+						var results = new JsonArray();
+						if (player.WtEnded) results.Add(new JsonObject { ["user_id"] = userId, ["week_highscore"] = player.WtLastWeekHighscore, ["awards"] = new JsonArray() });
 						if (body?["user_friends_playing"] is JsonArray ids)
 						{
 							foreach (JsonNode id in ids)
 							{
 								Player friend = PlayerOf(id?.ToString());
+								if (player.WtEnded) results.Add(new JsonObject { ["user_id"] = id?.ToString(), ["week_highscore"] = friend.WtLastWeekHighscore ?? friend.WeekHighscore, ["awards"] = new JsonArray() });
 								friends.Add(new JsonObject
 								{
 									["user_id"] = id?.ToString(),
@@ -335,7 +341,8 @@ namespace BackendServer
 								});
 							}
 						}
-						return Ok(new JsonObject { ["friends_scores"] = friends, ["tournament_results"] = new JsonArray() });
+						player.WtEnded = false;
+						return Ok(new JsonObject { ["friends_scores"] = friends, ["tournament_results"] = results });
 					}
 					default:
 						return new Response(404, Json.Error("unknown path " + request.Path));
@@ -362,42 +369,59 @@ namespace BackendServer
 			return config;
 		}
 
-		/// <summary>Ends this week's tournaments for a user, as the server does when their time runs out. Global tournament: each league group (the player alone) is ranked by score;
-		/// places 1-5 move up a league, 20 and below down, and the places' rewards are granted. Team battle: the battle ends, the winning team shares the jackpot.</summary>
-		public void EndWeek(string userId)
+		/// <summary>Ends the global tournament for a user, as the server does when its time runs out: the league group (the player alone) is ranked by score;
+		/// places 1-5 move up a league, 20 and below down, and the place's rewards are granted.</summary>
+		public void EndGlobalTournament(string userId)
 		{
 			lock (_lock)
 			{
+				Player player = PlayerOf(userId);
+				if (player.GtLeague == null) return;
+				int ranking = 1;
+				int league = Array.IndexOf(Leagues, player.GtLeague);
+				if (GtRewardConfig()[player.GtLeague] is JsonArray places && ranking <= places.Count)
 				{
-					Player player = PlayerOf(userId);
-					if (player.GtLeague != null)
+					foreach (JsonNode reward in places[ranking - 1].AsArray())
 					{
-						int ranking = 1;
-						int league = Array.IndexOf(Leagues, player.GtLeague);
-						if (GtRewardConfig()[player.GtLeague] is JsonArray places && ranking <= places.Count)
-						{
-							foreach (JsonNode reward in places[ranking - 1].AsArray())
-							{
-								if (Json.Str(reward, "type") == "gold") player.Gold += Json.Int(reward, "amount");
-								else if (Json.Str(reward, "type") == "coins") player.Coins += Json.Int(reward, "amount");
-								else player.AddBoost(Json.Str(reward, "type"), Json.Int(reward, "amount"));
-							}
-						}
-						player.GtResultsLeague = player.GtLeague;
-						player.GtResultsRanking = ranking;
-						player.GtLeague = Leagues[ranking <= 5 ? Math.Min(league + 1, Leagues.Length - 1) : ranking >= 20 ? Math.Max(league - 1, 0) : league];
-						player.GtEnded = true;
-						player.GtScore = 0;
-					}
-					if (player.TbBattleId != null && !player.TbEnded)
-					{
-						// The player is alone in the blue team, which wins against the empty red one: the jackpot is the base plus a share per charm level.
-						int levels = Level(player.TbRounds, 10, 25, 50) + Level(player.TbRounds > 0 ? 1 : 0, 1, 3, 5);
-						player.TbRewardGold = 100 + 2 * levels;
-						player.TbRewardCoins = 1000 + 20 * levels;
-						player.TbEnded = true;
+						if (Json.Str(reward, "type") == "gold") player.Gold += Json.Int(reward, "amount");
+						else if (Json.Str(reward, "type") == "coins") player.Coins += Json.Int(reward, "amount");
+						else player.AddBoost(Json.Str(reward, "type"), Json.Int(reward, "amount"));
 					}
 				}
+				player.GtResultsLeague = player.GtLeague;
+				player.GtResultsRanking = ranking;
+				player.GtLeague = Leagues[ranking <= 5 ? Math.Min(league + 1, Leagues.Length - 1) : ranking >= 20 ? Math.Max(league - 1, 0) : league];
+				player.GtEnded = true;
+				player.GtScore = 0;
+			}
+			Save();
+		}
+
+		/// <summary>Ends a user's team battle, as the server does when its time runs out: the player is alone in the blue team, which wins against the empty red one;
+		/// the jackpot is the base plus a share per charm level.</summary>
+		public void EndTeamBattle(string userId)
+		{
+			lock (_lock)
+			{
+				Player player = PlayerOf(userId);
+				if (player.TbBattleId == null || player.TbEnded) return;
+				int levels = Level(player.TbRounds, 10, 25, 50) + Level(player.TbRounds > 0 ? 1 : 0, 1, 3, 5);
+				player.TbRewardGold = 100 + 2 * levels;
+				player.TbRewardCoins = 1000 + 20 * levels;
+				player.TbEnded = true;
+			}
+			Save();
+		}
+
+		/// <summary>Ends a user's weekly tournament, as the server does on Monday: the week's highscore becomes last week's, the results are handed out at the next scores call.</summary>
+		public void EndWeeklyTournament(string userId)
+		{
+			lock (_lock)
+			{
+				Player player = PlayerOf(userId);
+				player.WtLastWeekHighscore = player.WeekHighscore;
+				player.WeekHighscore = 0;
+				player.WtEnded = true;
 			}
 			Save();
 		}
