@@ -369,15 +369,15 @@ namespace BackendServer
 			return config;
 		}
 
-		/// <summary>Ends the global tournament for a user, as the server does when its time runs out: the league group (the player alone) is ranked by score;
-		/// places 1-5 move up a league, 20 and below down, and the place's rewards are granted.</summary>
-		public void EndGlobalTournament(string userId)
+		/// <summary>Ends the global tournament for a user, as the server does when its time runs out: the player finishes at the given place of the league group
+		/// (the stand-in's groups hold no other players, so first unless a test names the place); places 1-5 move up a league, 20 and below down, and the place's rewards are granted.</summary>
+		public void EndGlobalTournament(string userId, int place = 1)
 		{
 			lock (_lock)
 			{
 				Player player = PlayerOf(userId);
 				if (player.GtLeague == null) return;
-				int ranking = 1;
+				int ranking = place;
 				int league = Array.IndexOf(Leagues, player.GtLeague);
 				if (GtRewardConfig()[player.GtLeague] is JsonArray places && ranking <= places.Count)
 				{

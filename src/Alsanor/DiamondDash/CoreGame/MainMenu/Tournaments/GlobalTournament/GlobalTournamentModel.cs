@@ -190,7 +190,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
                 CommandFactory.Get<GtSendTournamentTrackingCalls>().SendEoT(TournamentMode.GlobalTournament);
 
                 rewards = GetEndOfTournamentResultStatus() == Result.Promoted
-                    ? _cachedData.RewardsConfig.GetRewardsForPosition(prevLeague, prevRanking)
+                    ? (_cachedData.RewardsConfig.HasRewardsForPosition(prevLeague, prevRanking) ? _cachedData.RewardsConfig.GetRewardsForPosition(prevLeague, prevRanking) : new List<GlobalTournamentSetupCall.BackendResponse.Reward>())
                     : null;
             }
             else
