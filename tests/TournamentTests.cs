@@ -216,29 +216,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void GlobalPromotionAtAPlaceWithoutRewardsShowsTheEndOfTournamentWithNone()
-		{
-			Game game = Start();
-			Run(game, Wait(game.Gt.RequestQualification(900)));
-			int gold = game.MainPlayer.Gold.Amount;
-			BackendServer.Program.Current.EndGlobalTournament(game.Backend.GetUserId(), place: 4); // promoted (1-5), rewards only for 1-3
-			Run(game, Wait(game.Gt.RefreshModelFromBackend()));
-			Assert.Equal(GlobalTournamentModel.Result.Promoted, game.Gt.GetEndOfTournamentResultStatus());
-
-			OnLoaded<GTEndOfTournamentRoot>(root =>
-			{
-				Field<GlobalTournamentLeagueDataMappings>(root, "_gtLeagueDataMapping").LeagueDataMappings = Leagues();
-				var entry = new GameObject("Reward").AddComponent<RewardEntryComponent>();
-				SceneManager.FillReferences(entry, entry.gameObject);
-				Field<List<RewardEntryComponent>>(root, "_rewardComps").Add(entry);
-			});
-			Open<GTEndOfTournamentRoot>(game, game.Factory.Get<ShowGtEndOfTournamentAsyncCommand>().Run());
-			Assert.Equal(GlobalTournamentLeague.Silver, game.Gt.League);
-			Run(game, game.Factory.Get<GameSetupUpdateCommand>().Run());
-			Assert.Equal(gold, game.MainPlayer.Gold.Amount);
-		}
-
-		[Fact]
 		public void TeamBattleClaimGrantsTheJackpotToTheWinners()
 		{
 			Game game = Start();

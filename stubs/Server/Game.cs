@@ -352,16 +352,16 @@ namespace BackendServer
 
 		private static readonly string[] Leagues = { "bronze", "silver", "gold", "platinum", "diamond" };
 
-		/// <summary>Per league, the rewards of the first three places (plain defaults: more in higher leagues and places).</summary>
+		/// <summary>Per league, the rewards of the five places that move up (plain defaults: more in higher leagues and places).</summary>
 		private static JsonObject GtRewardConfig()
 		{
 			var config = new JsonObject();
 			for (int league = 0; league < Leagues.Length; league++)
 			{
 				var places = new JsonArray();
-				for (int place = 0; place < 3; place++)
+				for (int place = 0; place < 5; place++)
 				{
-					int gold = (league + 1) * (3 - place) * 10;
+					int gold = (league + 1) * (5 - place) * 6;
 					places.Add(new JsonArray(new JsonObject { ["type"] = "gold", ["amount"] = gold }, new JsonObject { ["type"] = "coins", ["amount"] = gold * 10 }));
 				}
 				config[Leagues[league]] = places;

@@ -103,7 +103,7 @@ namespace Alsanor.DiamondDash.Backend.Calls.WeeklyTournament
                     // parsing. For example, 120 from the server and 5 seconds later reads 115.
                     get
                     {
-                        return _sendLifeCapRemainingSeconds - (DateTime.UtcNow - _lastBackendRefreshTime).Seconds;
+                        return _sendLifeCapRemainingSeconds - (int)(DateTime.UtcNow - _lastBackendRefreshTime).TotalSeconds;
                     }
                 }
 
@@ -116,7 +116,7 @@ namespace Alsanor.DiamondDash.Backend.Calls.WeeklyTournament
                 {
                     get
                     {
-                        return _askLifeCapRemainingSeconds - (DateTime.UtcNow - _lastBackendRefreshTime).Seconds;
+                        return _askLifeCapRemainingSeconds - (int)(DateTime.UtcNow - _lastBackendRefreshTime).TotalSeconds;
                     }
                 }
 

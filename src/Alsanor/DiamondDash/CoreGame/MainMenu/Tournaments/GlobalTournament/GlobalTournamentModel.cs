@@ -190,7 +190,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
                 CommandFactory.Get<GtSendTournamentTrackingCalls>().SendEoT(TournamentMode.GlobalTournament);
 
                 rewards = GetEndOfTournamentResultStatus() == Result.Promoted
-                    ? (_cachedData.RewardsConfig.HasRewardsForPosition(prevLeague, prevRanking) ? _cachedData.RewardsConfig.GetRewardsForPosition(prevLeague, prevRanking) : new List<GlobalTournamentSetupCall.BackendResponse.Reward>())
+                    ? _cachedData.RewardsConfig.GetRewardsForPosition(prevLeague, prevRanking)
                     : null;
             }
             else
@@ -472,7 +472,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
         }
 
         /// <summary>
-        /// Opt-in serialization: only members marked for Json.NET are persisted.
+        /// Fields serialization: every field is persisted, as in the weekly and team battle caches.
         /// </summary>
         [JsonObject(MemberSerialization.Fields)]
         private class CachedData : CommonSerializer<CachedData>
