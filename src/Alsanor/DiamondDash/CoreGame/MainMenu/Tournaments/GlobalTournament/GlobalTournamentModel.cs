@@ -472,9 +472,9 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
         }
 
         /// <summary>
-        /// Opt-in serialization: only members marked for Json.NET are persisted.
+        /// Fields serialization: every field is persisted, as in the weekly and team battle caches.
         /// </summary>
-        [JsonObject(MemberSerialization.OptIn)]
+        [JsonObject(MemberSerialization.Fields)]
         private class CachedData : CommonSerializer<CachedData>
         {
             public bool TournamentEnded;
