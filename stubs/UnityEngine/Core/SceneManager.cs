@@ -244,6 +244,9 @@ namespace UnityEngine.SceneManagement
 
 		internal static void Reset()
 		{
+			sceneLoaded = null;
+			sceneUnloaded = null;
+			activeSceneChanged = null;
 			Loaded.Clear();
 			_active = default(Scene);
 		}
