@@ -55,7 +55,7 @@ namespace Alsanor.DiamondDash.Cheats
         #region Cheating buttons
 
         /// <summary>
-        /// Resets the mission held in _activeMission, which may still be null here, then closes the
+        /// Resets the mission held in _activeMission (the one Configure picked), then closes the
         /// screen.
         /// </summary>
         public void OnResetPressed ()

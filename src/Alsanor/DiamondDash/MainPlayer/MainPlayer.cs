@@ -18,6 +18,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 	using Services;
 	using Services.Achievements;
 	using Services.Social.Facebook;
+	using Tracking;
 	using UnityEngine;
 	using Utils;
 

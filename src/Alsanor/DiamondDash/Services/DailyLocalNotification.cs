@@ -39,9 +39,7 @@ namespace Alsanor.DiamondDash.Services
             while (true)
             {
                 DateTime now = DateTime.UtcNow;
-                // Compares only the day of the year in UTC, so the same date a year later would
-                // match and skip scheduling.
-                // Mended: compared DayOfYear alone, so a reminder last set on the same day of an earlier year was not set again.
+                // Compares the whole date in UTC, so a new day of any year schedules again.
                 if (!_lastDailyLoginLimitedDate.HasValue || now.Date != _lastDailyLoginLimitedDate.Value.Date)
                 {
                     ScheduleNotificationForTomorrow();

@@ -124,7 +124,6 @@ namespace Alsanor.DiamondDash.Services
             {
                 errorBuilder.Append(exception.errorMessage);
             }
-            // Mended: the breadcrumb was built but never added.
             AddBreadcrumb(errorBuilder.ToString());
         }
     }

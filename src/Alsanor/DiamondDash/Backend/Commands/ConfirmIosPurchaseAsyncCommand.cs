@@ -15,7 +15,6 @@ using Alsanor.DiamondDash.Utils;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Promotions;
-using Alsanor.DiamondDash.Utils;
 
 namespace Alsanor.DiamondDash.Backend.Commands
 {

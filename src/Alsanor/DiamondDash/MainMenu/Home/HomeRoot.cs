@@ -279,7 +279,7 @@ namespace Alsanor.DiamondDash.MainMenu.Home
         {
             bool unlocked = _gameFeatures.IsUnlocked(GameFeature.TeamBattle);
             bool meetsMinRequirements = _tbModel.MeetsMinimumRequirements();
-            // Relies on TeamBattleState ordering: every state at or after Ongoing counts as
+            // Relies on TeamBattleModel.State ordering: every state at or after Active counts as
             // ongoing.
             bool isOngoing = _tbModel.GetState() >= TeamBattleModel.State.Active;
             _buttonTeamBattle.interactable = unlocked;

@@ -2,6 +2,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
 {
 	using RegularEvents;
 	using Services;
+	using Tracking;
 	using TrackingCalls;
 	using GameResources;
 	using Foundation.Injection;

@@ -300,7 +300,7 @@ namespace Alsanor.DiamondDash.Missions.Core
 
             // Unity's float Range includes both ends and is then rounded to an index. An empty
             // pool gives Range(0, -1), which rounds to an index of 0 or -1.
-            var pickedIndex = Mathf.RoundToInt(UnityEngine.Random.Range(0f, missionsForPicking.Count - 1)); // mended: int bounds took the int overload, whose max is excluded, so the last mission was never picked
+            var pickedIndex = Mathf.RoundToInt(UnityEngine.Random.Range(0f, missionsForPicking.Count - 1));
 
             // This branch is reached when the pool is empty and the index is 0. After every
             // mission of the difficulty is deactivated the recursion has a full pool, but it would

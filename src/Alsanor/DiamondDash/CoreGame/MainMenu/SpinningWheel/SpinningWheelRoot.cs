@@ -27,6 +27,7 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
 using System;
 using Alsanor.DiamondDash.Transitions;
+using Alsanor.Tracking;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 {
