@@ -33,8 +33,6 @@ namespace UnityEngine
 			set { _persistentDataPath = value; }
 		}
 
-		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "Cache"); } }
-
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
@@ -45,25 +43,17 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return false; } }
 
-		public static bool isMobilePlatform { get { return false; } }
-
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
 		public static string version { get; set; } = "1.0.0";
 
 		public static string identifier { get { return "com.alsanor.diamonddash"; } }
 
-		public static string productName { get { return "Player"; } }
-
-		public static string unityVersion { get { return "stand-in"; } }
-
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
 		/// <summary>Reachability: the UNITY_OFFLINE setting, or a test, makes the player offline.</summary>
 		public static NetworkReachability internetReachability { get; set; } =
 			Environment.GetEnvironmentVariable("UNITY_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
-
-		public static bool runInBackground { get; set; }
 
 		public static event Action<string, string, LogType> logMessageReceived;
 
@@ -105,9 +95,6 @@ namespace UnityEngine
 
 		public static bool autorotateToLandscapeRight { get; set; }
 
-		public static bool fullScreen { get; set; }
-
-		public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, LeftShift = 304, LeftControl = 306, Mouse0 = 323 }
@@ -132,8 +119,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; set; }
 
-		public static Touch GetTouch(int index) { return default(Touch); }
-
 		public static bool GetKey(KeyCode key) { return false; }
 
 		public static bool GetKeyDown(KeyCode key) { return false; }
@@ -142,9 +127,6 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int button) { return false; }
 
-		public static bool GetMouseButtonDown(int button) { return false; }
-
-		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -154,14 +136,6 @@ namespace UnityEngine
 		public static string deviceModel { get { return "StandInPlayer"; } }
 
 		public static string deviceUniqueIdentifier { get { return "stand-in-device"; } }
-
-		public static string deviceName { get { return Environment.MachineName; } }
-
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-
-		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-
-		public static int systemMemorySize { get { return 4096; } }
 
 		public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
 	}

@@ -65,23 +65,9 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-		public static Texture2D whiteTexture { get { return new Texture2D(1, 1); } }
-
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 
 		public byte[] EncodeToPNG() { return new byte[0]; }
-
-		public byte[] EncodeToJPG() { return new byte[0]; }
-
-		public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-
-		public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-
-		public void SetPixel(int x, int y, Color color) { _pixels[y * width + x] = color; }
-
-		public void SetPixels(Color[] colors) { _pixels = (Color[])colors.Clone(); }
-
-		public void ReadPixels(Rect source, int destX, int destY) { }
 
 		public void Apply() { }
 
@@ -160,7 +146,6 @@ namespace UnityEngine
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
 
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 	}
 
 	public class Material : Object
@@ -177,8 +162,6 @@ namespace UnityEngine
 
 		public Color color { get; set; } = Color.white;
 
-		public Texture mainTexture { get; set; }
-
 		public void SetFloat(string property, float value) { _values[property] = value; }
 
 		public void SetFloat(int id, float value) { _values[id.ToString()] = value; }
@@ -189,17 +172,10 @@ namespace UnityEngine
 
 		public void SetColor(string property, Color value) { _values[property] = value; }
 
-		public Color GetColor(string property) { return _values.TryGetValue(property, out object v) ? (Color)v : Color.white; }
-
 		public void SetTexture(string property, Texture value) { _values[property] = value; }
 
 		public void SetVector(string property, Vector4 value) { _values[property] = value; }
 
-		public bool HasProperty(string property) { return true; }
-
-		public void EnableKeyword(string keyword) { }
-
-		public void DisableKeyword(string keyword) { }
 	}
 
 	public class Mesh : Object
@@ -248,11 +224,6 @@ namespace UnityEngine
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return Linear(timeStart, valueStart, timeEnd, valueEnd);
 		}
 
 		/// <summary>Linear between the keys: the curve's shape between them is art, not a rule.</summary>

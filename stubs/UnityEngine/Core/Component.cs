@@ -91,8 +91,6 @@ namespace UnityEngine
 		internal bool _onEnabled;
 		internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		internal override void ResetForCopy()
 		{
 			_awoken = false;
@@ -192,8 +190,6 @@ namespace UnityEngine
 				InvokeRepeating(methodName, repeatRate, repeatRate);
 			});
 		}
-
-		public void CancelInvoke() { }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -64,13 +64,8 @@ namespace UnityEngine
 		public float aspect { get { return (float)Screen.width / Screen.height; } set { } }
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float fieldOfView { get; set; } = 60f;
 		public Color backgroundColor { get; set; }
-		public CameraClearFlags clearFlags { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public RenderTexture targetTexture { get; set; }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		private float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
 
@@ -88,12 +83,6 @@ namespace UnityEngine
 
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 
-		public Vector3 WorldToViewportPoint(Vector3 p)
-		{
-			Vector3 s = WorldToScreenPoint(p);
-			return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-		}
-
 		public void Render() { }
 	}
 
@@ -104,12 +93,7 @@ namespace UnityEngine
 		public float scaleFactor { get; set; } = 1f;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; }
-		public bool overrideSorting { get; set; }
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
-		public float planeDistance { get; set; }
-		public Canvas rootCanvas { get { return this; } }
-		public static void ForceUpdateCanvases() { }
 	}
 
 	public class CanvasGroup : Behaviour
@@ -129,16 +113,6 @@ namespace UnityEngine
 
 	public static class RectTransformUtility
 	{
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-		{
-			localPoint = rect.InverseTransformPoint(screenPoint);
-			return true;
-		}
-
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-		{
-			return rect.rect.Contains((Vector2)rect.InverseTransformPoint(screenPoint));
-		}
 
 		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam != null ? cam.WorldToScreenPoint(worldPoint) : worldPoint; }
 	}
@@ -148,10 +122,7 @@ namespace UnityEngine
 		private float _startedAt = -1f;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; }
 		public float time { get; set; }
 		public bool isPlaying { get { return _startedAt >= 0f && (loop || clip == null || Time.time - _startedAt < clip.length); } }
 		public void Play() { _startedAt = Time.time; }
@@ -291,8 +262,6 @@ namespace UnityEngine
 
 		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 
-		public void CrossFade(string animation) { Play(animation); }
-
 		public AnimationState PlayQueued(string animation)
 		{
 			if (!isPlaying) Play(animation);
@@ -308,8 +277,6 @@ namespace UnityEngine
 		public void Rewind() { }
 
 		public void AddClip(AnimationClip c, string newName) { State(newName, c); }
-
-		public AnimationClip GetClip(string name) { return _states.TryGetValue(name, out AnimationState s) ? s.clip : null; }
 
 		public int GetClipCount() { return _states.Count; }
 
@@ -333,13 +300,7 @@ namespace UnityEngine
 		public void Play(string stateName) { }
 		public void Play(string stateName, int layer) { }
 		public void Play(string stateName, int layer, float normalizedTime) { }
-		public void SetTrigger(string name) { _parameters[name] = true; }
-		public void ResetTrigger(string name) { _parameters.Remove(name); }
-		public void SetBool(string name, bool value) { _parameters[name] = value; }
-		public bool GetBool(string name) { return _parameters.TryGetValue(name, out object v) && (bool)v; }
-		public void SetInteger(string name, int value) { _parameters[name] = value; }
 		public void SetFloat(string name, float value) { _parameters[name] = value; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { normalizedTime = 1f }; }
 	}
 
 	public class Collider2D : Behaviour

@@ -7,7 +7,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 
 		/// <summary>Every line logged, for the host and the tests to read.</summary>
 		public static event Action<string, LogType> Logged;
@@ -49,6 +48,5 @@ namespace UnityEngine
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
-		public static void Break() { }
 	}
 }

@@ -25,8 +25,6 @@ namespace UnityEngine.Events
 
 		public override void RemoveAllListeners() { _listeners.Clear(); }
 
-		public int ListenerCount { get { return _listeners.Count; } }
-
 		public void Invoke()
 		{
 			foreach (UnityAction l in _listeners.ToArray()) l();

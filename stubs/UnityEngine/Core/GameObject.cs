@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool isStatic { get; set; }
-
 		public Transform transform { get { return _transform; } }
 
 		public GameObject gameObject { get { return this; } }
@@ -189,10 +187,6 @@ namespace UnityEngine
 		public static GameObject Find(string name) { return All.FirstOrDefault(g => g.name == name && g.activeInHierarchy && Alive(g)); }
 
 		public static GameObject FindGameObjectWithTag(string tag) { return All.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy && Alive(g)); }
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return All.Where(g => g.tag == tag && g.activeInHierarchy && Alive(g)).ToArray(); }
 
 		internal override void DestroyNow()
 		{

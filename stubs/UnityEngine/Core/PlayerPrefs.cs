@@ -67,12 +67,6 @@ namespace UnityEngine
 			if (Values.Remove(key)) Save();
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
-		}
-
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);

@@ -97,7 +97,6 @@ namespace UnityEngine
 			return op;
 		}
 
-		public static void UnloadAsset(Object asset) { }
 	}
 
 	public static class JsonUtility

@@ -20,8 +20,6 @@ namespace UnityEngine.SceneManagement
 
 		public bool IsValid() { return handle != 0; }
 
-		public int buildIndex { get { return -1; } }
-
 		public GameObject[] GetRootGameObjects()
 		{
 			int h = handle;
@@ -49,8 +47,6 @@ namespace UnityEngine.SceneManagement
 
 		public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
 
-		public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
-
 		internal static Scene ActiveSceneForNewObjects
 		{
 			get
@@ -59,20 +55,6 @@ namespace UnityEngine.SceneManagement
 				return _active;
 			}
 		}
-
-		public static int sceneCount { get { return Loaded.Count; } }
-
-		public static Scene GetActiveScene() { return ActiveSceneForNewObjects; }
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			Scene old = _active;
-			_active = scene;
-			activeSceneChanged?.Invoke(old, scene);
-			return true;
-		}
-
-		public static Scene GetSceneAt(int index) { return Loaded[index]; }
 
 		public static Scene GetSceneByName(string name) { return Loaded.FirstOrDefault(s => s.name == name); }
 
@@ -108,8 +90,6 @@ namespace UnityEngine.SceneManagement
 			});
 			return op;
 		}
-
-		public static AsyncOperation UnloadScene(string sceneName) { return UnloadSceneAsync(sceneName); }
 
 		private static void Unload(Scene scene)
 		{
@@ -246,7 +226,6 @@ namespace UnityEngine.SceneManagement
 		{
 			sceneLoaded = null;
 			sceneUnloaded = null;
-			activeSceneChanged = null;
 			Loaded.Clear();
 			_active = default(Scene);
 		}

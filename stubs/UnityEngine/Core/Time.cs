@@ -15,15 +15,9 @@ namespace UnityEngine
 
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 
-		public static float timeSinceLevelLoad { get { return time; } }
-
 		public static float deltaTime { get { return FrameSeconds * timeScale; } }
 
 		public static float unscaledDeltaTime { get { return FrameSeconds; } }
-
-		public static float smoothDeltaTime { get { return deltaTime; } }
-
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Advance()
 		{

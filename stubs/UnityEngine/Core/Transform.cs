@@ -61,10 +61,6 @@ namespace UnityEngine
 			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
 		}
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
 		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -84,11 +80,7 @@ namespace UnityEngine
 			if (gameObject != null && wasActive != nowActive && gameObject.activeSelf) gameObject.PropagateActive(nowActive);
 		}
 
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-
 		public Transform GetChild(int index) { return Children[index]; }
-
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.Children.IndexOf(this); }
 
 		public void SetSiblingIndex(int index)
 		{
@@ -96,8 +88,6 @@ namespace UnityEngine
 			_parent.Children.Remove(this);
 			_parent.Children.Insert(Mathf.Clamp(index, 0, _parent.Children.Count), this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
@@ -117,27 +107,12 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string n) { return Find(n); }
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in Children.ToArray()) c.SetParent(null);
-		}
-
 		public void Translate(Vector3 translation) { localPosition += translation; }
 
 		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
-
-		public void LookAt(Transform target) { }
 
 		public IEnumerator GetEnumerator() { return Children.ToArray().GetEnumerator(); }
 	}
@@ -153,8 +128,6 @@ namespace UnityEngine
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
-
-		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
@@ -175,11 +148,6 @@ namespace UnityEngine
 			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
 		}
 
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
-		}
-
 		public void GetWorldCorners(Vector3[] corners)
 		{
 			Rect r = rect;
@@ -189,13 +157,5 @@ namespace UnityEngine
 			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
 		}
 
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin);
-			corners[1] = new Vector3(r.xMin, r.yMax);
-			corners[2] = new Vector3(r.xMax, r.yMax);
-			corners[3] = new Vector3(r.xMax, r.yMin);
-		}
 	}
 }

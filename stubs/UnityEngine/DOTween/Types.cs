@@ -385,7 +385,5 @@ namespace DG.Tweening.Plugins.Options
 
 	public struct ColorOptions { }
 
-	public struct QuaternionOptions { }
-
 	public struct PathOptions { }
 }

@@ -73,17 +73,6 @@ namespace UnityEngine.Networking
 
 		public void SetRequestHeader(string name, string value) { _headers[name] = value; }
 
-		public string GetRequestHeader(string name) { return _headers.TryGetValue(name, out string v) ? v : null; }
-
-		public string GetResponseHeader(string name)
-		{
-			foreach (KeyValuePair<string, string> h in responseHeaders)
-			{
-				if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)) return h.Value;
-			}
-			return null;
-		}
-
 		[Obsolete("Use SendWebRequest")]
 		public AsyncOperation Send() { return SendWebRequest(); }
 
@@ -112,8 +101,6 @@ namespace UnityEngine.Networking
 			});
 			return _operation;
 		}
-
-		public void Abort() { }
 
 		public void Dispose() { }
 
