@@ -109,7 +109,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
             if (item == null || item.HasView() == false) return;
             // This flag is shared by all eight beams and set through TriggerBoostOfGem. While it
             // is true, the beams and the wait loop in Execute stop early.
-            _hitActionBlocker = true;
+            _hitActionBlocker = false;
             Execute(item).RunCoroutine();
         }
 
@@ -226,12 +226,14 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
                         steps++;
                     }
 
-                    // A gem that triggers a boost is not hit normally. The out argument writes the
+                    // A gem that triggers a boost is not hit normally. A blocking boost sets the
                     // shared blocker flag, so one beam's boost stops all the other beams too.
-                    if (_boostController.TriggerBoostOfGem(gems[i], out _hitActionBlocker) == false)
+                    bool blocksBeams;
+                    if (_boostController.TriggerBoostOfGem(gems[i], out blocksBeams) == false)
                     {
                         _hitEntity.Hit(gems[i], 1);
                     }
+                    if (blocksBeams) _hitActionBlocker = true;
                     
                     if (_hitActionBlocker)
                     {
