@@ -128,6 +128,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
         private IEnumerator DissolveEffect(Entity diamond)
         {
             _events.FreezeGame(true);
+            _hitActionBlocker = false;
             LoveBurstDiamondParticleSystemView particleSystemView = _assetPoolParticleSystem.CreateAssetFromPool(_particleSystemPrefab);
             particleSystemView.transform.position = diamond.view.transform.position;
            
