@@ -173,7 +173,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
         private GameObject StartExplosionAtMeteorEnd(Vector3 endPos)
         {
             var explosion = PrefabLoader.CreateGameObject((GameObject)_explosion, (GameObject)_board);
-            explosion.transform.position = endPos;
+            explosion.transform.localPosition = endPos;
             var ddexplosion = explosion.GetComponent<DDExplosionView>();
             if (ddexplosion != null)
             {
