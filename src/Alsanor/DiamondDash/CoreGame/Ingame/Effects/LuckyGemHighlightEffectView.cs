@@ -38,9 +38,15 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Effects
             }
         }
 
+        private Sequence _bounceSequence;
+
+        private void OnDestroy() {
+            _bounceSequence?.Kill();
+        }
+
         protected void StartBounceAnimation() {
-            // With SetLoops(-1) the pulse has no end, and this sequence is not kept anywhere.
-            DOTween.Sequence()
+            // With SetLoops(-1) the pulse has no end, so it is kept and killed when the view is destroyed.
+            _bounceSequence = DOTween.Sequence()
                 .Append(transform.DOScale(new Vector3(1.1f, 1.1f, 1.1f), 1f))
                 .Append(transform.DOScale(new Vector3(1f, 1f, 1f), 1f))
                 .SetLoops(-1);
