@@ -128,10 +128,10 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Effects
 
             if (_tweenPos && _startPosition != _endPosition)
             {
-                // The start is set as a local position, but DOMove targets a world position. The
-                // two spaces only match when the object has no parent offset.
+                // The start is set as a local position, and DOLocalMove targets a local position
+                // as well.
                 gameObject.transform.localPosition = _startPosition;
-                gameObject.transform.DOMove(_endPosition, _duration)
+                gameObject.transform.DOLocalMove(_endPosition, _duration)
                          .SetEase(_posCurve)
                          .SetLoops(_amountOfLoops);
             }
