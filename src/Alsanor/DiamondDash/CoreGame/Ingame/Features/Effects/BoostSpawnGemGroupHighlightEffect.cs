@@ -70,12 +70,12 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Effects
                 for (int i = 0; i < current.Items.Length; i++)
                 {
                     // Gems that already have a highlight are skipped, so no gem gets a second one.
-                    if (current.Items[i].view.gameObject.GetComponentInChildren<GemHighlightEffectView>() == null)
+                    if (current.Items[i].view != null && current.Items[i].view.gameObject.GetComponentInChildren<GemHighlightEffectView>() == null)
                     {
                         AddEffect(current.Items[i], _boostSystem.SpawnedBoosts[previous.Id].Boost.BoostHighlighterPrefabKey, instant: true);
                     }
 
-                    BoostIconSpriteView iconView = current.Items[i].view.gameObject.GetComponentInChildren<BoostIconSpriteView>();
+                    BoostIconSpriteView iconView = current.Items[i].view != null ? current.Items[i].view.gameObject.GetComponentInChildren<BoostIconSpriteView>() : null;
 
                     // The first icon found is kept and any further icons are destroyed, leaving
                     // exactly one.
@@ -146,8 +146,9 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Effects
                 {
                     if (i == 0)
                     {
-                        // Only the first gem gets the icon. The spawn burst plays unless the boost
-                        // was introduced by the boost spawn icon.
+                        // Only the first gem gets the icon. The spawn burst plays when the boost is
+                        // introduced by the boost spawn icon; a boost with its own intro (the lucky
+                        // gem's prolog) gets none.
                         AddSingleGroupItemEffect(boost, group.Items[i], instant: !boost.IsIntroducedByBoostSpawnIcon);
                     }
                     AddEffect(group.Items[i], boost.BoostHighlighterPrefabKey);
