@@ -311,6 +311,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.MagicFire
 			_magicFireBorderView.StartFireMode();
 			IsActive = true;
 			_fireModeRunningTime = 0;
+			_lastClickInFireModeTime = null;
 			_events.MagicFireModeStarted();
 		}
 
