@@ -43,9 +43,11 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score {
             // begins from the resting position instead of mid-air drift.
             if (_goldBarSequence != null) { _goldBarSequence.Complete(); }
             // Jumps in place twice over one second with a height of a quarter of the bar height.
-            // This dereferences the anchor without the null check used above.
-            _goldBarSequence = _goldBarCenterPos.DOLocalJump(_goldBarCenterPos.localPosition,
-                                                             _goldBarCenterPos.rect.height * 0.25f, 2, 1f);
+            // Skipped when no anchor is assigned, matching the null check used above.
+            if (_goldBarCenterPos != null) {
+                _goldBarSequence = _goldBarCenterPos.DOLocalJump(_goldBarCenterPos.localPosition,
+                                                                 _goldBarCenterPos.rect.height * 0.25f, 2, 1f);
+            }
         }
 
         #endregion BaseScoreView Implementation
