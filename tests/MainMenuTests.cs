@@ -7,6 +7,9 @@ using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.CoreGame.MainMenu;
 using Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection;
 using Alsanor.DiamondDash.CoreGame.MainMenu.GetLives;
+using Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector;
+using Alsanor.DiamondDash.Commands.Facebook;
+using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Progression;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Settings;
@@ -86,6 +89,7 @@ namespace Tests
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public IMissionsManager Missions;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.RegularEvents.IRegularEventsModel Events;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
+			[Alsanor.DiamondDash.Foundation.Injection.Inject] public ILifeRequestsService LifeRequests;
 		}
 
 		private static FieldInfo FieldOf(object target, string name)
@@ -226,6 +230,24 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => !SceneRoot.HasInstance<RewardPopupRoot>(), 120));
 		}
 	
+		[Fact]
+		public void SendDialogWithOnlyPreselectedFriendsSendsTheirLivesOnceAndCloses()
+		{
+			Start();
+			var login = _factory.Get<PerformFacebookLoginProcessAsyncCommand>();
+			_factory.Get<Probe>().Runner.StartCoroutine(login.Run());
+			Assert.True(PlayerLoop.RunUntil(() => login.Successful, 100000));
+			int sends = 0;
+			_factory.Get<Probe>().LifeRequests.SendLifeRequestsResultSignal.AddListener(result => sends++);
+			PlayerLoop.ThrowExceptions = false; // the dialog's cells are scene content
+			_factory.Get<ShowMultiFriendSelectorAsyncCommand>().ExecuteAsync(MultiFriendSelectorType.Send, new[] { "100000000000002" });
+			Assert.True(PlayerLoop.RunUntil(() => SceneRoot.HasInstance<MultiFriendSelectorRoot>(), 600));
+			Assert.True(PlayerLoop.RunUntil(() => !SceneRoot.HasInstance<MultiFriendSelectorRoot>(), 6000));
+			PlayerLoop.Run(600);
+			PlayerLoop.ThrowExceptions = true;
+			Assert.Equal(1, sends);
+		}
+
 		[Fact]
 		public void SoundToggleIsKeptInUserSettings()
 		{

@@ -57,6 +57,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector
 
 		private MultiFriendSelectorType _type;
 		private string[] _implicitPreselectedUserIds;
+		private bool _isDismissing;
 
 
 		public void Configure(MultiFriendSelectorType type, string[] preselectedUserIds)
@@ -210,11 +211,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector
 		private IEnumerator ConfirmEnumerator()
 		{
 			var userList = GetFacebookIdsToSendRequestTo();
-			yield return SendRequestsEnumerator(userList);
-
-			// Preselected ids are sent once with the confirm; they are cleared so that dismissing
-			// afterwards does not send them again.
+			// Preselected ids are sent once with the confirm; they are cleared before the send so
+			// that a dismiss started meanwhile does not send them again.
 			_implicitPreselectedUserIds = new string[0];
+			yield return SendRequestsEnumerator(userList);
 			Rebuild();
 		}
 
@@ -222,10 +222,17 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector
 
 		private IEnumerator DismissEnumerator()
 		{
+			// The dialog is dismissed only once, even if closing is requested again meanwhile.
+			if (_isDismissing)
+				yield break;
+			_isDismissing = true;
+
 			// Only lives are sent on close; a pending ask is dropped.
 			if (_type == MultiFriendSelectorType.Send && _implicitPreselectedUserIds.Length > 0)
 			{
-				yield return SendRequestsEnumerator(_implicitPreselectedUserIds.ToList());
+				var preselectedUserIds = _implicitPreselectedUserIds.ToList();
+				_implicitPreselectedUserIds = new string[0];
+				yield return SendRequestsEnumerator(preselectedUserIds);
 			}
 
 			base.Dismiss();
