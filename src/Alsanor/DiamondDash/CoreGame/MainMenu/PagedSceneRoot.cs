@@ -183,12 +183,14 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu
 		{
 			// Destroys the loaded scene in every page except the current one; they load again
 			// through LoadAndConfigureAsync.
+			int i = 0;
 			foreach (var page in _pages)
 			{
-				if (page.PageId != Page)
+				if (i != Page)
 				{
 					page.Cleanup();
 				}
+				i++;
 			}
 		}
 
