@@ -207,7 +207,7 @@ namespace Tests
 			{
 				var popup = Object.FindObjectsOfType<RewardPopupRoot>().FirstOrDefault(p => Field<ItemState[]>(p, "rewardStates").Length == 0);
 				if (popup == null) return;
-				var states = Enumerable.Range(1, 4).Select(n => Build<ItemState>(st => st.items = Enumerable.Range(0, n).Select(k => new GameObject("Slot" + k).transform).ToArray())).ToArray();
+				var states = Enumerable.Range(1, 4).Select(n => Build<ItemState>(st => st.items = Enumerable.Range(0, n).Select(k => { var slot = new GameObject("Slot" + k).transform; slot.SetParent(st.transform); return slot; }).ToArray())).ToArray();
 				var item = Build<RewardItemController>();
 				Field<RewardSprites>(item, "_rewardSprites").RewardSpriteMappings = AllRewardSprites();
 				SetField(popup, "rewardStates", states);
@@ -223,7 +223,7 @@ namespace Tests
 			_factory.Get<ShowRewardPopupAsyncCommand>().ExecuteAsync("Reward", "", new Dictionary<RewardType, int> { { RewardType.Coins, 100 }, { RewardType.Gold, 5 } });
 			Open<RewardPopupRoot>();
 			var root = SceneRoot.GetInstance<RewardPopupRoot>();
-			var texts = Field<ItemState[]>(root, "rewardStates").SelectMany(st => st.items).SelectMany(slot => slot.GetComponentsInChildren<RewardItemController>(true)).Select(c => Field<TextMeshProUGUI>(c, "_itemAmountText").text).ToArray();
+			var texts = Field<ItemState[]>(root, "rewardStates").SelectMany(st => st.GetComponentsInChildren<RewardItemController>()).Select(c => Field<TextMeshProUGUI>(c, "_itemAmountText").text).ToArray();
 			Assert.Equal(new[] { "x100", "x5" }, texts);
 
 			root.Dismiss();

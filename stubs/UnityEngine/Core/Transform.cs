@@ -82,6 +82,8 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return Children[index]; }
 
+		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.Children.IndexOf(this); }
+
 		public void SetSiblingIndex(int index)
 		{
 			if (_parent == null) return;

@@ -57,7 +57,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup
                 // get placeholder info 
                 Transform rewardPlaceholder = rewardState.items[i];
                 // spawn and configure reward prefab 
-                GameObject go = Instantiate(_rewardItemPrefab, rewardPlaceholder);
+                GameObject go = Instantiate(_rewardItemPrefab, rewardPlaceholder.position, rewardPlaceholder.rotation, rewardPlaceholder.parent);
+                go.transform.SetSiblingIndex(rewardPlaceholder.GetSiblingIndex());
                 RewardItemController rewardController = go.GetComponent<RewardItemController>();
                 rewardController.Configure(reward.Key, reward.Value);
 
