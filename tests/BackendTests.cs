@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.Backend.Calls.WeeklyTournament;
@@ -196,22 +192,7 @@ namespace Tests
 		[Fact]
 		public void InvalidJsonIsAnErrorAndAnUnreachableServerKeepsTheCallQueued()
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-			Task.Run(() =>
-			{
-				using (TcpClient client = listener.AcceptTcpClient())
-				{
-					NetworkStream stream = client.GetStream();
-					var read = new StringBuilder();
-					var buffer = new byte[65536];
-					while (!read.ToString().EndsWith("}")) read.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
-					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 9\r\nConnection: close\r\n\r\nnot json!");
-					stream.Write(answer, 0, answer.Length);
-				}
-				listener.Stop();
-			});
+			AnswerNextRequestWith("not json!");
 			var invalid = new GameSetupCall();
 			Assert.True(PlayerLoop.RunUntil(Request(invalid), 60));
 			Assert.True(invalid.IsError && invalid.Response.Text == "not json!");

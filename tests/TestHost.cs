@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +30,27 @@ namespace Tests
 		{
 			if (_serverPort == 0) _serverPort = BackendServer.Program.Listen(0);
 			Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + _serverPort);
+		}
+
+		/// <summary>Points the code's backend hosts at a server that takes one request and answers it with status 200 and this body.</summary>
+		protected static void AnswerNextRequestWith(string body)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+			Task.Run(() =>
+			{
+				using (TcpClient client = listener.AcceptTcpClient())
+				{
+					NetworkStream stream = client.GetStream();
+					var read = new StringBuilder();
+					var buffer = new byte[65536];
+					while (!read.ToString().EndsWith("}")) read.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
+					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
+					stream.Write(answer, 0, answer.Length);
+				}
+				listener.Stop();
+			});
 		}
 
 		public void Dispose()

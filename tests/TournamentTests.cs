@@ -133,6 +133,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AFailedGlobalQualificationCanBeRequestedAgain()
+		{
+			Game game = Start();
+			AnswerNextRequestWith("not json!");
+			Run(game, Wait(game.Gt.RequestQualification(900)));
+			Assert.Equal(GlobalTournamentModel.GtState.NeedsQualification, game.Gt.GetState());
+			UseServerStandIn();
+			Run(game, Wait(game.Gt.RequestQualification(900)));
+			Assert.Equal(GlobalTournamentModel.GtState.Active, game.Gt.GetState());
+		}
+
+		[Fact]
 		public void TeamBattleSetupThenTheRoundEntersTheBattleAndAddsToTheTeamScore()
 		{
 			Game game = Start();

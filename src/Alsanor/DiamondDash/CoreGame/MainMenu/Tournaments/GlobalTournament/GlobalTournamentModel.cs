@@ -303,9 +303,13 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
             
             yield return gtSetupCommand.Run(score);
             
-            MergeModelsFromBackend(gtSetupCommand.Response);
-            SaveCache();
-            // The handle is cleared only after completion, so a failed or stopped run keeps
+            if (gtSetupCommand.Response != null)
+            {
+                MergeModelsFromBackend(gtSetupCommand.Response);
+                ModelChangedSignal.Dispatch();
+                SaveCache();
+            }
+            // The handle is cleared once the run finishes, successful or not; a stopped run keeps
             // blocking new requests.
             _requestQualificationCoroutine = null;
         }
