@@ -147,13 +147,14 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
             bool hasRewards = rewards != null;
 
             _rewardsInfoButton.gameObject.SetActive(hasRewards);
+            _rewardImg.gameObject.SetActive(false);
             if (hasRewards)
             {
                 // rewardSprites is indexed by rank - 1, so rank 1 uses index 0. Any rank that has
                 // rewards must lie within the array length, or this throws.
                 var rewardSprite = _rewardSprites[rank - 1];
-                // The reward image is never hidden here, so a reused cell can keep the previous
-                // row's reward icon.
+                // The reward image is hidden above and shown again only when a sprite exists for
+                // this rank.
                 if (rewardSprite != null)
                 {
                     _rewardImg.gameObject.SetActive(true);
