@@ -159,6 +159,11 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
             }
         }
 
+        private void OnEnable()
+        {
+            OnEnabled();
+        }
+
         /// <summary>
         /// Catches up on model changes that arrived while the screen was inactive.
         /// </summary>
