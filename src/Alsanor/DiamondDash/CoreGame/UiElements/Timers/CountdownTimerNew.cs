@@ -73,6 +73,8 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Timers
                 return;
             }
 
+            updateFrequency = 1;
+
             // At most two adjacent units are shown. For example, 1 d 5 h shows days and hours, and
             // 2 h 10 m shows hours and minutes. Under one minute, no group is active.
             _daysDigitGroup.gameObject.SetActive(timeLeft.Days > 0);
