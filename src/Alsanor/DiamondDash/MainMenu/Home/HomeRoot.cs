@@ -210,7 +210,7 @@ namespace Alsanor.DiamondDash.MainMenu.Home
                 _labelWeeklyReport.alignment = TextAlignmentOptions.TopLeft;
                 // Ranks 1 to 3 get the up arrow; anything higher, and also 0 or negatives, counts
                 // as below.
-                if (rank <= 3)
+                if (rank <= 3 && rank > 0)
                 {
                     _imageWeeklyArrow.sprite = _arrowUp;
                     _labelWeeklyReport.text = L.Format("dashboard_wt_top3");
