@@ -13,10 +13,9 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
         public UpdatePayingUserTransaction(bool payingUser, long? lastTransactionTimeStamp)
         {
             _isPayingUser = payingUser;
-            // The timestamp is read as .NET ticks; ToUniversalTime treats that Unspecified value
-            // as local time and shifts it. Example: ticks for 10:00 in a UTC+2 zone become 08:00
-            // UTC.
-            _lastTransactionDateTimeUtc = lastTransactionTimeStamp != null ? new DateTime(lastTransactionTimeStamp.Value).ToUniversalTime() : (DateTime?) null;
+            // The timestamp is read as .NET ticks and taken as UTC, so the device's time zone
+            // does not shift it.
+            _lastTransactionDateTimeUtc = lastTransactionTimeStamp != null ? new DateTime(lastTransactionTimeStamp.Value, DateTimeKind.Utc) : (DateTime?) null;
         }
 
         public override void Execute(MainPlayer mainPlayer)
