@@ -68,9 +68,8 @@ namespace Alsanor.DiamondDash.Missions
         [JsonIgnore]
         public TimeSpan TimeToComplete
         {
-            // This is negative once the mission has started, because it subtracts the current time
-            // from the start time.
-            get { return DateStarted - DateTime.UtcNow; }
+            // The span between the start time and the finish time.
+            get { return DateFinished - DateStarted; }
         }
         
         public void CleanupForNewMission()
