@@ -100,7 +100,7 @@ namespace Alsanor.DiamondDash.Offers
 				    InAppPurchaseController.StoreAvailable)
 				{
 					var configuredProduct = InAppModel.GetConfiguredProduct(StorePackageIdentifier);
-					if (configuredProduct != null)
+					if (configuredProduct != null && configuredProduct.StoreProduct != null)
 					{
 						var priceDifferent = Math.Abs(configuredProduct.StoreProduct.priceAmount - Price) > 0.01;
 
@@ -117,7 +117,7 @@ namespace Alsanor.DiamondDash.Offers
 			}
 			else
 			{
-				Discount = RealPrice > 0.0 ? (Price / RealPrice) * 100.0 : 0.0;
+				Discount = RealPrice > 0.0 ? (1.0 - Price / RealPrice) * 100.0 : 0.0;
 			}
 
 			return false;
