@@ -125,8 +125,11 @@ namespace Alsanor.DiamondDash.Services.Achievements{
 			}
 			
 			public override IAchievement GetAchievement(Achievement.Type type){
-				// First throws if the achievement list is missing or holds no matching ID.
-				return _achievements.First(x => x.id == Achievement.AchievementMapping[type]);
+				// Returns null if the achievement list is missing or holds no matching ID.
+				if (_achievements == null) {
+					return null;
+				}
+				return _achievements.FirstOrDefault(x => x.id == Achievement.AchievementMapping[type]);
 			}
 			
 			public override bool IsAuthenticated(){
@@ -148,7 +151,7 @@ namespace Alsanor.DiamondDash.Services.Achievements{
 			public override void UnlockAchievement(Achievement.Type type){
 				// Skipping an already completed achievement means no signal is dispatched, which
 				// leaves the async commands waiting.
-				if (!IsAuthenticated () || GetAchievement (type).completed) {
+				if (!IsAuthenticated () || (GetAchievement (type) != null && GetAchievement (type).completed)) {
 					return;
 				}
 
@@ -165,7 +168,7 @@ namespace Alsanor.DiamondDash.Services.Achievements{
 			}
 			
 			public override void IncrementAchievement(Achievement.Type type, int progression){
-				if (!IsAuthenticated () || GetAchievement (type).completed) {
+				if (!IsAuthenticated () || (GetAchievement (type) != null && GetAchievement (type).completed)) {
 					return;
 				}
 
