@@ -90,6 +90,7 @@ namespace Tests
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.RegularEvents.IRegularEventsModel Events;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public ILifeRequestsService LifeRequests;
+			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Services.Notifications.IPendingNotifications PendingNotifications;
 		}
 
 		private static FieldInfo FieldOf(object target, string name)
@@ -246,6 +247,15 @@ namespace Tests
 			PlayerLoop.Run(600);
 			PlayerLoop.ThrowExceptions = true;
 			Assert.Equal(1, sends);
+		}
+
+		[Fact]
+		public void PopUpsCanBeShownAgainAfterAShowWithNoneDue()
+		{
+			Start();
+			var pending = _factory.Get<Probe>().PendingNotifications;
+			Coroutine show = pending.DisplayNotifications(); // none due: it ends at once
+			Assert.NotSame(show, pending.DisplayNotifications()); // a later show runs anew
 		}
 
 		[Fact]

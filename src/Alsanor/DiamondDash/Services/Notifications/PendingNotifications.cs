@@ -48,6 +48,7 @@ namespace Alsanor.DiamondDash.Services.Notifications
         public Signal DisplayEnded { get; private set; }
 
         private Coroutine _showCoroutine;
+        private bool _showFinished;
         private int? _lastTriggeredRound;
         private readonly List<NotificationProvider> _sortedNotificationProviders = new List<NotificationProvider>();
         private readonly List<IEnumerator> _postActionsToRun = new List<IEnumerator>();
@@ -99,8 +100,11 @@ namespace Alsanor.DiamondDash.Services.Notifications
             if (_showCoroutine != null)
                 return _showCoroutine;
 
-            _showCoroutine = _coroutineRunner.StartCoroutine(DisplayNotificationsEnumerator());
-            return _showCoroutine;
+            _showFinished = false;
+            var coroutine = _coroutineRunner.StartCoroutine(DisplayNotificationsEnumerator());
+            if (!_showFinished)
+                _showCoroutine = coroutine;
+            return coroutine;
         }
 
         private Origin GetAndUpdateNotificationsOrigin()
@@ -162,6 +166,7 @@ namespace Alsanor.DiamondDash.Services.Notifications
             }
 
             // Also reached when nothing was eligible, so no signals fire in that case.
+            _showFinished = true;
             _showCoroutine = null;
         }
 
