@@ -135,12 +135,12 @@ namespace Alsanor.DiamondDash.Services.Payment
 			if (local_currency.ContainsKey(userCurrency.ToUpper()))
 			{
 				System.Globalization.CultureInfo culture = AlsanorSystemLanguageExtensions.GetCultureInfoFromCurrencyCode(userCurrency);
-				var output = Single.Parse(local_currency[userCurrency.ToUpper()]).ToString("C", culture);			
+				var output = Single.Parse(local_currency[userCurrency.ToUpper()], System.Globalization.CultureInfo.InvariantCulture).ToString("C", culture);			
 				return output;
 			}
 
 			//Fallback to inverse exchange
-			float usdValue = Single.Parse(local_currency["USD"]);
+			float usdValue = Single.Parse(local_currency["USD"], System.Globalization.CultureInfo.InvariantCulture);
 			return ( usdValue * currency.UsdExchangeInverse).ToString("0.00") + " " + userCurrency;			
 		}
 		
