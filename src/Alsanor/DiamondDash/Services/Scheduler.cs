@@ -63,9 +63,14 @@ namespace Alsanor.DiamondDash.Services
             {
                 var token = _schedulesToTrigger[i];
                 // A callback that adds or removes schedules runs outside the enumeration; if it
-                // removes a later due token, the next lookup throws.
-                _schedules[token].Action();
+                // removes a later due token, that token is skipped.
+                Schedule schedule;
+                if (!_schedules.TryGetValue(token, out schedule))
+                {
+                    continue;
+                }
                 _schedules.Remove(token);
+                schedule.Action();
             }
 
             _schedulesToTrigger.Clear();
