@@ -28,10 +28,9 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
         public string AccessTokenString { get { return GetUserTokenString(); } }
 
         /// <summary>
-        /// This is one list element holding a single comma separated string, not three separate
-        /// entries.
+        /// This is three separate entries, one for each permission.
         /// </summary>
-        private static readonly List<string> DefaultPermissions = new List<string>() { "public_profile, email, user_friends" };
+        private static readonly List<string> DefaultPermissions = new List<string>() { "public_profile", "email", "user_friends" };
 
         private bool _autoLogin;
 
@@ -45,7 +44,7 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
 
         /// <summary>
         /// Yields until initialization completes; if init fails the state becomes NotInitialized
-        /// and this wait never ends.
+        /// and this wait ends as well.
         /// </summary>
         public IEnumerator Initialize()
         {
@@ -71,7 +70,7 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                 WooDebug.Log("FACEBOK SERVICE: API version: " + FB.GraphApiVersion);
             }
             
-            yield return new WaitUntil(()=> { return InitializationState == InitializationState.Initialized; });
+            yield return new WaitUntil(()=> { return InitializationState != InitializationState.Initializing; });
         }
 
         /// <summary>
