@@ -35,7 +35,7 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
             {
                 _isSendingNotification = true;
 
-                string accessTokenAddon = "access_token=" + FacebookIntegrationService.AccessTokenString + " ?template=HAllloooo";
+                string accessTokenAddon = "?access_token=" + FacebookIntegrationService.AccessTokenString + "&template=HAllloooo";
 
                 FB.API(
                     QUERY + accessTokenAddon,
