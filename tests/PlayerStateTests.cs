@@ -39,6 +39,8 @@ using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
 using Alsanor.DiamondDash.Services.Social.Facebook;
 using Alsanor.DiamondDash.Services.Social;
 using Alsanor.DiamondDash.Services.SpinningWheel;
+using Alsanor.DiamondDash.SpinningWheel;
+using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
 using Alsanor.DiamondDash.Services.VideoAds;
 using Alsanor.DiamondDash.Services;
 using Alsanor.DiamondDash.TrackingCalls;
@@ -150,6 +152,21 @@ namespace Tests
 			Assert.Equal(7, restarted.Lives.Amount);
 			Assert.Equal(3, restarted.GetBoost(BoostType.BaseType.MysticBomb).Amount);
 			Assert.Equal(120, restarted.Experience);
+		}
+
+		[Fact]
+		public void ASpinWhoseServerCallFailsGrantsNoJackpot()
+		{
+			StartApplication();
+			var reward = new SpinningWheelReward { RewardsDelta = new MissionEoRCall.RewardsDelta { CoinsDelta = 10 } };
+			var spin = new SpinningWheelSpinResult { Reward = reward, RewardBE = reward, JackpotDelta = new MissionEoRCall.RewardsDelta { CoinsDelta = 500 } };
+			int coins = _player.Coins.Amount;
+			AnswerNextRequestWith("not json!");
+			var grant = _factory.Get<GrantSpinResultAsyncCommand>();
+			Run(grant.ExecuteAsync(spin, WheelType.WoodenWheel));
+			Assert.False(grant.Successful);
+			Assert.Equal(coins, _player.Coins.Amount);
+			Assert.Equal(0, _player.GetSpinningWheelInventory(WheelType.WoodenWheel).GetJackpotsWonCounter());
 		}
 
 		[Fact]

@@ -44,7 +44,7 @@ namespace Alsanor.DiamondDash.SpinningWheel
 
 			Successful = grantRewardCommand.Successful;
 
-			if (spinResult.JackpotDelta != null)
+			if (Successful && spinResult.JackpotDelta != null)
 			{
 				_missionsManager.ProgressTracker.TrackProgress((wheelType == WheelType.DiamondWheel ? MissionType.MissionSpinDiamondJackpot : MissionType.MissionSpinWoodJackpot), 1);
 				_missionsManager.SaveIfDirty();
