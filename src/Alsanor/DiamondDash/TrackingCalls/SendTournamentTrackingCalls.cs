@@ -143,8 +143,7 @@ namespace Alsanor.DiamondDash.TrackingCalls
       trackingData["tn_hole_spent_final"] = boostsSpent[BaseType.BlackHole];
       trackingData["tn_sort_spent_final"] = boostsSpent[BaseType.SuperCube];
 
-      // Replaces the cached data in memory only, without saving; the next Save writes the empty
-      // state.
+      // Clears the counters in memory and in the stored copy.
       TournamentTracking.ResetAll();
     }
     

@@ -117,8 +117,9 @@ namespace Alsanor.DiamondDash.TrackingCalls
 
     public void ResetAll()
     {
-      // Only resets memory; the stored copy keeps the old counters until the next Save.
+      // Resets memory and the stored copy.
       _cachedData = new CachedData();
+      Save();
     }
 
     public int GetRoundsPlayed(TournamentMode tournamentMode)
