@@ -62,7 +62,7 @@ namespace Alsanor.DiamondDash.TrackingCalls
 			var index = _sortedPlayers.FindIndex(p => p.IsMainPlayer(FacebookManager));
 
 			if(index >= 0 && index < _sortedPlayers.Count)
-				return _sortedPlayers[index].BackendPlayerData.AllTimeHighscore.ToString();
+				return _sortedPlayers[index].BackendPlayerData.WeekHighscore.ToString();
 
 			return "NULL";
 		}
