@@ -13,7 +13,8 @@ namespace Alsanor.Services.AssetBundleManager
 
         public static BundleManifest Parse(string json)
         {
-            var encoded = JsonUtility.FromJson<BundleManifest>(json);
+            var encoded = ScriptableObject.CreateInstance<BundleManifest>();
+            JsonUtility.FromJsonOverwrite(json, encoded);
             return encoded;
         }
 
