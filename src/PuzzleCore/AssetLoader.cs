@@ -250,7 +250,7 @@ namespace PuzzleCore {
 		public static void RegisterEntityGameObjectAssetProxy(string id) {
 			var assetId = "Entities/" + id;
 			var extension = ".prefab";
-			var key = GetKey(assetId, extension, typeof(EntityView));
+			var key = GetKey(assetId, extension, typeof(GameObject));
 			if (!assets.ContainsKey(key)) {
 				var proxy = new AssetProxy<GameObject> { assetId = assetId, extension = extension };
 				assets[key] = proxy;
