@@ -111,12 +111,8 @@ namespace PuzzleCore
 
 			// The height is fit to size.y minus 1, so one row of the grid is left outside this
 			// fit. For example, a container 9 units high with a grid 10 rows tall gives a scale of
-			// 1.
-			if (size.x < size.y) {
-				scale = size.x / grid.size.x;
-			} else {
-				scale = size.y / (grid.size.y - 1);
-			}
+			// at most 1.
+			scale = Mathf.Min (size.x / grid.size.x, size.y / (grid.size.y - 1));
 
 			transform.localScale = Vector3.one * scale;
 			// The offset is half of (size.x - 1, size.y - 2) cells, taken from the middle of the
