@@ -108,16 +108,15 @@ namespace PuzzleCore {
             AssetProxy<GameObject> explodeParticlesPrefab = explosions[bombEntity.bombGem.radius - 1];
             Obj.CreateGameObject(explodeParticlesPrefab.asset, boardView, bombEntity.gridPosition);
 
-            // Covers the square of side 2 * radius + 1 around the gem. Cells on an axis are queued
-            // more than once because x or y is 0 in both signs, so HitLater must not assume one
-            // call per cell.
+            // Covers the square of side 2 * radius + 1 around the gem. Sign variants are skipped
+            // where x or y is 0, so each cell is queued once.
             for (int x = 0; x <= bombEntity.bombGem.radius; x++) {
                 for (int y = 0; y <= bombEntity.bombGem.radius; y++) {
                     if (x != 0 || y != 0) {
                         HitLater(bombEntity, new IntVector2(x, y), blockingPropagation, match);
-                        HitLater(bombEntity, new IntVector2(x, -y), blockingPropagation, match);
-                        HitLater(bombEntity, new IntVector2(-x, -y), blockingPropagation, match);
-                        HitLater(bombEntity, new IntVector2(-x, y), blockingPropagation, match);
+                        if (y != 0) HitLater(bombEntity, new IntVector2(x, -y), blockingPropagation, match);
+                        if (x != 0 && y != 0) HitLater(bombEntity, new IntVector2(-x, -y), blockingPropagation, match);
+                        if (x != 0) HitLater(bombEntity, new IntVector2(-x, y), blockingPropagation, match);
                     }
                 }
             }
