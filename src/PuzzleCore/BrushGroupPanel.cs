@@ -138,6 +138,12 @@ namespace PuzzleCore
 
         public void SetBrushGroup(BrushGroup selected)
         {
+            // Must run before anything below, since that needs injected services and wired
+            // listeners; SetBrushGroup can be called before Awake.
+            if(!initalised)
+            {
+                Init();
+            }
             brushGroup = selected;
             if(selected != null)
             {
@@ -149,12 +155,6 @@ namespace PuzzleCore
                 events.LevelEditorBrushGroupSelected(selected);
             }
 
-            // Must run before the toggle and SetActive calls below, since those need injected
-            // services and wired listeners.
-            if(!initalised)
-            {
-                Init();
-            }
             // The argument is ignored; UpdateSortingLayerVisibility reads the toggle and
             // brushGroup itself.
             HandleFadeOtherSortingLayers(selected != null && fadeOtherSortingLayersToggle.isOn);
