@@ -17,6 +17,7 @@ namespace PuzzleCore {
 		protected override void HandleClimbingGemLeavingBoard() {
 			// Play stops at once so no further climbing swaps run, and the loss is raised after
 			// the exit animation has had time to finish.
+			if (!round.playing) return;
 			round.playing = false;
 			delayedActionSystem.After(0.6f, () => events.LevelLost());
 		}
