@@ -66,6 +66,9 @@ namespace PuzzleCore {
 				// This shadows the spawnPosition field. Here it is the chosen entity, and its
 				// gridPosition is the flight target.
 				var spawnPosition = FindSpawningPosition();
+				if(spawnPosition == null) {
+					return;
+				}
 				float duration = 0.2f;
 				// Fly to the spawning position
 				e.Move(startPosition, spawnPosition.gridPosition, duration);
@@ -273,8 +276,8 @@ namespace PuzzleCore {
 			colorRemover.interactable = false;
 			colorRemover.trickling = false;
 
-			// maxCount must not exceed targets.Count, or the indexer runs past the list.
-			int count = maxCount == -1 ? targets.Count : maxCount;
+			// maxCount is capped at targets.Count so the indexer stays inside the list.
+			int count = maxCount == -1 ? targets.Count : Mathf.Min(maxCount, targets.Count);
 			Match match = new Match();
 			match.activeEntity = activeEntity;
 			match.type = Match.Type.ColorRemoval;
