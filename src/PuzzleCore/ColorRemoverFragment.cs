@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
@@ -55,8 +56,10 @@ namespace PuzzleCore
 
         private void Fuse(EntityList previousFragments, Entity currentFragment)
         {
+            var fusedFragments = new List<Entity>();
             foreach (var frag in previousFragments)
             {
+                fusedFragments.Add(frag);
                 // Entities are destroyed at once, but their views are kept to animate into the
                 // current fragment.
                 pool.DestroyEntity(frag);
@@ -66,7 +69,7 @@ namespace PuzzleCore
 
             delayedAction.After(moveDuration, () =>
             {
-                foreach (var frag in previousFragments)
+                foreach (var frag in fusedFragments)
                 {
                     // Views are destroyed only after the move ends, then the current fragment
                     // becomes a colour remover at its cell.
