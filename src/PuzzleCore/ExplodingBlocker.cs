@@ -99,7 +99,7 @@ namespace PuzzleCore
           else
           {
             var otherHittableEntity = grid.GetHighestEntityIfValid(pos);
-            if(otherHittableEntity != null && otherHittableEntity.hittableByNeighbors)
+            if(otherHittableEntity != null && otherHittableEntity.hittableByNeighbors && otherHittableEntity.type != "ExplodingBlocker")
             {
               hitEntity.HitPosition(otherHittableEntity);
             }
@@ -132,7 +132,7 @@ namespace PuzzleCore
         else 
         {
           var blockingEntity = grid.GetHighestEntityIfValid(pos + offset);
-          if (blockingEntity != null && blockingEntity.hittableByNeighbors)
+          if (blockingEntity != null && blockingEntity.hittableByNeighbors && blockingEntity.type != "ExplodingBlocker")
             hitEntity.HitPosition(blockingEntity);
         }
       }
