@@ -87,7 +87,7 @@ namespace PuzzleCore
 					IntVector2 digger = new IntVector2(xIndex, yIndex);
 					Entity diggerItem = items[digger.x, digger.y];
 
-					if (diggerItem != null && diggerItem.canMatch && diggerItem.canInteract && diggerItem.swappable)
+					if (diggerItem != null && diggerItem.canInteract && diggerItem.swappable)
 					{
 						for (int directionIndex = 0; directionIndex < upAndRightDirection.Length; directionIndex++)
 						{
@@ -163,7 +163,7 @@ namespace PuzzleCore
 					IntVector2 digger = new IntVector2(xIndex, yIndex);
 					Entity diggerItem = items[digger.x, digger.y];
 
-					if (diggerItem != null && diggerItem.canMatch && diggerItem.canInteract && diggerItem.swappable)
+					if (diggerItem != null && diggerItem.canInteract && diggerItem.swappable)
 					{
 						for (int directionIndex = 0; directionIndex < upAndRightDirection.Length; ++directionIndex)
 						{
