@@ -128,7 +128,10 @@ namespace PuzzleCore
                 return;
             }
 
-            Obj.CreateGameObject(smokePrefab, heatField.view.gameObject, UnityEngine.Vector3.zero, default(UnityEngine.Quaternion));
+            if (heatField.view)
+            {
+                Obj.CreateGameObject(smokePrefab, heatField.view.gameObject, UnityEngine.Vector3.zero, default(UnityEngine.Quaternion));
+            }
 
             // trigger effect
             if (replacement == destroyed)

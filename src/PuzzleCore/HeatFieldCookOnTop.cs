@@ -114,7 +114,7 @@ namespace PuzzleCore
         private void ConvertToCookedGem(Entity item, Entity field, bool showSteam)
         {
             // Smoke only on arrival during play, and only once its asset has loaded.
-            if (showSteam && smokePrefab.finishedLoading)
+            if (showSteam && smokePrefab.finishedLoading && field.view)
             {
                 Obj.CreateGameObject(smokePrefab, field.view.gameObject, UnityEngine.Vector3.zero, default(UnityEngine.Quaternion));
             }
