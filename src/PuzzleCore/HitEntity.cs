@@ -124,7 +124,7 @@ namespace PuzzleCore
 							events.Trigger(e, TriggerType.Hitpoint, match);
 						}
 
-						if (e.view != null)
+						if (e.view != null && e.hitpoints <= 0)
 						{
 							e.view.DestroyView();
 						}
