@@ -36,7 +36,7 @@ namespace PuzzleCore
 		{
 			foreach (var i in pool)
 			{
-				if (i.type == "Ice" && i.lockedComponents == null)
+				if (i.type == "Ice" && i.lockedComponents == null && grid.GetItemIfValid(i.gridPosition) != null)
 				{
 					InitIce(i);
 				}
