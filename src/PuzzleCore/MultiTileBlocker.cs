@@ -71,11 +71,16 @@ namespace PuzzleCore
     }
 
     /// <summary>
-    /// Recursive flood over all directions; group.Contains stops cycles. The start tile gets in
-    /// only when a neighbour reaches back to it.
+    /// Recursive flood over all directions; group.Contains stops cycles. The start tile is added
+    /// first if it is not yet in the group.
     /// </summary>
     private void FillFrom(Entity e, Group group)
     {
+      if (!group.Contains(e))
+      {
+        group.tiles.Add(e);
+        e.multiTileBlocker.group = group;
+      }
       foreach (var offset in grid.allDirections)
       {
         var pos = e.gridPosition + offset;
