@@ -78,7 +78,7 @@ namespace PuzzleCore {
         /// </summary>
         public void OnTryFillSpawnQueue(Entity field) {
 
-            if (IsPortalExit(field)) {
+            if (IsPortalExit(field) && field.portal.other != null) {
 
                 var itemAbove = grid.GetItemIfValid(field.portal.other.gridPosition.NewWithDeltaY(1));
                 // Only trickling items fall through portals; a null result means nothing stands
