@@ -106,7 +106,7 @@ namespace PuzzleCore
 							if (chargeConfig.single == null || chargeConfig.single.Length <= lowLevelOptionsToAdd[lowLevelDropdown.value].value)
 							{
 								chargeConfig.single = chargeConfig.single.CreateExpandedArray(lowLevelOptionsToAdd[lowLevelDropdown.value].value + 1, -1);
-								chargeConfig.multi = chargeConfig.single.CreateExpandedArray(lowLevelOptionsToAdd[lowLevelDropdown.value].value + 1, -1);
+								chargeConfig.multi = chargeConfig.multi.CreateExpandedArray(lowLevelOptionsToAdd[lowLevelDropdown.value].value + 1, -1);
 							}
 
 							chargeConfig.single[lowLevelOptionsToAdd[lowLevelDropdown.value].value] = 0;
@@ -133,7 +133,7 @@ namespace PuzzleCore
 						});
 					}
 
-					var items = entityTypeBrushMap[chargeKey].list.Except(existingOptions).ToArray();
+					var items = entityTypeBrushMap.ContainsKey(chargeKey) ? entityTypeBrushMap[chargeKey].list.Except(existingOptions).ToArray() : Array<OptionData>.Empty;
 					foreach (var item_ in items)
 					{
 						var existing = item_;
