@@ -18,8 +18,8 @@ namespace PuzzleCore {
         private const float directionalSpeed = 0.15f;
 
         /// <summary>
-        /// These fields are per feature rather than per entity, so the value set by the most
-        /// recently initialized shooter is the one every shooter resets to.
+        /// These fields are per feature rather than per entity, so they hold the value set by
+        /// the most recently initialized shooter.
         /// </summary>
         private int originalHitpoints;
         private List<IntVector2> targetPositionList;
@@ -113,11 +113,11 @@ namespace PuzzleCore {
                     subject.spriteIndex = subject.hitpoints;
                     subject.view.GetComponent<SpriteRenderer>().sprite = subject.view.GetComponent<HitpointsView>().sprites[subject.hitpoints];
                 }
-                // On reaching zero the shooter fires and is recharged to the stored starting
-                // hitpoints.
+                // On reaching zero the shooter fires and is recharged to its own configured
+                // starting hitpoints.
                 if (subject.hitpoints == 0) {
                     ActivateShooter(subject, match);
-                    subject.hitpoints = originalHitpoints;
+                    subject.hitpoints = subject.ParseConfiguration(1);
                     subject.spriteIndex = subject.hitpoints;
                     subject.view.GetComponent<SpriteRenderer>().sprite = subject.view.GetComponent<HitpointsView>().sprites[subject.hitpoints];
                 }
@@ -137,7 +137,6 @@ namespace PuzzleCore {
 
         void ActivateShooter(Entity subject, Match match) {
 
-            subject.hitable = false;
             // Cycles through the targets: with 3 targets, index 2 wraps to 0.
             subject.shooter.currentPoint = (subject.shooter.currentPoint + 1) % targetPositionList.Count;
             IntVector2 targetPos = targetPositionList[subject.shooter.currentPoint];
@@ -145,6 +144,7 @@ namespace PuzzleCore {
             // The shooter stays put when the target cell already holds a flying entity or is its
             // own cell.
             if (highest== null && subject.gridPosition != targetPos) {
+                subject.hitable = false;
                 IntVector2 dir = targetPos - subject.gridPosition;
                 Vector2 newDirection = new Vector2(dir.x,dir.y);
                 // Flight time is 0.1 per unit of distance; 5 cells take 0.5.
