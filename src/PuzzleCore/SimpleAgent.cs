@@ -50,7 +50,7 @@ namespace PuzzleCore {
 				foreach (var entity in grid.GetEntitiesAtPosition(pos))
 					ScoreEntity(move, entity);
 				foreach (var dir in grid.allDirections) {
-					var entity = grid.GetLowestEntityIfValid(pos);
+					var entity = grid.GetLowestEntityIfValid(pos + dir);
 					if (entity != null && entity.hittableByNeighbors) {
 						ScoreEntity(move, entity);
 					}
