@@ -94,8 +94,12 @@ namespace PuzzleCore
             else
             {
                 var constraint = constraints[index];
-                // Unlike the set branch, int.Parse throws on empty or non-numeric text.
-                constraint.min = int.Parse(newMin);
+                // Unlike the set branch, empty or non-numeric text keeps the previous value.
+                int parsedMin;
+                if (int.TryParse(newMin, out parsedMin))
+                {
+                    constraint.min = parsedMin;
+                }
                 constraints[index] = constraint;
             }
         }
@@ -111,7 +115,11 @@ namespace PuzzleCore
             else
             {
                 var constraint = constraints[index];
-                constraint.max = int.Parse(newMax);
+                int parsedMax;
+                if (int.TryParse(newMax, out parsedMax))
+                {
+                    constraint.max = parsedMax;
+                }
                 constraints[index] = constraint;
             }
         }
