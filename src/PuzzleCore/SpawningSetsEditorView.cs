@@ -382,8 +382,12 @@ namespace PuzzleCore
             SpawningSet newSet = new SpawningSet();
             // A new list, so adding or removing entries in the copy leaves the source set's list
             // unchanged.
-            newSet.entries = new List<SpawningSet.Entry>(CurrentSpawningData.set.entries);
-            newSet.minMoves = CurrentSpawningData.set.minMoves;
+            var sourceSet = CurrentSpawningData?.set;
+            newSet.entries = sourceSet != null ? new List<SpawningSet.Entry>(sourceSet.entries) : new List<SpawningSet.Entry>();
+            if (sourceSet != null)
+            {
+                newSet.minMoves = sourceSet.minMoves;
+            }
             // This is the next free id only while the ids run from 0 to Count-1.
             newSet.id = Level.spawningSets.Count;
             Level.spawningSets.Add(newSet);
