@@ -228,9 +228,8 @@ namespace PuzzleCore {
                         }
 
                         if (setToFinalPosition && allowedToMove) {
-                            // Final position is one row below (y - 1), matching downward trickling
-                            // regardless of the area direction.
-                            item.position = item.move.target = new IntVector2 (x, y - 1);
+                            // Final position is the next cell in the area direction.
+                            item.position = item.move.target = new IntVector2 (nextX, nextY);
                             if (item.view != null) {
                                 item.view.UpdateView ();
                             }
@@ -426,11 +425,11 @@ namespace PuzzleCore {
 
                     if (setToFinalPosition) {
                         pool.Add (entity);
-                        entity.position = entity.move.target = new IntVector2 (x, y - 1);
+                        entity.position = entity.move.target = new IntVector2 (nextX, nextY);
                         entitiesThatNeedViews.Add (entity);
                     } else if (actuallyMoveEntity) {
                         pool.entities.Add (entity);
-                        entity.Move (new IntVector2 (x, y - 1));
+                        entity.Move (new IntVector2 (nextX, nextY));
                         entitiesThatNeedViews.Add (entity);
                     } else {
                         // In prediction the new piece is queued on the spawner for the real pass
