@@ -92,7 +92,7 @@ namespace PuzzleCore
             {
                 return;
             }
-            foreach (var field in grid.fields) //geht alle Felder ab, die Referenzen auf Entities haben
+            foreach (var field in grid.fields.Cast<Entity>().ToList()) //geht alle Felder ab, die Referenzen auf Entities haben
             {
                 if (field != null)
                     if (field.type == "Water")
