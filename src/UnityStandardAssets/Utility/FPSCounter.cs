@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace UnityStandardAssets.Utility
 {
     /// <summary>
-    /// Holds only display settings; these fields are initialised at construction.
+    /// Holds only display settings; these fields are initialised at construction or in Awake.
     /// </summary>
     public class FPSCounter : MonoBehaviour
     {
@@ -15,8 +15,13 @@ namespace UnityStandardAssets.Utility
         const string display = "{0} FPS";
         private GUIStyle style = new GUIStyle();
         /// <summary>
-        /// Placed relative to the screen height read when the component is created.
+        /// Placed relative to the screen height read when the component awakes.
         /// </summary>
-        private Rect rect = new Rect(40, Screen.height - 35, 50, 20);
+        private Rect rect;
+
+        private void Awake()
+        {
+            rect = new Rect(40, Screen.height - 35, 50, 20);
+        }
     }
 }
