@@ -497,12 +497,16 @@ namespace Alsanor.DiamondDash
 				// Reset for each value, so every string's placeholders start at {0}.
 				int counter = 0;
 				// printf-style placeholders become .NET format items in order of appearance, and
-				// any position number is dropped. Example: "%d of %1$s" becomes "{0} of {1}".
+				// a position number picks its own item. Example: "%2$s of %1$s" becomes "{1} of {0}".
 				valueFixed = Regex.Replace(valueFixed, 
 					regexString, 
 					m => {
 						var number = m.Groups["Number"].Value;
 						var type = m.Groups["Type"].Value;
+						if (!string.IsNullOrEmpty(number) && m.Value.Contains("$"))
+						{
+							return "{" + (int.Parse(number) - 1) + "}";
+						}
 						return "{" + counter++ + "}";
 					});
 				
