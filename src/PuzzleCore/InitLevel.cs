@@ -267,9 +267,9 @@ namespace PuzzleCore
         /// </summary>
         private void CreateSpawnersIfNeccessary(IntVector2 levelSize)
         {
-            var hasSpawners = pool.entities.All(a => a.spawning == null);
+            var noSpawners = pool.entities.All(a => a.spawning == null);
             
-            if (hasSpawners)
+            if (noSpawners)
             {
                 for (int col = 0; col < levelSize.x; col++)
                 {

@@ -90,16 +90,16 @@ namespace PuzzleCore
             // 1s.
             duration = Mathf.Max(0.5f, duration);
 
-            var linker = entity.view;
-            if (linker)
+            var view = entity.view;
+            if (view)
             {
-                var missileView = linker.GetComponent<IHitpointsView>();
+                var missileView = view.GetComponent<IHitpointsView>();
                 // The view already shows the hitpoints left after this hit.
                 missileView.SetHitpoints(entity.hitpoints - 1);
                 // set missile sorting layer above all entities during move
-                var missileRenderer = linker.GetComponent<SpriteRenderer>();
+                var missileRenderer = view.GetComponent<SpriteRenderer>();
                 SortingLayerConstants.MoveToFlyingLayer(missileRenderer);
-                linker.transform.DOLocalMove(endValue, duration);
+                view.transform.DOLocalMove(endValue, duration);
             }
 
             delayedActionSystem.After(duration, () => HandleArrived(entity, target));

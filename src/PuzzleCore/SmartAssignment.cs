@@ -237,7 +237,7 @@ namespace PuzzleCore
             var set = round.currentLevel.spawningSets[spawningSetIndex];
             var spawningSetState = spawningSetStates[spawningSetIndex];
 
-            string definition;
+            string configuration;
             EntityColor color;
             SpawningSet.Entry pickedEntry = default(SpawningSet.Entry);
 
@@ -254,13 +254,13 @@ namespace PuzzleCore
 
                 pickedEntry = createMoveSpawningSetEntries.Count > 0 ? PickSpawningSetEntry(createMoveSpawningSetEntries) : set.entries.Random();
 
-                definition = pickedEntry.configuration;
-                color = (EntityColor)int.Parse(definition);
+                configuration = pickedEntry.configuration;
+                color = (EntityColor)int.Parse(configuration);
             }
             else
             {
                 color = potentialMove.color;
-                definition = ((int)potentialMove.color).ToString();
+                configuration = ((int)potentialMove.color).ToString();
             }
 
             createdMovesLog.AppendFormat("Created move - potential move: {0}, spawning set:{1}, pattern: ", potentialMove, spawningSetIndex);
@@ -312,7 +312,7 @@ namespace PuzzleCore
                     var pos = potentialMove.position + offset;
                     var entity = items[pos];
 
-                    AssignEntity(entity, "o", definition);
+                    AssignEntity(entity, "o", configuration);
                     this.touchedPositions[pos] = true;
                     createdMovesLog.AppendFormat("{0}, ", pos);
                 }

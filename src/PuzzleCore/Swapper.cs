@@ -140,8 +140,8 @@ namespace PuzzleCore {
 			if(fromX >= 0 && fromX < grid.size.x && fromY >= 0 && fromY < grid.size.y
 				&& toX >= 0 && toX < grid.size.x && toY >= 0 && toY < grid.size.y)
 			{
-				var targetPosition = grid.GetField(to);
-				isSwappable = IsSwappable(entity, target, targetPosition);
+				var targetField = grid.GetField(to);
+				isSwappable = IsSwappable(entity, target, targetField);
 			}
 
             if(isSwappable) {

@@ -354,7 +354,7 @@ namespace PuzzleCore {
         {
             var possiblePos = currentArea.GetDiagonalPositions (pos, dir);
 
-            var nonSticky = new EntityAndPosition ();
+            var stickyFallback = new EntityAndPosition ();
 
             for (int i = 0; i < 2; i++) {
                 var possiblePositon = possiblePos [(i + currentArea.GetDiagonalDirection (actuallyMoveEntity)) % 2];
@@ -364,15 +364,15 @@ namespace PuzzleCore {
                         if (!entity.move.active || entity.move.approaching || !actuallyMoveEntity) {
                             if (entity.sticky == false) {
                                 return new EntityAndPosition () { entity = entity, position = possiblePositon };
-                            } else if (nonSticky.entity == null) {
-                                nonSticky.entity = entity;
-                                nonSticky.position = possiblePositon;
+                            } else if (stickyFallback.entity == null) {
+                                stickyFallback.entity = entity;
+                                stickyFallback.position = possiblePositon;
                             }
                         }
                     }
                 }
             }
-            return nonSticky;
+            return stickyFallback;
 
         }
 
