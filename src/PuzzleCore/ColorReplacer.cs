@@ -231,8 +231,8 @@ namespace PuzzleCore {
 				if(includeRainbow) {
 					targets.Set(item => item.canMatch && item.color == config.color);
 					// Hit each replaced item's position individually
-					foreach(var match in targets) {
-						hitEntity.HitPosition(match);
+					foreach(var target in targets) {
+						hitEntity.HitPosition(target);
 					}
 				}
 				else {

@@ -601,9 +601,9 @@ namespace PuzzleCore
 				}
 				else
 				{
-					for (int horizontal2 = 0; horizontal2 < entities.GetLength(0); horizontal2++)
+					for (int x = 0; x < entities.GetLength(0); x++)
 					{
-						if (entities[horizontal2, length] != null)
+						if (entities[x, length] != null)
 						{
 							return length + 1;
 						}

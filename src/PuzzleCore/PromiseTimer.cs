@@ -57,9 +57,9 @@ namespace PuzzleCore {
 
 				// Times count from curTime at creation: started 2.0, checks at 2.5 then 2.7 give
 				// elapsed 0.5, 0.7 and delta 0.2.
-				float newTimeData = curTime - wait.timeStarted;
-				wait.timeData.deltaTime = newTimeData - wait.timeData.elapsedTime;
-				wait.timeData.elapsedTime = newTimeData;
+				float newElapsedTime = curTime - wait.timeStarted;
+				wait.timeData.deltaTime = newElapsedTime - wait.timeData.elapsedTime;
+				wait.timeData.elapsedTime = newElapsedTime;
 
 				bool waitFinished;
 				try {

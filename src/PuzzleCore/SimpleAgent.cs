@@ -43,10 +43,10 @@ namespace PuzzleCore {
 		}
 
 		void ScoreMatch(PossibleMove move, Match match) {
-			foreach (var blockedEntity in match.entities) {
+			foreach (var matchedEntity in match.entities) {
 				// The swapped piece is scored at the cell it moves to, because that is where the
 				// match will form once the move is made.
-				var pos = blockedEntity == move.origin ? move.target.gridPosition : blockedEntity.gridPosition;
+				var pos = matchedEntity == move.origin ? move.target.gridPosition : matchedEntity.gridPosition;
 				foreach (var entity in grid.GetEntitiesAtPosition(pos))
 					ScoreEntity(move, entity);
 				foreach (var dir in grid.allDirections) {

@@ -129,35 +129,35 @@ namespace PuzzleCore
 			
 			if (subject.view != null)
 			{
-				GameObject flyingF = Obj.CreateGameObject(flyingSwappableObjectiveRemoverPrefab, targetEntity.view.gameObject, subject.position - targetEntity.position, default(Quaternion));
+				GameObject flyingRemover = Obj.CreateGameObject(flyingSwappableObjectiveRemoverPrefab, targetEntity.view.gameObject, subject.position - targetEntity.position, default(Quaternion));
 				SpriteRenderer subjectSpriteRenderer = subject.view.GetComponent<SpriteRenderer>();
-				SpriteRenderer flyingFIcon = flyingF.GetComponent<SpriteRenderer>();
-				flyingFIcon.sprite = subjectSpriteRenderer.sprite;
+				SpriteRenderer flyingRemoverIcon = flyingRemover.GetComponent<SpriteRenderer>();
+				flyingRemoverIcon.sprite = subjectSpriteRenderer.sprite;
 
 				// Mirrors the effect horizontally when the target lies at a larger x than the
 				// subject, so the sprite faces its direction of travel.
 				if (targetEntity.gridPosition.x > subject.gridPosition.x)
 				{
-					Vector3 localScale = flyingF.transform.localScale;
+					Vector3 localScale = flyingRemover.transform.localScale;
 				
 					localScale.x *= -1;
 				
-					flyingF.transform.localScale = localScale;
+					flyingRemover.transform.localScale = localScale;
 				}
 				
 				// The effect is parented to the target's view and starts at the subject's offset.
 				// It tweens to local zero, meaning onto the target, over 0.7 s after a 0.3 s
 				// delay, so the explosion spawns at 1.0 s.
-				flyingF.transform.DOLocalMove(Vector3.zero, 0.7f).SetDelay(0.3f).OnComplete(() =>
+				flyingRemover.transform.DOLocalMove(Vector3.zero, 0.7f).SetDelay(0.3f).OnComplete(() =>
 				{
-					Obj.CreateGameObject(explosion.asset, flyingF.gameObject, Vector3.zero, default(Quaternion));
+					Obj.CreateGameObject(explosion.asset, flyingRemover.gameObject, Vector3.zero, default(Quaternion));
 				});
 
 				subject.view.DestroyView();
 
 				delayedAction.After(1.7f, () =>
 				{
-					Obj.Destroy(flyingF);
+					Obj.Destroy(flyingRemover);
 				});
 			}
 
