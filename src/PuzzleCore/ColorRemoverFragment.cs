@@ -79,8 +79,8 @@ namespace PuzzleCore
                 pool.DestroyEntity(currentFragment);
                 currentFragment.view.DestroyView();
 
-                var crossHover = colorRemover.Create(currentFragment.gridPosition);
-                Obj.CreateGameObject(fusionEffectPrefab, crossHover.view.gameObject);
+                var fusedColorRemover = colorRemover.Create(currentFragment.gridPosition);
+                Obj.CreateGameObject(fusionEffectPrefab, fusedColorRemover.view.gameObject);
             });
         }
 

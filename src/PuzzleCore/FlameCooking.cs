@@ -92,8 +92,8 @@ namespace PuzzleCore {
 			float dur = ( targetPos - startPos ).magnitude * durationPerUnit;
 			dur = Mathf.Max( 0.5f, dur );
 			if(movingFlame) {
-				SpriteRenderer gemRenderer = movingFlame.GetComponent<SpriteRenderer>();
-				SortingLayerConstants.MoveToFlyingLayer(gemRenderer);
+				SpriteRenderer flameRenderer = movingFlame.GetComponent<SpriteRenderer>();
+				SortingLayerConstants.MoveToFlyingLayer(flameRenderer);
 				TrailRenderer trailRenderer = movingFlame.GetComponent<TrailRenderer>();
 				trailRenderer.enabled = true;
 				SortingLayerConstants.MoveToEffectsLayer(trailRenderer);

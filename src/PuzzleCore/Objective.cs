@@ -65,19 +65,19 @@ namespace PuzzleCore {
 				return sprite;
 			}
 
-			var prefabProxy = entity != null && entity.view != null
+			var prefab = entity != null && entity.view != null
 				? entity.view.gameObject
 				: AssetLoader.Load(ProxyForObjectiveEntityTypeGameObject(this));
 
-			if (prefabProxy != null) {
-				var spriteView = prefabProxy.GetComponentInChildren<SpriteView>();
+			if (prefab != null) {
+				var spriteView = prefab.GetComponentInChildren<SpriteView>();
 
 				if (spriteView != null) {
 					var index = Math.Max(0, (int)color);
 					return spriteView.sprites[index];
 				}
 
-				var hitpointsView = prefabProxy.GetComponentInChildren<HitpointsView>();
+				var hitpointsView = prefab.GetComponentInChildren<HitpointsView>();
 				if (hitpointsView != null) {
 					return hitpointsView.sprites[0];
 				}

@@ -75,7 +75,7 @@ namespace PuzzleCore {
 			GameObject asset = AssetLoader.Load<GameObject>("Entities/" + type, ".prefab", true);
 
 			brushGroup.brushes.Clear();
-			foreach(SpawningSet y in spawningSets) {
+			foreach(SpawningSet spawningSet in spawningSets) {
 				Sprite sprite;
 				if (asset != null) {
 					SpriteView view = asset.GetComponent<SpriteView>();
@@ -90,7 +90,7 @@ namespace PuzzleCore {
 					sprite = brushGroup.sprite;
 				}
 				
-				SimpleBrush brush = new SimpleBrush(Layer.Field, type, definition, y.id.ToString(), sprite, 
+				SimpleBrush brush = new SimpleBrush(Layer.Field, type, definition, spawningSet.id.ToString(), sprite, 
 					FilterRule.Create(Layer.Item, null, FilterRule.Type.Allowed), 
 					FilterRule.Create(Layer.Cover, null, FilterRule.Type.Allowed));
 				
