@@ -123,15 +123,14 @@ public class Pagination : MonoBehaviour
     {
 		int currentPage = GetCurrentPage();
 		float pageDistance = 1f / NumPages;
-		// Despite its name, this value is compared against drag velocity measured in normalized
-		// units per second.
-		float minimumDragDistance = pageDistance / 5f;
+		// Drag velocity is measured in normalized units per second.
+		float minimumDragVelocity = pageDistance / 5f;
 
 		float dragTime = Time.time - _dragStartTime;
 		float pageDrag = scrollRect.normalizedPosition.x - _dragStartNormalizedPosition;
 		float velocity = pageDrag / dragTime;
 
-		if (Mathf.Abs(velocity) > minimumDragDistance)
+		if (Mathf.Abs(velocity) > minimumDragVelocity)
 		{
 			// A fast flick moves exactly one page from where the drag started, whatever the
 			// distance.
