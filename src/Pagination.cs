@@ -220,7 +220,7 @@ public class Pagination : MonoBehaviour
     private Vector2 CalculateTargetPosition(int targetPage)
     {
         // With a single page this divides by zero, which gives NaN or infinity before the clamp.
-        float targetNormalizePostion = Mathf.Clamp01((float)targetPage / (float)(NumPages - 1));
+        float targetNormalizePostion = Mathf.Clamp01((float)targetPage / (NumPages - 1));
         Vector2 result = new Vector2(targetNormalizePostion, 0);
         return result;
     }

@@ -44,14 +44,14 @@ namespace PuzzleCore {
 		protected override T DoLoad<T> (IProxy proxy) {
 			Configuration.AssetBundleMapping mapping = configuration.core.GetAssetBundleMappingForAssetPath (proxy);
 			if (mapping == null) {
-				return null as T;
+				return null;
 			}
 
 			// Synchronous loading never starts the manager; it only works once an async load or
 			// preload has finished creating it.
 			bool managerAlreadyAvailable = manager != null && manager.IsCompleted && manager.Result != null;
 			if (!managerAlreadyAvailable) {
-				return null as T;
+				return null;
 			}
 
 			proxy.assetBundleName = mapping.assetBundleName;

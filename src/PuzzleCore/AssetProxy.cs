@@ -40,7 +40,7 @@ namespace PuzzleCore {
 		}
 
 		UnityEngine.Object IProxy.GetAsset() {
-			return asset as UnityEngine.Object;
+			return asset;
 		}
 
 		public string key { get { return _key ?? (_key = AssetLoader.GetKey(assetId, extension, type)); } }

@@ -116,12 +116,12 @@ namespace PuzzleCore
             // direction is chosen, e.g. swapping right prefers targets to the right.
             if (subject.swap.active)
             {
-                var fromVec = ((Vector2)subject.position - subject.swap.from);
+                var fromVec = subject.position - subject.swap.from;
                 var angleSwap = Mathf.Atan2(fromVec.y, fromVec.x) * Mathf.Rad2Deg;
                 var minDiff = float.MaxValue;
                 foreach (var e in targets)
                 {
-                    var targetVec = (Vector2)(e.position - subject.position);
+                    var targetVec = e.position - subject.position;
                     var angleTarget = Mathf.Atan2(targetVec.y, targetVec.x) * Mathf.Rad2Deg;
                     var d = Mathf.Abs(Mathf.DeltaAngle(angleTarget, angleSwap));
                     if (d < minDiff)

@@ -315,7 +315,7 @@ namespace PuzzleCore {
 		{
 			if(e.definition == "&")
 			{
-				if((bool)e.view)
+				if(e.view)
 					Obj.Destroy(e.view);
 				e.view = Obj.Create<EntityView> (levelEditorViewConfig.climbingGem.spawnerPrefab, boardView.gameObject, e.position);
 				e.view.entity = e;

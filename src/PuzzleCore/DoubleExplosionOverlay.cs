@@ -23,7 +23,7 @@ namespace PuzzleCore
 				if (Engine.time <= lastExplosionTime + 0.5f)
 				{
 					amount++;
-					var view = (GameObject) UnityEngine.Object.Instantiate(prefab.asset);
+					var view = UnityEngine.Object.Instantiate(prefab.asset);
 					view.transform.position = triggeredEntity.view.transform.position;
 					view.GetComponent<OverlayTextView>().Show($"Boom! x{amount}");
 				}

@@ -159,7 +159,7 @@ namespace PuzzleCore
 
 		public void Move(IntVector2 from, IntVector2 to, float duration = 0.12f, bool hasDelay = false, float delayTime = 0.0f)
 		{
-			position = (Vector2)from;
+			position = from;
 			Move(to, duration, hasDelay, delayTime);
 		}
 

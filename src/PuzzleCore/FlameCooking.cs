@@ -131,7 +131,7 @@ namespace PuzzleCore {
 				if( IsRestingGem(entity) ) {
 					targetPos = entity.position;
 					if(movingFlame) {
-						movingFlame.transform.DOLocalMove((Vector3)targetPos, durationPerUnit);
+						movingFlame.transform.DOLocalMove(targetPos, durationPerUnit);
 					}
 					// Each retry checks again on arrival and can repeat as long as resting gems
 					// are found nearby.

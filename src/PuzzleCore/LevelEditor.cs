@@ -171,7 +171,7 @@ namespace PuzzleCore
 
         void AddCoreAndEventStreamInputModule()
         {
-            if ((bool)standaloneModule)
+            if (standaloneModule)
             {
                 standaloneModule.forceModuleActive = false;
                 standaloneModule.enabled = false;
@@ -182,7 +182,7 @@ namespace PuzzleCore
 
         System.Collections.IEnumerator EnableEventStreamModuleAndCreateStream()
         {
-            if ((bool)eventStreamModule)
+            if (eventStreamModule)
             {
                 // Delay module enabling by one frame to avoid frameSuppressed < Time.frameCount
                 yield return null;

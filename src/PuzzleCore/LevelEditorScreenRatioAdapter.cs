@@ -25,7 +25,7 @@ namespace PuzzleCore
 
 		private void Update ()
 		{
-			var currentRatio = (float)Screen.width / (float)Screen.height;
+			var currentRatio = (float)Screen.width / Screen.height;
 
 			// On an aspect change, the brush panel shifts and the brush list grows by the height
 			// gained, relative to the reference ratio.

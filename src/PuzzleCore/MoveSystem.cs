@@ -35,9 +35,9 @@ namespace PuzzleCore {
 
 					if (e.move.time < e.move.duration) {
 						var f = e.move.time / e.move.duration;
-						e.position = Vector2.Lerp(e.move.origin, (Vector2)e.move.target, f);
+						e.position = Vector2.Lerp(e.move.origin, e.move.target, f);
 					} else {
-						e.position = (Vector2)e.move.target;
+						e.position = e.move.target;
 						e.move.approaching = true;
 						e.move.isWaiting = false;
 						e.move.active = false;

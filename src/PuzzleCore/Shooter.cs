@@ -159,7 +159,7 @@ namespace PuzzleCore {
                     // Each crossed cell is handled when the shooter passes it: cell i fires at
                     // i*time/tiles.
                     var startDelay = i*(time/tilesToTravel);
-                    var gridPos = (subject.position + (float)i/(float)tilesToTravel * newDirection).Round();
+                    var gridPos = (subject.position + (float)i/tilesToTravel * newDirection).Round();
                    
                     subject.After(startDelay, (e) => {
                         Entity entity = grid.GetHighestEntityIfValid(gridPos);

@@ -107,12 +107,12 @@ namespace PuzzleCore {
 			if(e.definition == "s") {
 				// Any existing view is replaced, so re-initializing a field leaves no orphaned
 				// object behind.
-				if((bool)e.view) {
+				if(e.view) {
 					Obj.Destroy(e.view);
 				}
 				e.view = Obj.Create<EntityView> (levelEditorViewConfig.spawnerPrefab, boardView.gameObject, e.position);
 				TextMeshPro text = e.view.GetComponentInChildren<TextMeshPro>();
-				if((bool)text) {
+				if(text) {
 					text.text = e.spawning.id.ToString();
 				}
 				e.view.entity = e;

@@ -49,7 +49,7 @@ namespace PuzzleCore
 				if (path != null) {
 					if (path == "Gem")
 					{
-						e.view = (EntityView) gemPool.CreateAssetFromPool(gemPrefab);
+						e.view = gemPool.CreateAssetFromPool(gemPrefab);
 						e.view.SetPool(gemPool);
 					}
 					else
