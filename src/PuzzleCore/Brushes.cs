@@ -63,14 +63,13 @@ namespace PuzzleCore
 		
 		private string TryGetLetter()
 		{
-			for (int letter = (int) 'a'; letter <= 'z'; letter++)
+			for (int letter = 'a'; letter <= 'z'; letter++)
 			{
 				if (Input.GetKeyUp((KeyCode) letter))
 				{
 					// The KeyCode values for a to z match the lowercase ASCII codes, so the loop
 					// value is the letter itself.
-					string s = new string((char) (97 + letter - 97), 1);
-					return s;
+					return new string((char)letter, 1);
 				}
 			}
 			
