@@ -69,12 +69,9 @@ namespace PuzzleCore
 				return false;
 			}
 
-			T returnData;
 			try
 			{
-				returnData = default(T);
-				returnData = JsonConvert.DeserializeObject<T>(serializedData, new JsonSerializerSettings { ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor, TypeNameHandling = TypeNameHandling.All });
-				result = returnData;
+				result = JsonConvert.DeserializeObject<T>(serializedData, new JsonSerializerSettings { ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor, TypeNameHandling = TypeNameHandling.All });
 				return true;
 			}
 			catch (Exception e)

@@ -80,9 +80,8 @@ namespace PuzzleCore
 
 
 				var levelPowerUpConfigCharges = levelPowerUpConfig.charge;
-				foreach (var chargeKey_ in levelPowerUpConfigCharges.Keys)
+				foreach (var chargeKey in levelPowerUpConfigCharges.Keys)
 				{
-					var chargeKey = chargeKey_;
 					var chargeGroup = configView.CreateVerticalGroup(group.gameObject, chargeKey, true);
 					chargeGroup.GetComponentInChildren<Button>().onClick.AddListener(() =>
 					{
@@ -134,9 +133,8 @@ namespace PuzzleCore
 					}
 
 					var items = entityTypeBrushMap.ContainsKey(chargeKey) ? entityTypeBrushMap[chargeKey].list.Except(existingOptions).ToArray() : Array<OptionData>.Empty;
-					foreach (var item_ in items)
+					foreach (var existing in items)
 					{
-						var existing = item_;
 						var labelRow = configView.CreateHorizontalGroup(null, chargeGroup.gameObject);
 						configView.CreateImage(labelRow.gameObject, existing.sprite).GetComponent<LayoutElement>().minWidth = 30;
 						CreateInputField(configView, labelRow.gameObject, chargeConfig.single, existing.config, "S");

@@ -312,10 +312,9 @@ namespace PuzzleCore
 
                     if (wasTransformed)
                     {
-                        var e = target;
                         // The view is rebuilt only after the particle arrives, so the new look
                         // appears as the particle lands.
-                        tween.OnComplete(() => RecreateView(e));
+                        tween.OnComplete(() => RecreateView(target));
                     }
 
                     // Particles are parented to the old view, which RecreateView destroys, so this

@@ -178,8 +178,7 @@ namespace PuzzleCore {
             if (tricklingAreas != null) {
                 foreach (var area in tricklingAreas.areas) {
                     currentArea = area;
-                    var iteratedMoved = items.Iterate (area, useSecondaryDirection, reverse, skipFirstLine, func);
-                    somethingMoved |= iteratedMoved;
+                    somethingMoved |= items.Iterate (area, useSecondaryDirection, reverse, skipFirstLine, func);
                 }
             }
             return somethingMoved;
