@@ -477,7 +477,7 @@ namespace PuzzleCore
                 objective.targetAmount = 0;
 
                 // Counts over four layers, so each entity on any layer adds to the total.
-                for (int z = 0; z < 4; z++)
+                for (int z = 0; z < Grid.layerCount; z++)
                 {
                     for (int x = 0; x < this.grid.size.x; x++)
                     {

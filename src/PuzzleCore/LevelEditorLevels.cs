@@ -96,7 +96,7 @@ namespace PuzzleCore
 					// so later saves go to the SaveAs default path.
 					list = new LevelList() 
 					{
-						formatVersion = 2,
+						formatVersion = LevelList.FORMAT_VERSION,
 					};
 
 					if (SaveLocation != null)
@@ -570,7 +570,7 @@ namespace PuzzleCore
 			int maxWidth = 0;
 
 			// Layer values 0 to 3 are assumed to cover all of the grid's layers.
-			for (int l = 0; l < 4; l++)
+			for (int l = 0; l < Grid.layerCount; l++)
 			{
 				Layer layer = (Layer)l;
 				maxWidth = Math.Max(maxWidth, GetLengthInDimension(layer, horizontal));

@@ -50,7 +50,7 @@ namespace PuzzleCore
             // Each step runs the migrations registered for version v and lifts v to v + 1. At
             // version 2 or later the body never runs.
             for (var v = fromVersion;
-                v < 2;
+                v < LevelList.FORMAT_VERSION;
                 v++)
             {
                 hadToMigrate = true;
@@ -93,7 +93,7 @@ namespace PuzzleCore
 
             // run C# object migration here
             for (var v = fromVersion;
-                v < 2;
+                v < LevelList.FORMAT_VERSION;
                 v++)
             {
                 // This is set again because it was cleared after the JSON pass. The return value
