@@ -261,11 +261,11 @@ namespace PuzzleCore
         {
             // KeyCode values 48 to 57 are the top-row digits and 256 to 265 the keypad digits;
             // both map to 0 to 9, e.g. 50 gives 2. Returns -1 when no digit was released.
-            for(int i = 48; i <= 57; i++)
+            for(int i = (int)KeyCode.Alpha0; i <= (int)KeyCode.Alpha9; i++)
             {
                 if(Input.GetKeyUp((KeyCode)i))
                 {
-                    return i - 48;
+                    return i - (int)KeyCode.Alpha0;
                 }
             }
             for(int i = 256; i <= 265; i++)

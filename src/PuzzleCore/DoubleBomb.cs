@@ -257,7 +257,7 @@ namespace PuzzleCore
             Sprite groupIcon = null;
             // Brush "bN" matches prefab BombN. A prefab without a SpriteRenderer gets no brush,
             // and the first sprite found becomes the group icon.
-            for (var radius = 1; radius <= 5; radius++)
+            for (var radius = 1; radius <= maxRadius; radius++)
             {
                 var prefab = AssetLoader.Load<GameObject>("Entities/Bomb" + radius, ".prefab", true);
                 var spriteRenderer = prefab.GetComponent<SpriteRenderer>();

@@ -182,7 +182,7 @@ namespace PuzzleCore
 
         private void ParseHitPoints(Entity e, string[] splitConfig)
         {
-            if (!int.TryParse(splitConfig[HIT_POINTS], out e.hitpoints)) Debug.LogError("Could not parse config " + splitConfig[1]);
+            if (!int.TryParse(splitConfig[HIT_POINTS], out e.hitpoints)) Debug.LogError("Could not parse config " + splitConfig[HIT_POINTS]);
         }
 
         private string FormatEntityType(int color)

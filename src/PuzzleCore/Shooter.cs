@@ -167,7 +167,7 @@ namespace PuzzleCore {
                             if (entity.canBeHit && entity.destructable) {
                                 hitEntity.HitPosition(entity, entity.hitpoints, match );
                             }
-                            else if (entity.layer != 0) {
+                            else if (entity.layer != Layer.Field) {
                                     events.PushItem(entity, match);
                             }
                         }

@@ -164,7 +164,7 @@ namespace PuzzleCore
         {
             // Radius 2 enlarges the blast; it is fired through the hitpoint path so the bomb runs
             // its normal explosion.
-            triggered.bombGem.radius = 2;
+            triggered.bombGem.radius = BombGem.BIG_RADIUS;
 
             bombGemFeature.OnTrigger(triggered, TriggerType.Hitpoint, null);
         }
