@@ -61,21 +61,21 @@ namespace Alsanor.DiamondDash.Commands
 			}
 
 			
-			var eorCall = BuildStartOfRoundCall(tournamentMode, enabledBoosts, shouldSubtractLives);
+			var startOfRoundCall = BuildStartOfRoundCall(tournamentMode, enabledBoosts, shouldSubtractLives);
 
-			yield return _backend.Request(eorCall);
+			yield return _backend.Request(startOfRoundCall);
 
-			if (eorCall.Response.WasMerged)
+			if (startOfRoundCall.Response.WasMerged)
 			{
 				yield break;
 			}
 
-			if (eorCall.IsError)
+			if (startOfRoundCall.IsError)
 			{
 				yield break;
 			}
 
-			GameStateResponse = eorCall.ParseResponse();
+			GameStateResponse = startOfRoundCall.ParseResponse();
 			if (GameStateResponse != null)
 			{
 				UpdateMainPlayer(GameStateResponse);

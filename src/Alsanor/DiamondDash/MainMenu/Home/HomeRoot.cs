@@ -290,10 +290,10 @@ namespace Alsanor.DiamondDash.MainMenu.Home
                 var mainPlayerTeam = _tbModel.GetMainPlayerTeamColor();
                 if (isOngoing && mainPlayerTeam != null)
                 {
-                    int score0 = _tbModel.GetTeam(TeamBattleTeam.Color.Red).GetScore();
-                    int score1 = _tbModel.GetTeam(TeamBattleTeam.Color.Blue).GetScore();
+                    int redTeamScore = _tbModel.GetTeam(TeamBattleTeam.Color.Red).GetScore();
+                    int blueTeamScore = _tbModel.GetTeam(TeamBattleTeam.Color.Blue).GetScore();
                     // Ties count as leading for either team, e.g. 120 to 120 shows the up arrow.
-                    bool isLeading = (mainPlayerTeam == TeamBattleTeam.Color.Red) ? score0 >= score1 : score1 >= score0;
+                    bool isLeading = (mainPlayerTeam == TeamBattleTeam.Color.Red) ? redTeamScore >= blueTeamScore : blueTeamScore >= redTeamScore;
                     _labelTeamBattleReport.alignment = TextAlignmentOptions.TopLeft;
                     if (isLeading)
                     {

@@ -223,10 +223,10 @@ namespace Alsanor.DiamondDash.Missions.Core
             _model.NumberSpecialRoundsPlayed += 1;
 			// Spends the five unlock points, never going below 0. For example, 7 points become 2,
 			// and PreviousPoints is set to match so no progress animation plays.
-			var newScore = Math.Max(0, _model.Points - 5); 
+			var newPoints = Math.Max(0, _model.Points - 5); 
 			
-            _model.Points = newScore;
-            _model.PreviousPoints = newScore;
+            _model.Points = newPoints;
+            _model.PreviousPoints = newPoints;
             
             Save();
         }
