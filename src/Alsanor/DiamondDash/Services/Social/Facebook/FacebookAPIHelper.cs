@@ -33,8 +33,8 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                         didHaveNextPage = true;
                         // Appends the cursor with "&" if the request already has a query string,
                         // so "me/friends?fields=id" becomes "me/friends?fields=id&after=X".
-                        var hasParameter = request.Contains("?") ? "&" : "?";
-                        FB.API(request + hasParameter + "after=" + (string)after, HttpMethod.GET, callback);
+                        var separator = request.Contains("?") ? "&" : "?";
+                        FB.API(request + separator + "after=" + (string)after, HttpMethod.GET, callback);
                     }
                 }
             }

@@ -51,11 +51,11 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                 // Group 1 captures everything after the last "gift_link=", including any later
                 // query parameters.
                 var regex = new Regex(@"(?:.*gift_link=)(.*)(?:.*$)");
-                var GiftFacebookLink = regex.Match(untrackedDynamicLink);
+                var giftLinkMatch = regex.Match(untrackedDynamicLink);
 
                 Result = new FbGiftLink
                 {
-                    GiftHash = GiftFacebookLink.Groups[1].ToString().Replace("%3A", ":")
+                    GiftHash = giftLinkMatch.Groups[1].ToString().Replace("%3A", ":")
                 };
             }
 

@@ -62,8 +62,8 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                 string facebookUserId = item.Value.UserId;
                 // Linear search per friend, so cost grows with friends times players; players
                 // without social data are skipped.
-                WeeklyTournamentPlayerModel mayUser = wtPlayers.Find(wtP => wtP.FacebookUserData != null && wtP.FacebookUserData.UserId == facebookUserId);
-                if (mayUser != null)
+                WeeklyTournamentPlayerModel wtPlayer = wtPlayers.Find(wtP => wtP.FacebookUserData != null && wtP.FacebookUserData.UserId == facebookUserId);
+                if (wtPlayer != null)
                 {
                     // The size check runs only once a match is found, so a friend that is not
                     // matched never ends the loop early.
@@ -71,7 +71,7 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                         break;
 
                     // A rejected match does not count toward maxSize.
-                    if (acceptFilters != null && !acceptFilters(item.Value, mayUser))
+                    if (acceptFilters != null && !acceptFilters(item.Value, wtPlayer))
                         continue;
                     fbFriends[item.Key] = item.Value;
                 }
@@ -118,12 +118,12 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                     break;
 
                 string facebookUserId = item.Value.UserId;
-                WeeklyTournamentPlayerModel mayUser = wtPlayers.Find(wtP => wtP.FacebookUserData != null && wtP.FacebookUserData.UserId == facebookUserId);
-                if (mayUser != null)
+                WeeklyTournamentPlayerModel wtPlayer = wtPlayers.Find(wtP => wtP.FacebookUserData != null && wtP.FacebookUserData.UserId == facebookUserId);
+                if (wtPlayer != null)
                 {
-                    if (acceptFilters != null && !acceptFilters(item.Value, mayUser))
+                    if (acceptFilters != null && !acceptFilters(item.Value, wtPlayer))
                         continue;
-                    validWTPlayers.Add(mayUser);
+                    validWTPlayers.Add(wtPlayer);
                 }
             }
             return validWTPlayers;

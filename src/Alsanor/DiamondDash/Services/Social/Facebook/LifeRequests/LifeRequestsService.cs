@@ -59,11 +59,11 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests
                 return;
             }
 
-            var actionHashSet = new HashSet<string>(userIds);
+            var userIdSet = new HashSet<string>(userIds);
             foreach (var lifeRequestData in _inboxData.LifeRequestList)
             {
                 if (lifeRequestData.data.Action == actionType &&
-                    actionHashSet.Contains(lifeRequestData.senderFacebookUserId))
+                    userIdSet.Contains(lifeRequestData.senderFacebookUserId))
                 {
                     _pendingRequestsToConsume.Enqueue(lifeRequestData);
                 }
@@ -117,9 +117,9 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests
                     if (result.ResultDictionary.TryGetValue("data", out rawData))
                     {
                         var data = (IList<object>) rawData;
-                        foreach (var alldata in data)
+                        foreach (var rawRequest in data)
                         {
-                            var parsedAppRequest = ParseAppRequest(alldata);
+                            var parsedAppRequest = ParseAppRequest(rawRequest);
                             if (parsedAppRequest != null)
                             {
                                 if (inboxData.ContainsSameRequest(parsedAppRequest))
@@ -167,10 +167,10 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests
                     string senderId = null;
                     
                     var senderDict = (IDictionary<string, object>)senderObject;
-                    object data2;
-                    if (senderDict.TryGetValue("id", out data2))
+                    object rawSenderId;
+                    if (senderDict.TryGetValue("id", out rawSenderId))
                     {
-                        senderId = (string)data2;
+                        senderId = (string)rawSenderId;
                     }
                     
                     var fbApprequestData =  FacebookAppRequestData.FromBackendString(data);
