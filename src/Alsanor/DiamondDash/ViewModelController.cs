@@ -119,7 +119,7 @@ namespace Alsanor.DiamondDash
             }
         }
 
-        void OnLevelUp ( int obj )
+        void OnLevelUp ( int newLevel )
         {
             LevelUpAvailable = true;
         }

@@ -56,7 +56,7 @@ namespace Alsanor.DiamondDash.Services.Notifications.Providers
             }
         }
 
-        private void OnLevelUp(int obj)
+        private void OnLevelUp(int newLevel)
         {
             _levelUpHappened = true;
         }

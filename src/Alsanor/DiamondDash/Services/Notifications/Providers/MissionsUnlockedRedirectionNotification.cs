@@ -52,7 +52,7 @@ namespace Alsanor.DiamondDash.Services.Notifications.Providers
             return _commandFactory.Get<ShowMissionsAsyncCommand>().Run(true);
         }
 
-        private void OnLevelUp(int obj)
+        private void OnLevelUp(int newLevel)
         {
             _levelUpHappened = true;
         }

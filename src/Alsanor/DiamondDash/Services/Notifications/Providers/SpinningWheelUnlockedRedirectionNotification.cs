@@ -77,7 +77,7 @@ namespace Alsanor.DiamondDash.Services.Notifications.Providers
             return null;
         }
 
-        private void OnLevelUp(int obj)
+        private void OnLevelUp(int newLevel)
         {
             _levelUpHappened = true;
         }

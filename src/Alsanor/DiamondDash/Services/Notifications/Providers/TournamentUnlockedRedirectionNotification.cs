@@ -92,7 +92,7 @@ namespace Alsanor.DiamondDash.Services.Notifications.Providers
 			return null;
 		}
 
-		private void OnLevelUp(Int32 obj)
+		private void OnLevelUp(Int32 newLevel)
 		{
 			_levelUpHappened = true;
 		}
