@@ -467,8 +467,8 @@ namespace Alsanor.DiamondDash
 			// Lines look like "key" = "value" and are joined by ";\n". Dropping the final newline
 			// and semicolon keeps the last line from ending in ';'.
 			string trimmedStr = downloadedStr.TrimEnd('\n');
-			string trimmedStr2 = trimmedStr.TrimEnd(';');
-			string[] lines = trimmedStr2.Split(new string[] { ";\n" }, System.StringSplitOptions.None);
+			string trimmedContent = trimmedStr.TrimEnd(';');
+			string[] lines = trimmedContent.Split(new string[] { ";\n" }, System.StringSplitOptions.None);
 			// ToDictionary throws ArgumentException on a repeated raw key, and a line without '='
 			// throws IndexOutOfRangeException.
 			var dict = lines.ToDictionary(item => item.Split('=')[0].Trim().Trim('"'), item => item.Split('=')[1].Trim().Trim('"'));

@@ -125,9 +125,9 @@ namespace Alsanor.DiamondDash.Backend
 
         public static WebGLSessionData GetSessionData()
         {
-            var sessionDataInBase64 = GetSessionDataString();
+            var sessionDataJson = GetSessionDataString();
 
-            sessionData = sessionData ?? JsonConvert.DeserializeObject<WebGLSessionData>(sessionDataInBase64);
+            sessionData = sessionData ?? JsonConvert.DeserializeObject<WebGLSessionData>(sessionDataJson);
             return sessionData;
         }
     }

@@ -13,9 +13,9 @@ namespace Alsanor.Services.AssetBundleManager
 
         public static BundleManifest Parse(string json)
         {
-            var encoded = ScriptableObject.CreateInstance<BundleManifest>();
-            JsonUtility.FromJsonOverwrite(json, encoded);
-            return encoded;
+            var manifest = ScriptableObject.CreateInstance<BundleManifest>();
+            JsonUtility.FromJsonOverwrite(json, manifest);
+            return manifest;
         }
 
         public static BundleManifest CreateWith(BundleInfo[] infos)
