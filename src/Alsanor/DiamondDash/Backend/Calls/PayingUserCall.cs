@@ -29,7 +29,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
         /// Parses a stored or raw payload without a call object; an empty string throws instead of
         /// returning null.
         /// </summary>
-        public static PayingUserResponse ParsePromotionResponseFromString(string jsonString) {
+        public static PayingUserResponse ParseResponseFromString(string jsonString) {
             if (string.IsNullOrEmpty(jsonString)) {
                 throw new NullReferenceException("Invalid or null json content found!");
             }
