@@ -10,6 +10,7 @@ using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament;
 using Alsanor.DiamondDash.CoreGame.Models;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
@@ -86,7 +87,7 @@ namespace Alsanor.DiamondDash.Commands
 
 		private void ResetLivesTimerInBackend()
 		{
-			if (_mainPlayer.Lives.Amount == 5)
+			if (_mainPlayer.Lives.Amount == DdConfiguration.Menu.Shop.MaxLivesForRegeneration)
 			{
 				//Lives timer should be reseted
 				CommandFactory.Get<GetLivesCommand>().ExecuteAsync(0);

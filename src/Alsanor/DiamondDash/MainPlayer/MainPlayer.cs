@@ -7,6 +7,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 	using CoreGame.MainMenu.SpinningWheel;
 	using CoreGame.Models;
 	using Facebook.Unity;
+	using Foundation;
 	using Foundation.Commands;
 	using Foundation.Injection;
 	using Foundation.Signals;
@@ -124,7 +125,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 
 			// A fresh profile starts with 5 lives. Gold, coins and boosts start from the Resource
 			// default.
-			_lives = new Resource(5);
+			_lives = new Resource(DdConfiguration.MainPlayerConsts.LivesInitialAmount);
 			_gold = new Resource();
 			_coins = new Resource();
 			_isPayingUser = false;
@@ -393,9 +394,9 @@ namespace Alsanor.DiamondDash.MainPlayer
 
 			// With fewer than 5 lives but no time left reported, a fixed countdown is used so a
 			// next-life time always exists.
-			if (lives < 5 && timeToNewLife == 0)
+			if (lives < DdConfiguration.Menu.Shop.MaxLivesForRegeneration && timeToNewLife == 0)
 			{
-				timeToNewLife = 483;
+				timeToNewLife = DdConfiguration.Menu.Shop.SecondsUntilNewLifeTotal;
 			}
 
 			var mainPlayer = new MainPlayer
@@ -430,7 +431,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 		{
 			// One WaitForSeconds instance is reused for every wait instead of allocating one per
 			// loop.
-			var waitForDelay = new WaitForSeconds(2.0f);
+			var waitForDelay = new WaitForSeconds(DdConfiguration.MainPlayerConsts.SaveDelay);
 
 			while (true)
 			{

@@ -5,6 +5,7 @@ using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.MainPlayer.Transactions;
 using Alsanor.DiamondDash.Commands;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Services.Notifications;
@@ -48,7 +49,7 @@ namespace Alsanor.DiamondDash.Services
 				var lives = _mainPlayer.Lives.Amount;
 				// Five is the cap; at or above it no life is added and any leftover refill
 				// timestamp is cleared.
-				if (lives < 5)
+				if (lives < DdConfiguration.Menu.Shop.MaxLivesForRegeneration)
 				{
 					if (_mainPlayer.DateTimeOfNewLife != null)
 					{
@@ -116,7 +117,7 @@ namespace Alsanor.DiamondDash.Services
 			// The first missing life arrives at DateTimeOfNewLife and each further one 483 seconds
 			// later. Example: at 2 lives, 3 are missing, so the full time is the timestamp plus 2
 			// * 483 = 966 seconds.
-			int numberOfLivesToRefill = 5 - _mainPlayer.Lives.Amount;
+			int numberOfLivesToRefill = DdConfiguration.Menu.Shop.MaxLivesForRegeneration - _mainPlayer.Lives.Amount;
 
 			if (numberOfLivesToRefill <= 0 || _mainPlayer.DateTimeOfNewLife == null)
 			{
@@ -125,10 +126,10 @@ namespace Alsanor.DiamondDash.Services
 
 			var livesNotificationsDate = _mainPlayer.DateTimeOfNewLife.Value;
 
-			var halfRefillTime = 483d;
+			double lifeRefillSeconds = DdConfiguration.Menu.Shop.SecondsUntilNewLifeTotal;
 			for (int i = 0; i < numberOfLivesToRefill - 1; i++)
 			{
-				livesNotificationsDate = livesNotificationsDate.AddSeconds(halfRefillTime);
+				livesNotificationsDate = livesNotificationsDate.AddSeconds(lifeRefillSeconds);
 			}
 
 			return livesNotificationsDate;

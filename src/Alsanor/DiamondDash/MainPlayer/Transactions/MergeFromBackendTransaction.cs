@@ -3,6 +3,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
 {
     using System;
     using Alsanor.DiamondDash.CoreGame.Models;
+    using Alsanor.DiamondDash.Foundation;
     using Alsanor.DiamondDash.Utils;
     using D = Alsanor.DiamondDash.Utils.WooDebug;
 
@@ -110,7 +111,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
             if (dateTimeOfNewLife != null && dateTimeOfNewLife.Value > DateTime.UtcNow)
             {
                 // Example: a server time of 12:00:00 still in the future is stored as 12:00:03.
-                dateTimeOfNewLife = dateTimeOfNewLife.Value.AddSeconds(3);
+                dateTimeOfNewLife = dateTimeOfNewLife.Value.AddSeconds(DdConfiguration.Menu.Shop.SecondsUntilNewLifeMargin);
             }
 
             mainPlayer.SetDateTimeOfNewLife(dateTimeOfNewLife);

@@ -2,6 +2,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
 {
     using System;
     using UnityEngine;
+    using Alsanor.DiamondDash.Foundation;
 
     /// <summary>
     /// Grants one life and pushes the next-life time 483 seconds further on.
@@ -14,7 +15,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
             mainPlayer.LivesData.Add(1);
             // Counts from the pending refill time when there is one, otherwise from now.
             DateTime dateTime = mainPlayer.DateTimeOfNewLife ?? DateTime.UtcNow;
-            mainPlayer.SetDateTimeOfNewLife(dateTime.AddSeconds(483));
+            mainPlayer.SetDateTimeOfNewLife(dateTime.AddSeconds(DdConfiguration.Menu.Shop.SecondsUntilNewLifeTotal));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Alsanor.DiamondDash.Backend.Calls;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Services.Notifications;
 using Alsanor.DiamondDash.Utils;
 using D = Alsanor.DiamondDash.Utils.WooDebug;
@@ -15,8 +16,7 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
         {
             D.Log("[Lives] Resetting life refill cooldown to 8 minutes");
             // The log says 8 minutes; 483 s is 8 min 3 s, matching the refill transaction.
-            int totalSeconds = 483;
-            DateTime dateTimeOfNewLife = DateTime.UtcNow.AddSeconds(totalSeconds);
+            DateTime dateTimeOfNewLife = DateTime.UtcNow.AddSeconds(DdConfiguration.Menu.Shop.SecondsUntilNewLifeTotal);
             mainPlayer.SetDateTimeOfNewLife(dateTimeOfNewLife);
         }
     }

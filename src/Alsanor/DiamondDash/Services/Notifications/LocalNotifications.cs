@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Utils;
 using Alsanor.Notifications;
@@ -80,7 +81,7 @@ namespace Alsanor.DiamondDash.Services.Notifications
                     return playerLevel >= 1 && playerLevel <= 16 ? L.Format("daily_not_xp_l" + playerLevel) : L.Format("daily_not_xp_l16");
                 case Type.LivesRefilled:
                     // The count 5 matches the life cap used by LifeRefillManager.
-                    return L.Format("alert_youHaveuNewLives_a", 5);
+                    return L.Format("alert_youHaveuNewLives_a", DdConfiguration.Menu.Shop.MaxLivesForRegeneration);
                 case Type.FreeWoodenSpin:
                     return L.Format("spinthewheel_notification");
                 case Type.WtEnding:
