@@ -1,6 +1,7 @@
 using JetBrains.Annotations;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
@@ -56,7 +57,7 @@ namespace Alsanor.DiamondDash.SpinningWheel
 
         private static bool ShouldWinJackpot(int jackpotCount)
         {
-            return jackpotCount >= 5;
+            return jackpotCount >= DdConfiguration.Menu.SpinningWheel.JackpotSpinsCount;
         }
     }
 }

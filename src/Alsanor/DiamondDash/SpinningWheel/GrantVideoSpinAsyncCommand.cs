@@ -4,6 +4,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Popup;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
@@ -63,6 +64,6 @@ namespace Alsanor.DiamondDash.SpinningWheel
 			}
 		}
 
-		private const int NormalVideoSpinCooldown = 600; // 10 min
+		private const int NormalVideoSpinCooldown = DdConfiguration.Menu.SpinningWheel.WatchVideoBlockNextSpinDurationInSeconds; // 10 min
 	}
 }

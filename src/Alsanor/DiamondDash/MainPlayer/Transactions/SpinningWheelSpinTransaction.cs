@@ -1,4 +1,5 @@
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Services.Notifications;
 using UnityEngine;
@@ -43,12 +44,12 @@ namespace Alsanor.DiamondDash.MainPlayer.Transactions
                 // is pending.
                 if (spinningWheelWoodInventoryData.GetNextFreeSpinTime() == null)
                 {
-                    var timeToNextFreeSpin = System.DateTime.UtcNow.AddSeconds(82800);
+                    var timeToNextFreeSpin = System.DateTime.UtcNow.AddSeconds(DdConfiguration.Menu.SpinningWheel.FreeSpinResetDurationInSeconds);
                     spinningWheelWoodInventoryData.NextFreeSpinTime = timeToNextFreeSpin;
                     _localNotifications.Schedule(LocalNotifications.Type.FreeWoodenSpin, timeToNextFreeSpin);
                 }
             }
-            if (spinningWheelInventoryData.JackpotBarCounter >= 5)
+            if (spinningWheelInventoryData.JackpotBarCounter >= DdConfiguration.Menu.SpinningWheel.JackpotSpinsCount)
             {
                 spinningWheelInventoryData.JackpotBarCounter = 0;
             }
