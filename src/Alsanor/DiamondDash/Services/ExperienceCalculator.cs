@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using NUnit.Framework;
 using UnityEngine;
 using Alsanor.DiamondDash.Cheats;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
@@ -128,7 +129,7 @@ namespace Alsanor.DiamondDash.Services
                 level++;
             }
 
-            return Mathf.Min(level, 9999);
+            return Mathf.Min(level, DdConfiguration.MainPlayerConsts.MaxLevel);
         }
 
         /// <summary>

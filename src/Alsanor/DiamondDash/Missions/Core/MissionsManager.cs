@@ -82,7 +82,7 @@ namespace Alsanor.DiamondDash.Missions.Core
         /// Five points unlock the special level, which is the same amount SpecialLevelPlayed later
         /// subtracts.
         /// </summary>
-        public bool IsSpecialLevelUnlocked { get { return Points >= 5; } }
+        public bool IsSpecialLevelUnlocked { get { return Points >= DdConfiguration.Missions.MissionsProgressMaxPoints; } }
 
         public Signal<MissionModel> MissionChanged { get; private set; }
 
@@ -223,7 +223,7 @@ namespace Alsanor.DiamondDash.Missions.Core
             _model.NumberSpecialRoundsPlayed += 1;
 			// Spends the five unlock points, never going below 0. For example, 7 points become 2,
 			// and PreviousPoints is set to match so no progress animation plays.
-			var newPoints = Math.Max(0, _model.Points - 5); 
+			var newPoints = Math.Max(0, _model.Points - DdConfiguration.Missions.MissionsProgressMaxPoints); 
 			
             _model.Points = newPoints;
             _model.PreviousPoints = newPoints;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.Utils;
 using UnityEngine;
@@ -37,7 +38,7 @@ namespace Alsanor.DiamondDash.Missions.Core
         public int PreviousPoints
         {
             get { return _previousPoints; }
-            set { _previousPoints = Mathf.Clamp(value, 0, 5); }
+            set { _previousPoints = Mathf.Clamp(value, 0, DdConfiguration.Missions.MissionsProgressMaxPoints); }
         }
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Alsanor.DiamondDash.Backend.Calls;
 using Alsanor.DiamondDash.FreeBoostsGranting;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
@@ -114,7 +115,7 @@ namespace Alsanor.DiamondDash.Services.FreeBoostsGranting
                 if (type != RewardType.None)
                 {
                     // Adds to any count already pending for the type.
-                    FreeBoosts.AddDeltaFromZero(type, 3);
+                    FreeBoosts.AddDeltaFromZero(type, DdConfiguration.Services.FreeGranting.GrantedBoostsOnLvlUpCount);
                 }
             }
         }

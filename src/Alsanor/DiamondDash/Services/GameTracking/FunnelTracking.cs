@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Alsanor.Tracking.Calls;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
 using System.Linq;
@@ -69,7 +70,7 @@ namespace Alsanor.DiamondDash.Services.GameTracking
             {
                 TrackLevelUp(featureUnlocked.Value);
             }
-            if (newLevel == 5)
+            if (newLevel == DdConfiguration.Services.Adjust.FunnelCompletedLevel)
             {
                 _adjustService.Track("YOUR_ADJUST_EVENT_TOKEN");
             }

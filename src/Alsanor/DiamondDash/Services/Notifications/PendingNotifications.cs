@@ -233,7 +233,7 @@ namespace Alsanor.DiamondDash.Services.Notifications
 
                 // At most three skippable pop-ups per run; once reached, only mandatory ones are
                 // still considered, whatever their position.
-                if (skippableNotificationsCount >= 3 && !notificationProvider.IsMandatory)
+                if (skippableNotificationsCount >= DdConfiguration.Menu.Popups.MaxNumberPopupsPerDisplay && !notificationProvider.IsMandatory)
                     continue;
 
                 if (notificationProvider.CanBeDisplayed())
