@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Alsanor.DiamondDash.Foundation.Injection;
+using Alsanor.DiamondDash.Foundation;
 using System;
 using System.Text;
 using UnityEngine.Networking;
@@ -167,7 +168,7 @@ namespace Alsanor.DiamondDash.Backend
 			return backendCallContainers;
 		}
 
-		private static readonly WaitForSeconds WaitForRetryPeriod = new WaitForSeconds(5);
+		private static readonly WaitForSeconds WaitForRetryPeriod = new WaitForSeconds(DdConfiguration.Services.Backend.RetryTime);
 
 		private IEnumerator SendBackendCalls(BackendCallContainers backendCallContainers)
 		{
@@ -229,7 +230,7 @@ namespace Alsanor.DiamondDash.Backend
 			byte[] bytes = Encoding.UTF8.GetBytes(jsonString);
 			request.downloadHandler = new DownloadHandlerBuffer();
 			request.uploadHandler = new UploadHandlerRaw(bytes) { contentType = "application/json" };
-			request.timeout = 3;
+			request.timeout = DdConfiguration.Services.Backend.Timeout;
 			return request;
 		}
 

@@ -271,7 +271,7 @@ namespace Alsanor.DiamondDash.Backend
 
 		public static long GetUnixTimestamp(DateTime time)
 		{
-			long timestamp = (long)(time.Subtract(new DateTime(1970,1,1))).TotalSeconds;
+			long timestamp = (long)(time.Subtract(DateTimeUtils.DateTime1970)).TotalSeconds;
 			return timestamp;
 		}
 	}

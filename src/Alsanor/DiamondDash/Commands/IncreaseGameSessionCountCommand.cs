@@ -1,4 +1,5 @@
 using System;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Services;
@@ -14,7 +15,7 @@ namespace Alsanor.DiamondDash.Commands
             var timeSinceSessionLastUpdated = DateTime.UtcNow - _gameSynchronizationTracker.SessionSetDateTime;
             var secondsSinceUpdate          = timeSinceSessionLastUpdated.TotalSeconds;
 
-            if (secondsSinceUpdate >= 15 * 60)
+            if (secondsSinceUpdate >= DdConfiguration.Services.GameSyncTracker.AllowedSessionUpdateTimeInSeconds)
             {
                 _gameSynchronizationTracker.IncreaseGameSessionCounter();
             }

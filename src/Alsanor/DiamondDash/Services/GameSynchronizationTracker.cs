@@ -1,4 +1,5 @@
 using System;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Signals;
 
 namespace Alsanor.DiamondDash.Services
@@ -20,7 +21,7 @@ namespace Alsanor.DiamondDash.Services
             LatestBackendSynchronizationUTCDateTime = null;
             SessionSetDateTime = DateTime.UtcNow;
             // Sessions count from 1.
-            GameSessionIndex = 1;
+            GameSessionIndex = DdConfiguration.Services.GameSyncTracker.GameSessionStartIndex;
             SynchronizedWithBackendSignal = new Signal<DateTime>();
             GameSessionIncreasedSignal = new Signal<uint>();
         }

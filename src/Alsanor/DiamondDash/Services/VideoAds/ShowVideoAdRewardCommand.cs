@@ -5,6 +5,7 @@ using UnityEngine;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.Backend.Commands;
 using Alsanor.DiamondDash.CoreGame.MainMenu.RewardPopup;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Services.SpinningWheel;
@@ -43,7 +44,7 @@ namespace Alsanor.DiamondDash.Services.VideoAds
                             // payout is a fixed 100 coins whatever rewardType is.
                             yield return rewardViaFybeCommand.RewardViaFyber(string.Concat(DateTime.Now.Ticks, _backend.GetUserId()), new Dictionary<string, int>()
                             {
-                                {"coins", 100}
+                                {"coins", DdConfiguration.Services.VideoAdsService.CoinsRewardQuantity}
                             });
                         }
 

@@ -4,6 +4,7 @@ using FyberPlugin;
 using UnityEngine;
 using Alsanor.Coroutines;
 using Alsanor.DiamondDash.Backend;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Foundation.Signals;
 using Alsanor.DiamondDash.Utils;
@@ -114,7 +115,7 @@ namespace Alsanor.DiamondDash.Services.VideoAds
 
 			RegisterCallbacks();
 
-			yield return new WaitForSeconds(10);
+			yield return new WaitForSeconds(DdConfiguration.Services.VideoAdsService.Fyber.InitialisationDelay);
 			
 			WooDebug.Log("[ADS] Fyber : INIT FINISHED");
 			SetState(State.Idle);
@@ -267,7 +268,7 @@ namespace Alsanor.DiamondDash.Services.VideoAds
 		{
 			_fyberNativeExceptionCounter++;
 			_fyberNativeExceptionsMessages += $"{message} ";
-			if (_fyberNativeExceptionCounter > 5)
+			if (_fyberNativeExceptionCounter > DdConfiguration.Services.VideoAdsService.Fyber.ExeptionAmountFlush)
 			{
 				string warnMsg = $"[ADS] Fyber : {_fyberNativeExceptionCounter} NATIVE EXCEPTIONS OCCURED";
 				WooDebug.Log($"[ADS] Fyber : WARNING {warnMsg}");
