@@ -204,7 +204,7 @@ public static class RoutineExtensions
     /// </summary>
     public static IEnumerator<T> Catch<TException, T>(this IEnumerator<T> source, Func<TException, T> handler) where TException : Exception
     {
-        return new Routine<T>(CatchRoutine(source, (TException e) => (object)handler(e)));
+        return new Routine<T>(CatchRoutine(source, (TException e) => handler(e)));
     }
 
     public static IEnumerator Catch(this IEnumerator source, Action<Exception> handler)

@@ -126,7 +126,7 @@ namespace Alsanor.DiamondDash.Foundation
                 /// <summary>
                 /// 360 / 10 = 36 degrees per slice; the half slice is 18.
                 /// </summary>
-                public const float SliceRadialSize = 360.0f / (float)SlicesCount;
+                public const float SliceRadialSize = 360.0f / SlicesCount;
                 public const float HalfSliceRadialSize = SliceRadialSize / 2;
                 public const float EaseOutTime = 7f;
                 public const int EaseOutRounds = 4;

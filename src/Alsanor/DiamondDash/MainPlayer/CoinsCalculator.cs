@@ -10,7 +10,7 @@ namespace Alsanor.DiamondDash.MainPlayer
 
 			// The divisor is at least 100000. Example: score 50000 against an average of 80000
 			// gives 0.5 and a raw value of 58.7.
-			float percentageOfScore = (float)score / (float)Mathf.Max(100000, averageScore);
+			float percentageOfScore = (float)score / Mathf.Max(100000, averageScore);
 			if (percentageOfScore <= 0.33)
 			{
 				calculatedCoins = Mathf.Max(20, (percentageOfScore * 70) + 5);

@@ -36,7 +36,7 @@ namespace Alsanor.DiamondDash.Utils
 		public static int RoundOff (this int i, int interval) {
 			// Rounds to the nearest multiple; Math.Round uses banker's rounding, so 5 with
 			// interval 10 gives 0 while 15 gives 20.
-			return (int)System.Math.Round((double)((float)i / (float)interval)) * interval;
+			return (int)System.Math.Round((float)i / interval) * interval;
 		}
 	}
 }

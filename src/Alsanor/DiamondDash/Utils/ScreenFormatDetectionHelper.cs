@@ -78,7 +78,7 @@ namespace Alsanor.DiamondDash.Utils
 		{
 			// Width over height, so portrait gives values below 1; a zero height would produce
 			// infinity.
-			return (float)Screen.width / (float)Screen.height;
+			return (float)Screen.width / Screen.height;
 		}
     }
 }
