@@ -69,9 +69,8 @@ namespace Alsanor.DiamondDash.Foundation.SceneRoot
         /// </summary>
         private static string GetTargetSceneName()
         {
-            string sceneRootSuffix = SceneRootSuffix;
             string typeName = typeof(TSceneRoot).Name;
-            string sceneName = typeName.Substring(0, typeName.Length - sceneRootSuffix.Length);
+            string sceneName = typeName.Substring(0, typeName.Length - SceneRootSuffix.Length);
 
             return sceneName;
         }

@@ -101,7 +101,7 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook
                     _missionsManager.ProgressTracker.TrackProgress(MissionType.MissionLivesAsk, 1);
                     _missionsManager.SaveIfDirty();
 
-                    List<PrepareItemCall.FbData> response = prepareCall.ParseResponse();
+                    prepareCall.ParseResponse();
                     yield return _wtModel.RefreshModelFromBackend();
                 }
             }

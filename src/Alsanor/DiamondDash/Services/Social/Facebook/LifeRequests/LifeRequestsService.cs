@@ -79,14 +79,13 @@ namespace Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests
             var message = L.Format(lifeRequestType == LifeRequestType.AskForLife ? "ask_for_life_message" : "sent_life_message");
 
             // spread the recipients into batches of at most 50 (50 is the maximum)
-            var maxSize = MaxRequestsPerBatch;
             List<List<string>> recipientBatches = new List<List<string>>();
             List<string> currentBatch = null;
             foreach (var receiverId in userIds)
             {
-                if (currentBatch == null || currentBatch.Count >= maxSize)
+                if (currentBatch == null || currentBatch.Count >= MaxRequestsPerBatch)
                 {
-                    currentBatch = new List<string>(maxSize);
+                    currentBatch = new List<string>(MaxRequestsPerBatch);
                     recipientBatches.Add(currentBatch);
                 }
                 currentBatch.Add(receiverId);
