@@ -445,8 +445,7 @@ namespace Alsanor.DiamondDash
 		public static LocalizationDictionary GetLocalizationScriptableObject(LocalizationConstants.Language language)
 		{
 			var path = LocalizationConstants.LOCALIZATION_FILES_PATH + language.ToString() + "/main";
-			LocalizationDictionary dict = Resources.Load<LocalizationDictionary>( path );
-			return dict;
+			return Resources.Load<LocalizationDictionary>( path );
 		}
 
 		/// <summary>

@@ -58,8 +58,7 @@ namespace Alsanor.DiamondDash.Services
                 return new List<GameFeature>();
 
             // Returns the stored list itself; changes by the caller alter the table.
-            var value = _unlockEntries[playerLevel];
-            return value;
+            return _unlockEntries[playerLevel];
         }
 
         /// <summary>

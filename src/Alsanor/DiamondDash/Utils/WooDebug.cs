@@ -25,8 +25,7 @@ namespace Alsanor.DiamondDash.Utils
             DateTime date = DateTime.UtcNow;
             // The prefix is the UTC time as HHMMSS plus the frame count mod 100. For example,
             // 14:03:09 on frame 1234 gives "14030934 message".
-            string retVal = string.Format("{0:D2}{1:D2}{2:D2}{3:D2} {4}", date.Hour, date.Minute, date.Second, Time.frameCount % 100, breadcrumb);
-            return retVal;
+            return string.Format("{0:D2}{1:D2}{2:D2}{3:D2} {4}", date.Hour, date.Minute, date.Second, Time.frameCount % 100, breadcrumb);
         }
 
         public static void LogException(Exception exception, string errorMessage = null)

@@ -24,9 +24,7 @@ namespace Alsanor.DiamondDash.Backend.Calls
                 throw new NullReferenceException("Response or call object itself is null!");
             }
 
-            var claimResponse = call.ParseResponse();
-
-            return claimResponse;
+            return call.ParseResponse();
         }
 
         [CanBeNull]
@@ -38,9 +36,7 @@ namespace Alsanor.DiamondDash.Backend.Calls
                 throw new NullReferenceException("Invalid or null json content found!");
             }
 
-            var claimResponse = JsonConvert.DeserializeObject<ClaimFacebookGiftCallResponse>(jsonString);
-
-            return claimResponse;
+            return JsonConvert.DeserializeObject<ClaimFacebookGiftCallResponse>(jsonString);
         }
 
         public ClaimFacebookGiftCallResponse ParseResponse()
@@ -50,8 +46,7 @@ namespace Alsanor.DiamondDash.Backend.Calls
                 throw new Exception("Response can't be parsed if errors are present");
             }
 
-            var claimResponse = Response.JsonObject.ToObject<ClaimFacebookGiftCallResponse>();
-            return claimResponse;
+            return Response.JsonObject.ToObject<ClaimFacebookGiftCallResponse>();
         }
 
         /// <summary>

@@ -24,9 +24,7 @@ namespace Alsanor.DiamondDash.Backend.Calls
             {
                 throw new Exception("Response can't be parsed if errors are present");
             }
-            var data = Response.JsonObject;
-            var response = data.ToObject<BackendResponse>();
-            return response;
+            return Response.JsonObject.ToObject<BackendResponse>();
         }
 
         /// <summary>

@@ -21,8 +21,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new NullReferenceException("Response or call object itself is null!");
             }
 
-            var response = call.ParseResponse();
-            return response;
+            return call.ParseResponse();
         }
 
         /// <summary>
@@ -34,8 +33,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new NullReferenceException("Invalid or null json content found!");
             }
 
-            var response = JsonConvert.DeserializeObject<PayingUserResponse>(jsonString);
-            return response;
+            return JsonConvert.DeserializeObject<PayingUserResponse>(jsonString);
         }
 
         public PayingUserResponse ParseResponse() {

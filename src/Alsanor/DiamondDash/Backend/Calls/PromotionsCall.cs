@@ -113,8 +113,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new NullReferenceException("Invalid or null json content found!");
             }
 
-            PromotionResponse response = JsonConvert.DeserializeObject<PromotionResponse>(jsonString);
-            return response;
+            return JsonConvert.DeserializeObject<PromotionResponse>(jsonString);
         }
 
         /// <summary>
@@ -125,8 +124,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new Exception("Response can't be parsed if errors are present");
             }
 
-            var promotionResponse = Response.JsonObject.ToObject<PromotionResponse>();
-            return promotionResponse;
+            return Response.JsonObject.ToObject<PromotionResponse>();
         }
 
         public override string BasePath {

@@ -28,8 +28,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new NullReferenceException("Response or call object itself is null!");
             }
 
-            var response = call.ParseResponse();
-            return response;
+            return call.ParseResponse();
         }
 
         /// <summary>
@@ -41,8 +40,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new NullReferenceException("Invalid or null json content found!");
             }
 
-            var response = JsonConvert.DeserializeObject<RejectOfferResponse>(jsonString);
-            return response;
+            return JsonConvert.DeserializeObject<RejectOfferResponse>(jsonString);
         }
 
         public RejectOfferResponse ParseResponse() {
@@ -50,8 +48,7 @@ namespace Alsanor.DiamondDash.Backend.Calls {
                 throw new Exception("Response can't be parsed if errors are present");
             }
 
-            var rejectOfferResponse = Response.JsonObject.ToObject<RejectOfferResponse>();
-            return rejectOfferResponse;
+            return Response.JsonObject.ToObject<RejectOfferResponse>();
         }
 
         public override string BasePath => "/android_offers/reject";

@@ -53,8 +53,7 @@ namespace Alsanor.DiamondDash.Commands.TeamBattle
             // A null battle id is sent while the player still needs qualification; otherwise the
             // model's current battle id is used.
             bool needsQualification = _tbModel.GetState() == TeamBattleModel.State.NeedsQualification;
-            string battleId = needsQualification ? null : _tbModel.BattleId;
-            return battleId;
+            return needsQualification ? null : _tbModel.BattleId;
         }
     }
 }

@@ -22,8 +22,7 @@ namespace Alsanor.DiamondDash.Services.PopupMappings
         /// </summary>
         public PopupSpriteMapping GetPopupSpriteMapping(PopupType popupType)
         {
-	        var popupMapping = PopupSpriteMappings.Find(mapping => mapping.PopupType == popupType);
-            return popupMapping;
+            return PopupSpriteMappings.Find(mapping => mapping.PopupType == popupType);
         }
     }
 }
