@@ -150,7 +150,7 @@ public class SpriteAnim : MonoBehaviour
         // Main Animation Loop
         private IEnumerator AnimateSprite ( AnimSpriteSet usedAnimSet )
         {
-            yield return new WaitForSeconds ( usedAnimSet.FramesPerSecond );
+            yield return new WaitForSeconds ( usedAnimSet.SecondsPerFrame );
 
             var continueCoroutine = true;
 
@@ -343,7 +343,7 @@ public class SpriteAnim : MonoBehaviour
             /// Zero sprites give 0; the frame access in AnimateSprite would still fail on an empty
             /// array.
             /// </summary>
-            public float FramesPerSecond
+            public float SecondsPerFrame
             {
                 get
                 {

@@ -36,7 +36,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
 
         private void Start()
         {
-            _deselectBtn.onClick.AddListener(OnDeselectPressed);
+            _deselectBtn.onClick.AddListener(OnSelectPressed);
         }
 
         public override void Configure()
@@ -58,11 +58,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
             }
         }
 
-        private void OnDeselectPressed()
+        private void OnSelectPressed()
         {
             AudioManager.Play(AudioManager.AvailableSounds.Click);
-            // Sends Select even though the handler is named deselect; this adds the index to the
-            // saved selection.
+            // Sends Select, which adds the index to the saved selection.
             SelectionRoot.OnSelectionChanged(BoostType.Base, SelectionChangeType.Select);
         }
     }

@@ -43,10 +43,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.LoginToFacebook {
         protected override void Awake() {
             base.Awake();
 
-            _loginButton.onClick.AddListener(OnAskFriendsButtonPressed);
+            _loginButton.onClick.AddListener(OnLoginButtonPressed);
         }
 
-        private void OnAskFriendsButtonPressed() {
+        private void OnLoginButtonPressed() {
             StartCoroutine(LoginProcess());
         }
 

@@ -413,7 +413,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
         {
             // A drag only begins when the wheel's inventory has tickets. Only the first pointer is
             // followed.
-            if (_isDragging || !IsUnlocked) 
+            if (_isDragging || !HasSpinTickets) 
                 return;
             
             _isDragging = true;
@@ -423,7 +423,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 
         public void OnDrag(PointerEventData eventData)
         {
-            if (!_isDragging || eventData.pointerId != _dragPointerId || !IsUnlocked) 
+            if (!_isDragging || eventData.pointerId != _dragPointerId || !HasSpinTickets) 
                 return;
                 
             UpdateWheelDrag(DontEverDestroyServices.FindInstance().UiCamera.ScreenToWorldPoint(eventData.position));
@@ -568,14 +568,14 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
             _isAttachedToPointer = false;
             // A flick fast enough turns into a free spin. The clamp fixes its speed at ±60, so
             // only its direction carries over.
-            if (Mathf.Abs(_averageVelocity) >= MinRadialVelocity && IsUnlocked)
+            if (Mathf.Abs(_averageVelocity) >= MinRadialVelocity && HasSpinTickets)
             {
                 float initialVelocity = Mathf.Clamp(_averageVelocity, -MinRadialVelocity, MinRadialVelocity);
                 RequestSpinResult(SpinningWheelSpinningType.FreeSpin, initialVelocity);
             }
         }
 
-        private bool IsUnlocked
+        private bool HasSpinTickets
         {
             get { return _mainPlayer.GetSpinningWheelInventory(_wheelType).GetSpinTickets() > 0; }
         }

@@ -19,7 +19,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Debugging
         {
             if (!_hasStarted)
             {
-                CoroutineExtensions.RunCoroutine(DissolveLastLineForever());
+                CoroutineExtensions.RunCoroutine(SwapRandomGemsForever());
                 _hasStarted = true;
             }
         }
@@ -30,7 +30,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Debugging
         /// Every 0.4 seconds two random gems swap places over two seconds. Both positions may be
         /// the same cell.
         /// </summary>
-        public IEnumerator DissolveLastLineForever()
+        public IEnumerator SwapRandomGemsForever()
         {
             while (true)
             {
