@@ -121,13 +121,13 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Debugging {
         {
             if (_spawnedBoostList != null)
             {
-                string propName = string.Empty;
-                foreach (KeyValuePair<string, SpawnItem> prop in _boostSystem.SpawnedBoosts)
+                string listText = string.Empty;
+                foreach (KeyValuePair<string, SpawnItem> spawnedBoost in _boostSystem.SpawnedBoosts)
                 {
-                    propName += $"[{prop.Key}]: {prop.Value.Boost}\n";
+                    listText += $"[{spawnedBoost.Key}]: {spawnedBoost.Value.Boost}\n";
                 }
 
-                _spawnedBoostList.text = propName;
+                _spawnedBoostList.text = listText;
             }
         }
 
@@ -135,13 +135,13 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Debugging {
         {
             if (_gemGroupList != null)
             {
-                string propName = string.Empty;
+                string listText = string.Empty;
                 foreach (KeyValuePair<string, GemGroup> gemGroup in _gemSystem.GemGroups)
                 {
-                    propName += $"[{gemGroup.Key}]: <b>\"{gemGroup.Value.Id}\"</b>\n";
+                    listText += $"[{gemGroup.Key}]: <b>\"{gemGroup.Value.Id}\"</b>\n";
                 }
 
-                _gemGroupList.text = propName;
+                _gemGroupList.text = listText;
             }
         }
     }

@@ -115,10 +115,10 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Firemode
             parentRectTransform.GetWorldCorners(corners);
             var bottomLeft = corners[0];
             var topRight = corners[2];
-            // This is the full corner-to-corner size despite the name; the sprite sizes below
+            // This is the full corner-to-corner size; the sprite sizes below
             // double it again because the container is scaled by one half.
-            var halfSize = topRight - bottomLeft;
-            var center = bottomLeft + halfSize / 2;
+            var size = topRight - bottomLeft;
+            var center = bottomLeft + size / 2;
 
             // With the half scale, a sprite width of size.x * 2 covers exactly the width of the
             // rect in world space.
@@ -132,14 +132,14 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Firemode
                 var flame = Instantiate(flamePrefab, _go.transform);
                 var imageTransform = flame.transform;
                 var spriteRenderer = flame.GetComponent<SpriteRenderer>();
-                spriteRenderer.size = halfSize;
+                spriteRenderer.size = size;
                 imageTransform.localPosition = Vector3.zero;
                 switch (FlameType)
                 {
                     case BorderType.Horizontal:
                         // A horizontal flame spans the rect width and keeps a fixed sprite height
                         // of 1.28.
-                        spriteRenderer.size = new Vector2(halfSize.x * 2f, 1.28f);
+                        spriteRenderer.size = new Vector2(size.x * 2f, 1.28f);
                         // Every second flame is mirrored, so overlapping flames do not look
                         // identical.
                         if (i % 2 == 1) spriteRenderer.flipX = true;
@@ -148,7 +148,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Firemode
                         if (center.y > 0) spriteRenderer.flipY = true;
                         break;
                     case BorderType.Vertical:
-                        spriteRenderer.size = new Vector2(1.28f, halfSize.y * 2f);
+                        spriteRenderer.size = new Vector2(1.28f, size.y * 2f);
                         break;
                 }
 

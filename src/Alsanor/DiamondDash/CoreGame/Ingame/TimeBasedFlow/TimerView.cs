@@ -155,10 +155,10 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.TimeBasedFlow
         /// <summary>
         ///     Will play a sound when to low time for the state time range.
         /// </summary>
-        private void UpdateAudio(float timeInMs)
+        private void UpdateAudio(float secondsLeft)
         {
-            // The parameter is used in seconds despite its name; 4.2 rounds up to 5.
-            var timeInSeconds = Mathf.CeilToInt(timeInMs);
+            // Rounded up to whole seconds; 4.2 rounds up to 5.
+            var timeInSeconds = Mathf.CeilToInt(secondsLeft);
 
             // The second progress state is the warning range; the sound starts once the rounded
             // time falls to its upper bound.
@@ -166,7 +166,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.TimeBasedFlow
             {
                 // Moves playback so the clip stays in step with the countdown: with an upper bound
                 // of 5 and 3.5 s left, the clip plays from 1.5 s.
-                var lowTime = _progressStates[1].TimeRange.y - timeInMs;
+                var lowTime = _progressStates[1].TimeRange.y - secondsLeft;
                 if (!_countdownAudioSource.isPlaying)
                 {
                     _countdownAudioSource.time = lowTime;

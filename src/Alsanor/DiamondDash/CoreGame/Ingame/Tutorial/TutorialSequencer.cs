@@ -173,11 +173,11 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Tutorial {
         }
 
         private GemSpriteView SpawnTutorialGemAtGridPosition(IntVector2 pos) {
-            var entityPos = _grid.GetItem(pos);
-            var worldPosition = entityPos.view.gameObject.transform.position;
+            var entity = _grid.GetItem(pos);
+            var worldPosition = entity.view.gameObject.transform.position;
 
             var gemSprite = PrefabLoader.Create(_gemAsset.asset, _boardView);
-            gemSprite.SetSprite(entityPos);
+            gemSprite.SetSprite(entity);
             gemSprite.transform.position = worldPosition;
 
             return gemSprite;

@@ -381,8 +381,8 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Utils {
         public static EntityColor[,] ConvertLevelFieldDefinitionToEntityColorGrid(string[] fieldDefinitionStrings, bool invertOrder = true) {
             var stringGrid = new List<List<string>>();
 
-            foreach (var column in fieldDefinitionStrings) {
-                var values = column.Split('|');
+            foreach (var row in fieldDefinitionStrings) {
+                var values = row.Split('|');
                 var valueList = new List<string>();
                 foreach (var value in values) {
                     valueList.Add(value.Trim());

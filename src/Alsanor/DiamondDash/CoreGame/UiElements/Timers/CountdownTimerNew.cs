@@ -27,7 +27,7 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Timers
         private float _timeSinceLastUpdateView = 0f;
         private DateTime _targetDateTime = default(DateTime);
         private Action _onTimeFinished;
-        private int updateFrequency = 1;
+        private int updateIntervalSeconds = 1;
 
         private void Start()
         {
@@ -73,7 +73,7 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Timers
                 return;
             }
 
-            updateFrequency = 1;
+            updateIntervalSeconds = 1;
 
             // At most two adjacent units are shown. For example, 1 d 5 h shows days and hours, and
             // 2 h 10 m shows hours and minutes. Under one minute, no group is active.
@@ -97,7 +97,7 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Timers
                 // shown, 60 s for minutes and 1 s for seconds. The clock animation slows to match.
                 if (!_minsDigitGroup.gameObject.activeSelf)
                 {
-                   updateFrequency=3600;
+                   updateIntervalSeconds=3600;
                     UpdateClockSpeed(_updateClockSpeed * .02f);
                 }
             }  
@@ -107,14 +107,14 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Timers
 
                 if (!_secDigitGroup.gameObject.activeSelf)
                 {
-                    updateFrequency = 60;
+                    updateIntervalSeconds = 60;
                     UpdateClockSpeed(_updateClockSpeed * .06f);
                 }
             }
             if (timeLeft.Minutes > 0 && timeLeft.Hours == 0 && timeLeft.Days == 0)
             {
                 _secDigitGroup.UpdateText(timeLeft.Seconds, false);
-                updateFrequency = 1;
+                updateIntervalSeconds = 1;
                 UpdateClockSpeed(_updateClockSpeed * .15f);
             }
         }
@@ -138,7 +138,7 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Timers
 
             _timeSinceLastUpdateView += Time.deltaTime;
 
-            if (_timeSinceLastUpdateView >= updateFrequency)
+            if (_timeSinceLastUpdateView >= updateIntervalSeconds)
             {
                 UpdateView();
                 _timeSinceLastUpdateView = 0f;

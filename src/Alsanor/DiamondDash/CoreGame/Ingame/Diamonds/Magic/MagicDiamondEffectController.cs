@@ -62,19 +62,19 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
                 List<Entity> items = null;
                 for (var i = 1; i < diamond.magicDiamond.ImpactRadius; i++)
                 {
-                    var rowLeft = diamondPos.x - i;
-                    var rowRight = diamondPos.x + i;
+                    var columnLeft = diamondPos.x - i;
+                    var columnRight = diamondPos.x + i;
 
-                    if (rowLeft >= 0)
+                    if (columnLeft >= 0)
                     {
-                        items = BoardAccessor.GetItemsAtColumn(_grid, new IntVector2(rowLeft, diamondPos.y));
+                        items = BoardAccessor.GetItemsAtColumn(_grid, new IntVector2(columnLeft, diamondPos.y));
                         StartVerticalMeteor(diamond, items, vertMeteorStartPos, vertMeteorEndPos,
                             stepDuration, false).RunCoroutine();
                     }
 
-                    if (rowRight < _grid.size.x)
+                    if (columnRight < _grid.size.x)
                     {
-                        items = BoardAccessor.GetItemsAtColumn(_grid, new IntVector2(rowRight, diamondPos.y));
+                        items = BoardAccessor.GetItemsAtColumn(_grid, new IntVector2(columnRight, diamondPos.y));
                         StartVerticalMeteor(diamond, items, vertMeteorStartPos, vertMeteorEndPos,
                             stepDuration, false).RunCoroutine();
                     }

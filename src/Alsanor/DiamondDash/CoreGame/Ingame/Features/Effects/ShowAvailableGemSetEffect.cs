@@ -30,7 +30,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Effects
         /// Seconds without a board change before a hint appears; every reset restarts this wait.
         /// </summary>
         private const float HintTimerInterval = 3.0f;
-        private float _currentTimeInterval;
+        private float _lastResetTime;
 
         private bool _isHintAvailable;
         private bool _gameHasFinished;
@@ -95,7 +95,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Effects
 
             // Show a hint if groups are available and the hint timer has elapsed
             if (listGroups.Count > 0 && _round.playing && !_isHintAvailable &&
-                Engine.time - _currentTimeInterval >= HintTimerInterval)
+                Engine.time - _lastResetTime >= HintTimerInterval)
             {
                 // Choose 1 group
                 var randomGemGroup = listGroups.Random();
@@ -119,7 +119,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Effects
             DestroyAllHints();
             // Stores the reset time; a hint is allowed when Engine.time minus this reaches 3, e.g.
             // reset at 10.0 gives a hint from 13.0.
-            _currentTimeInterval = Engine.time;
+            _lastResetTime = Engine.time;
             _isHintAvailable = false;
         }
 

@@ -112,11 +112,11 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score {
                     _events.ExtraCoinsChanged(_score);
                     break;
                 case GameMode.CollectGoldDust:
-                    float gemMultiplier;
+                    float goldDustFraction;
                     int goldDustValue;
                     // In gold dust mode listeners get the converted gold dust value through the
                     // gold event, not the raw score.
-                    CoreGame.Ingame.Features.Mode.GoldDust.GoldDustGemGroupCalculator.ConvertScoreToGoldDustScore(_score, out gemMultiplier,
+                    CoreGame.Ingame.Features.Mode.GoldDust.GoldDustGemGroupCalculator.ConvertScoreToGoldDustScore(_score, out goldDustFraction,
                         out goldDustValue);
                     _events.GoldChanged(goldDustValue);
                     break;

@@ -141,9 +141,9 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.FlowerCube {
                     var randomDisplacement = new IntVector2(
                         2 + UnityEngine.Random.Range(0, 3),
                         3 + UnityEngine.Random.Range(0, 2));
-                    var scoreDeltaTime = AnimationSpeed * _gemIndexlist[counter] / 100;
+                    var staggerDelay = AnimationSpeed * _gemIndexlist[counter] / 100;
                     var seq = DOTween.Sequence()
-                        .AppendInterval(scoreDeltaTime)
+                        .AppendInterval(staggerDelay)
                         .Append(gem.view.transform.DOLocalMove(
                                 new Vector3(randomDisplacement.x, randomDisplacement.y),
                                 AnimationSpeed / 2)
@@ -151,7 +151,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.FlowerCube {
                         .Join(gem.view.transform.DOScale(Vector3.one * AnimationScalingFactor,
                                 AnimationSpeed / 2)
                             .SetEase(Ease.InBack, AnimationEaseValue))
-                        .AppendInterval(scoreDeltaTime)
+                        .AppendInterval(staggerDelay)
                         .Append(gem.view.transform.DOLocalMove(new Vector3(i, j),
                                 AnimationSpeed / 2)
                             .SetEase(Ease.OutBack, AnimationEaseValue))

@@ -147,13 +147,13 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.SuperCube
     /// </summary>
     private void SetGemPositions(List<Entity> gems, Dictionary<int, bool> usedGemPositions)
     {
-      var rowCount    = 0;
+      var diagonalIndex = 0;
       var columnCount = Grid.size.x;
       // Only rows 0 to size.y - 2 are sortable; the top row is excluded.
-      var rowCounter  = Grid.size.y - 1;
+      var sortableRowCount = Grid.size.y - 1;
 
       var column = GetInitialSortingColumn();
-      var row    = GetInitialSortingRow(rowCount);
+      var row    = GetInitialSortingRow(diagonalIndex);
 
       var index = gems.Count;
       
@@ -161,14 +161,14 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.SuperCube
       {
         // Stops once every sortable cell is taken, leaving the rest of the gems where they are;
         // without this the loop would never end.
-        if (usedGemPositions.Count >= rowCounter * columnCount)
+        if (usedGemPositions.Count >= sortableRowCount * columnCount)
         {
           WooDebug.LogWarning("Could not sort groups properly. No available sort position available");
           break;
         }
         
         // Diagonal steps can leave the grid; such cells are skipped but the walk goes on.
-        if (column >= 0 && row >= 0 && column < columnCount && row < rowCounter)
+        if (column >= 0 && row >= 0 && column < columnCount && row < sortableRowCount)
         {
           // Row-major index, e.g. column 2, row 3 on an 8-wide grid gives 2 + 3 * 8 = 26.
           var positionIndex = column + row * columnCount;
@@ -184,9 +184,9 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.SuperCube
         // the corner.
         if (isLastInRow(row))
         {
-          rowCount++;
+          diagonalIndex++;
           column = GetInitialSortingColumn();
-          row    = GetInitialSortingRow(rowCount);
+          row    = GetInitialSortingRow(diagonalIndex);
         }
         else
         {

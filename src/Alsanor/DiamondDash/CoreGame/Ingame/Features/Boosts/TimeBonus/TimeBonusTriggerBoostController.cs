@@ -15,14 +15,14 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.TimeBonus
     {
       // Spawns at the board origin and moves to the gem only if it has a view; otherwise the
       // effect stays at the origin.
-      var superCubeExplosionGameObj = PrefabLoader.CreateGameObject(
+      var triggerEffect = PrefabLoader.CreateGameObject(
         _triggerEffectPrefab.asset, 
         _boardView.gameObject, 
         Vector3.zero, 
         new Quaternion());
       if (entity != null && entity.HasView())
       {
-        superCubeExplosionGameObj.transform.position = entity.view.transform.position;
+        triggerEffect.transform.position = entity.view.transform.position;
       }
     }
   }

@@ -395,8 +395,8 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.Flow
 					break;
 				case PauseMenuRoot.Result.Exit:
 					this._events.GameQuit();
-					var loadLoadingSceneCommand = this._commandFactory.Get<LoadMainMenuAsyncCommand>();
-					yield return loadLoadingSceneCommand.ExecuteAsync(true);
+					var loadMainMenuCommand = this._commandFactory.Get<LoadMainMenuAsyncCommand>();
+					yield return loadMainMenuCommand.ExecuteAsync(true);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("pauseResult", "Result unsupported");
