@@ -289,10 +289,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
 
 		private void RefreshMissions(bool animated)
 		{
-			var state = _missionManager.Points;
+			var points = _missionManager.Points;
 			// Five mission points fill the bar, e.g. 3 points gives 0.6; Lerp clamps anything
 			// above 5 to full.
-			float segmentFill = (float) state / 5.0f;
+			float segmentFill = (float) points / 5.0f;
 
 			float amount = Mathf.Lerp(0.0f, 1.0f, segmentFill);
 			_missionsFill.DOFillAmount(amount, animated ? 0.2f : 0f);

@@ -60,8 +60,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Inbox
 
         private void ClaimLivesAction()
         {
-            FacebookConsumeLivesCommand loginCommand = _commandFactory.Get<FacebookConsumeLivesCommand>();
-            loginCommand.ExecuteAsync(new List<LifeRequest>(){_lifeRequestData});
+            FacebookConsumeLivesCommand consumeLivesCommand = _commandFactory.Get<FacebookConsumeLivesCommand>();
+            consumeLivesCommand.ExecuteAsync(new List<LifeRequest>(){_lifeRequestData});
         }
 
         private void OnDataChanged()

@@ -55,9 +55,9 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.LevelUp {
         public void Configure(int newLevel, GameFeature? featureUnlocked, bool showPlayButton) {
             // The feature layout is chosen whenever a feature was unlocked. Its play button shows
             // only if showPlayButton is true.
-            bool playButtonConfigured = featureUnlocked != null;
+            bool hasUnlockedFeature = featureUnlocked != null;
 
-            var container = playButtonConfigured ? _stateFeaturesToUnlock : _stateAllFeaturesUnlocked;
+            var container = hasUnlockedFeature ? _stateFeaturesToUnlock : _stateAllFeaturesUnlocked;
             _stateAllFeaturesUnlocked.gameObject.SetActive(container == _stateAllFeaturesUnlocked);
             _stateFeaturesToUnlock.gameObject.SetActive(container == _stateFeaturesToUnlock);
 
@@ -79,7 +79,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.LevelUp {
                     .ExecuteAsync(ResourceType.Gold, container.GoldBonusContainer.transform.position, CanvasScaler);
             }
 
-            if (playButtonConfigured) {
+            if (hasUnlockedFeature) {
                 ConfigureFeatureUnlocked(featureUnlocked.Value, showPlayButton);
             }
         }

@@ -38,12 +38,12 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Settings
 			List<Dropdown.OptionData> options = new List<Dropdown.OptionData>(Orientations.Count);
 			for (int i = 0; i < Orientations.Count; i++)
 			{
-				Orientation language = Orientations[i];
-				_valueDropdownMapping.Add(language);
+				Orientation orientation = Orientations[i];
+				_valueDropdownMapping.Add(orientation);
 
 				// The enum member names ("portrait", "landscape") are used as localisation keys,
 				// so renaming them changes the text lookup.
-				string OrientationTextToUse = L.Format(language.ToString());
+				string OrientationTextToUse = L.Format(orientation.ToString());
 
 				Dropdown.OptionData option = new Dropdown.OptionData(OrientationTextToUse);
 				options.Add(option);

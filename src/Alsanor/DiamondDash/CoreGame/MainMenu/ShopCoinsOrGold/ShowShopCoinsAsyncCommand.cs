@@ -37,10 +37,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
                 LoadModalSceneCommand<ShopCoinsRoot> getCoinCommand = CommandFactory.Get<LoadModalSceneCommand<ShopCoinsRoot>>();
                 yield return getCoinCommand.ExecuteAsync(LoadSceneMode.Additive, null);
 
-                ShopCoinsRoot getLivesRoot = getCoinCommand.LoadedSceneRoot;
+                ShopCoinsRoot shopCoinsRoot = getCoinCommand.LoadedSceneRoot;
                 // A null root means the scene did not load, so the run stops before tracking or
                 // configuring anything.
-                if (getLivesRoot == null)
+                if (shopCoinsRoot == null)
                 {
                     yield break;
                 }
@@ -50,7 +50,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
                 _paymentTrackingCalls.TrackOpen(PaymentFlow.Coins);
                 // Configure runs before ShowModal so the packages are already filled in when the
                 // modal appears.
-                getLivesRoot.Configure(GetStoreConfigurationModel());
+                shopCoinsRoot.Configure(GetStoreConfigurationModel());
 
                 yield return getCoinCommand.ShowModal(true);
             }

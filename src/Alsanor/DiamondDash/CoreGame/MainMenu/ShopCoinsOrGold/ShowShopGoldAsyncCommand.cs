@@ -35,10 +35,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
                 LoadModalSceneCommand<ShopGoldRoot> getGoldCommand = CommandFactory.Get<LoadModalSceneCommand<ShopGoldRoot>>();
                 yield return getGoldCommand.ExecuteAsync(LoadSceneMode.Additive, null);
 
-                ShopGoldRoot getLivesRoot = getGoldCommand.LoadedSceneRoot;
+                ShopGoldRoot shopGoldRoot = getGoldCommand.LoadedSceneRoot;
                 // A null root means the scene did not load, so the run stops before tracking or
                 // configuring anything.
-                if (getLivesRoot == null)
+                if (shopGoldRoot == null)
                 {
                     yield break;
                 }
@@ -46,7 +46,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
                 // The open is tracked only after the root exists, so a failed load is never
                 // counted as a shop visit.
                 _paymentTrackingCalls.TrackOpen(PaymentFlow.Gold);
-                getLivesRoot.Configure(GetStoreConfigurationModel());
+                shopGoldRoot.Configure(GetStoreConfigurationModel());
 
                 yield return getGoldCommand.ShowModal(true);
             }

@@ -299,13 +299,13 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
 
         private IEnumerator RequestQualificationEnumerator(int score)
         {
-            var gtSetupCommand = CommandFactory.Get<RequestQualificationCommand>();
+            var qualificationCommand = CommandFactory.Get<RequestQualificationCommand>();
             
-            yield return gtSetupCommand.Run(score);
+            yield return qualificationCommand.Run(score);
             
-            if (gtSetupCommand.Response != null)
+            if (qualificationCommand.Response != null)
             {
-                MergeModelsFromBackend(gtSetupCommand.Response);
+                MergeModelsFromBackend(qualificationCommand.Response);
                 ModelChangedSignal.Dispatch();
                 SaveCache();
             }

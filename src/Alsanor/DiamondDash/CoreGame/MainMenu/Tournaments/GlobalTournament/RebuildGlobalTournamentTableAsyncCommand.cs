@@ -24,8 +24,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.GlobalTournament
         protected override TableViewCell SpawnPlayerCell(TableView tableView, GlobalTournamentPlayerModel playerToSpawn, int row)
         {
             // Ranks start at 1 and reward positions at 0, so rank 1 reads position 0.
-            int rank = playerToSpawn.Rank - 1;
-            List<GlobalTournamentSetupCall.BackendResponse.Reward> playerReward = GetPlayerReward(rank);
+            int rewardIndex = playerToSpawn.Rank - 1;
+            List<GlobalTournamentSetupCall.BackendResponse.Reward> playerReward = GetPlayerReward(rewardIndex);
             
             GtPlayerCellController playerCell = tableView.GetReusableCell(Configuration.PrefabPlayerCell.reuseIdentifier) as GtPlayerCellController;
             if(playerCell == null)

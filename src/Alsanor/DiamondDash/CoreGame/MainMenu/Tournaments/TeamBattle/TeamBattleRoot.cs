@@ -308,8 +308,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle
         private void OnJackpotBarButtonPressed()
         {
             var teamBattleJackpot = TbModel.CalculateTotalJackpot();
-            var teamBattleAnimation = _commandFactory.Get<ShowJackpotInfoAsyncCommand>();
-            teamBattleAnimation.ExecuteAsync(teamBattleJackpot);
+            var showJackpotInfoCommand = _commandFactory.Get<ShowJackpotInfoAsyncCommand>();
+            showJackpotInfoCommand.ExecuteAsync(teamBattleJackpot);
         }
 
         public void OnCheatButtonPressed()

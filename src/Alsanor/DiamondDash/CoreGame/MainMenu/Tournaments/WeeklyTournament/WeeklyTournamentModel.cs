@@ -60,9 +60,9 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament {
         /// </summary>
         public List<WeeklyTournamentPlayerModel> GetAllSortedPlayerModels() {
             WeeklyTournamentPlayerModel mainPlayerModel = CreateMainPlayerModel();
-            var sortedFeaturesList = new List<WeeklyTournamentPlayerModel>(_cachedData.CachedFriendModels);
-            sortedFeaturesList.Add(mainPlayerModel); 
-            sortedFeaturesList.Sort(
+            var sortedPlayerModels = new List<WeeklyTournamentPlayerModel>(_cachedData.CachedFriendModels);
+            sortedPlayerModels.Add(mainPlayerModel); 
+            sortedPlayerModels.Sort(
                 delegate(
                     WeeklyTournamentPlayerModel f1,
                     WeeklyTournamentPlayerModel f2) {
@@ -71,13 +71,13 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament {
                     return f2.BackendPlayerData.WeekHighscore - f1.BackendPlayerData.WeekHighscore;
                 });
 
-            for (int i = 0; i < sortedFeaturesList.Count; i++) {
-                var playerModel = sortedFeaturesList[i];
+            for (int i = 0; i < sortedPlayerModels.Count; i++) {
+                var playerModel = sortedPlayerModels[i];
                 // Rank is written onto the cached friend models themselves, not onto copies.
                 playerModel.Rank = i + 1; //Ranking starts from 1 so it needs to be incremented by 1
             }
 
-            return sortedFeaturesList;
+            return sortedPlayerModels;
         }
         
         public List<WeeklyTournamentPlayerModel> GetOpponents() {

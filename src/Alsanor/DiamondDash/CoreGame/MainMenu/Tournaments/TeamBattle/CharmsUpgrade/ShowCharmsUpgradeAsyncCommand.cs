@@ -20,9 +20,9 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.CharmsUpg
             var command = CommandFactory.Get<LoadModalSceneCommand<CharmsUpgradeRoot>>();
             yield return command.ExecuteAsync();
             
-            var charmsOverviewRoot = command.LoadedSceneRoot;
+            var charmsUpgradeRoot = command.LoadedSceneRoot;
 
-            charmsOverviewRoot.Configure(configuration);
+            charmsUpgradeRoot.Configure(configuration);
             
             yield return command.ShowModal();
         }

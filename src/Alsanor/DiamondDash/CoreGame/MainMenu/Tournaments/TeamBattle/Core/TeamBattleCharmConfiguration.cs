@@ -33,18 +33,18 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core {
         /// </summary>
         public int GetMaxCount()
         {
-            var maxLevel = 0;
+            var maxGoal = 0;
 
             for (var i = 0; i < _charmLevelEntries.Count; i++)
             {
                 var level = _charmLevelEntries[i];
-                if (level.Goal > maxLevel)
+                if (level.Goal > maxGoal)
                 {
-                    maxLevel = level.Goal;
+                    maxGoal = level.Goal;
                 }
             }
 
-            return maxLevel;
+            return maxGoal;
         }
 
         public int GetMaxLevel() {
