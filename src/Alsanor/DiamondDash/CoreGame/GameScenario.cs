@@ -328,11 +328,11 @@ namespace Alsanor.DiamondDash.CoreGame
         {
             IngameDiamondTypes ingameDiamondTypes = IngameDiamondTypes.None;
             ingameDiamondTypes =
-                (IngameDiamondTypes) (gameFeatures.IsUnlocked(GameFeature.MagicDiamond)
+                (gameFeatures.IsUnlocked(GameFeature.MagicDiamond)
                     ? ingameDiamondTypes | IngameDiamondTypes.MagicDiamond
                     : ingameDiamondTypes & ~IngameDiamondTypes.MagicDiamond);
             ingameDiamondTypes =
-                (IngameDiamondTypes) (gameFeatures.IsUnlocked(GameFeature.PlasmaBurst)
+                (gameFeatures.IsUnlocked(GameFeature.PlasmaBurst)
                     ? ingameDiamondTypes | IngameDiamondTypes.PlasmaDiamond
                     : ingameDiamondTypes & ~IngameDiamondTypes.PlasmaDiamond);
 
@@ -340,15 +340,15 @@ namespace Alsanor.DiamondDash.CoreGame
             if (regularEventsModel != null)
             {
                 ingameDiamondTypes =
-                    (IngameDiamondTypes) (regularEventsModel.IsEventActive(RegularEventType.LaserDiamond)
+                    (regularEventsModel.IsEventActive(RegularEventType.LaserDiamond)
                         ? ingameDiamondTypes | IngameDiamondTypes.LaserDiamond
                         : ingameDiamondTypes & ~IngameDiamondTypes.LaserDiamond);
                 ingameDiamondTypes =
-                    (IngameDiamondTypes) (regularEventsModel.IsEventActive(RegularEventType.EmpoweredFire)
+                    (regularEventsModel.IsEventActive(RegularEventType.EmpoweredFire)
                         ? ingameDiamondTypes | IngameDiamondTypes.FirebombDiamond
                         : ingameDiamondTypes & ~IngameDiamondTypes.FirebombDiamond);
                 ingameDiamondTypes =
-                    (IngameDiamondTypes) (regularEventsModel.IsEventActive(RegularEventType.EmpoweredPlasma)
+                    (regularEventsModel.IsEventActive(RegularEventType.EmpoweredPlasma)
                         ? ingameDiamondTypes | IngameDiamondTypes.PlasmaFireDiamond
                         : ingameDiamondTypes & ~IngameDiamondTypes.PlasmaFireDiamond);
             }

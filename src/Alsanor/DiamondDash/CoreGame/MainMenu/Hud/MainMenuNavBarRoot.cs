@@ -292,7 +292,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
 			var points = _missionManager.Points;
 			// Five mission points fill the bar, e.g. 3 points gives 0.6; Lerp clamps anything
 			// above 5 to full.
-			float segmentFill = (float) points / 5.0f;
+			float segmentFill = points / 5.0f;
 
 			float amount = Mathf.Lerp(0.0f, 1.0f, segmentFill);
 			_missionsFill.DOFillAmount(amount, animated ? 0.2f : 0f);

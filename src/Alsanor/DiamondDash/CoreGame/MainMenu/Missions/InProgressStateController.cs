@@ -50,7 +50,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
                     currentCountInt = (int)currentCount;
                     UpdateProgressText(currentCountInt, goal);
                 }
-            }, (float)missionModel.Count, 1f);
+            }, missionModel.Count, 1f);
         }
 
         private void UpdateProgressText(int count, int goal)

@@ -46,7 +46,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
         public void UpdateProgress(int previousPoints, int points)
         {
             float currentPoints = previousPoints;
-            float finalPoints = (float) points;
+            float finalPoints = points;
             // Counts from previousPoints to points over 3 seconds. The slider shows points / 5,
             // clamped to 0..1, so 3 points gives 0.6.
             DOTween.To(

@@ -449,7 +449,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 
 		private void UpdateJackpotViewBySpinResult(SpinningWheelSpinResult spinResult)
 		{
-			_jackpotView.UpdateState((int)spinResult.JackpotCount, spinResult.JackpotType);
+			_jackpotView.UpdateState(spinResult.JackpotCount, spinResult.JackpotType);
 			_jackpotInfoButton.onClick.RemoveAllListeners(); //Instant spin: This button might be pressed during spin.
 		}
 
@@ -460,10 +460,10 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 		private void UpdateJackpotView(WheelType wheelType)
 		{
 			ISpinningWheelInventory targetInventory = _mainPlayer.GetSpinningWheelInventory(wheelType);
-			var jackpotBarReward = _spinningWheelConfiguration.GetJackpotDelta((int)targetInventory.GetJackpotsWonCounter(), wheelType);
+			var jackpotBarReward = _spinningWheelConfiguration.GetJackpotDelta(targetInventory.GetJackpotsWonCounter(), wheelType);
 			RewardType jackpotRewardType = SpinningWheelReward.GetRewardType(_regularEvents, jackpotBarReward);
 
-			_jackpotView.UpdateState((int)targetInventory.GetJackpotBarCounter(), jackpotRewardType);
+			_jackpotView.UpdateState(targetInventory.GetJackpotBarCounter(), jackpotRewardType);
 			_jackpotInfoButton.onClick.RemoveAllListeners();
 			switch (wheelType)
 			{
@@ -483,7 +483,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 		{
 			var command = _commandFactory.Get<ShowSWJackpotInfoAsyncCommand>();
 			var targetInventory = _mainPlayer.GetSpinningWheelInventory(wheelType);
-			var jackpotRewardDelta = _spinningWheelConfiguration.GetJackpotDelta((int)targetInventory.GetJackpotsWonCounter(), wheelType);
+			var jackpotRewardDelta = _spinningWheelConfiguration.GetJackpotDelta(targetInventory.GetJackpotsWonCounter(), wheelType);
 			var jackpotRewardType = SpinningWheelReward.GetRewardType(_regularEvents, jackpotRewardDelta);
 			command.ExecuteAsync(jackpotRewardType, jackpotRewardDelta.GetUnlimitedTime());
 
@@ -519,7 +519,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
 			}
 			if (spinResult.JackpotDelta != null && spinResult.JackpotType == RewardType.UnlimitedLife)
 			{
-				totalLives += (int)spinResult.JackpotCount;
+				totalLives += spinResult.JackpotCount;
 			}
 			//booster
 			if (spinResult.RewardType == RewardType.Bomb)

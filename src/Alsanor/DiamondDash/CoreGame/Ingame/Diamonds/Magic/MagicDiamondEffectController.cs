@@ -109,7 +109,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
             {
                 _events.EnableFadedOutBackgroundOverlay(true);
                 
-                var meteor1 = PrefabLoader.CreateGameObject((GameObject)_meteorVertical, (GameObject)_board, startPos, default(Quaternion));
+                var meteor1 = PrefabLoader.CreateGameObject(_meteorVertical, _board, startPos, default(Quaternion));
                 // Two meteors fall together, then at 0.4 s turn and fly out left and right to
                 // twice the grid width past the diamond column.
                 DOTween.Sequence()
@@ -120,7 +120,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
                     .InsertCallback(0.4f, () => _events.EnableFadedOutBackgroundOverlay(false))
                     .OnComplete(() => Object.Destroy(meteor1));
 
-                var meteor2 = PrefabLoader.CreateGameObject((GameObject)_meteorVertical, (GameObject)_board);
+                var meteor2 = PrefabLoader.CreateGameObject(_meteorVertical, _board);
                 meteor2.transform.localPosition = startPos;
                 DOTween.Sequence()
                     .Append(meteor2.transform.DOLocalMove(endPos, 0.4f))
@@ -172,7 +172,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
 
         private GameObject StartExplosionAtMeteorEnd(Vector3 endPos)
         {
-            var explosion = PrefabLoader.CreateGameObject((GameObject)_explosion, (GameObject)_board);
+            var explosion = PrefabLoader.CreateGameObject(_explosion, _board);
             explosion.transform.localPosition = endPos;
             var ddexplosion = explosion.GetComponent<DDExplosionView>();
             if (ddexplosion != null)

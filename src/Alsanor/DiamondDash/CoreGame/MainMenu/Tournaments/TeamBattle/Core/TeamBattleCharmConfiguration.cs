@@ -88,7 +88,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core {
             var currentGoal = GetCurrentGoal(count);
             var relativeCount = count - lastGoal;
             
-            return (float) relativeCount / (float) (currentGoal - lastGoal);
+            return (float) relativeCount / (currentGoal - lastGoal);
         }
 
         public class LevelEntry {
