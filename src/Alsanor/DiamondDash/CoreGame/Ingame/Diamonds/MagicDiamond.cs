@@ -67,7 +67,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 
         private IEnumerator MagicDiamondDissolveEffect(Entity diamond)
         {
-            var diamondPos = diamond.view.transform.position;
             // Hits the diamond's position before the effect plays.
             _hitEntity.HitPosition(diamond, 1);
             // The dissolve event is only sent after the controller's effect has finished.

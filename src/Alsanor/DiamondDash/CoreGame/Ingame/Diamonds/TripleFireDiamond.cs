@@ -54,7 +54,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 
         private IEnumerator MagicDiamondDissolveEffect(Entity diamond)
         {
-            Vector3 diamondPos = diamond.view.transform.position;
             // The hit is registered before the effect runs; DiamondDissolved fires only after the
             // whole effect has finished.
             _hitEntity.HitPosition(diamond);

@@ -31,7 +31,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Popup
 			// AndroidJavaClass is only available in Android player builds.
 			AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-			bool success = currentActivity.Call<bool>("moveTaskToBack", true);
+			currentActivity.Call<bool>("moveTaskToBack", true);
 		}
 		
 		private void OnNoButtonPressed()

@@ -98,7 +98,7 @@ namespace Alsanor.DiamondDash.CoreGame.Start.Cheating
         {
             // Builds a weekly tournament configuration with no boosts and false as the last
             // argument.
-            GameConfigurationModel gameConfiguration = _commandFactory.Get<Alsanor.DiamondDash.Commands.CreateGameConfigurationCommand>().Execute(TournamentMode.Weekly, new List<BoostType>(), false);
+            _commandFactory.Get<Alsanor.DiamondDash.Commands.CreateGameConfigurationCommand>().Execute(TournamentMode.Weekly, new List<BoostType>(), false);
 
             // Yields one frame so the method stays a valid coroutine.
             yield return null;

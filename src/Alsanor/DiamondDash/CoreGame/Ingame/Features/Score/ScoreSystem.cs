@@ -56,7 +56,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score {
         }
 
         public void UpdateScore(int groupSize, IScoreCalculator calculator) {
-            int old = _score;
             // Fire mode is read at the moment of scoring, so the calculation mode follows whatever
             // state is active for this group.
             int addScore = calculator.Process(groupSize, _firemodeSystem.IsActive ? CalculationMode.FireMode : CalculationMode.Default);
