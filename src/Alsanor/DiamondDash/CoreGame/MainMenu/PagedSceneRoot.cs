@@ -127,9 +127,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu
 			{
 				_pages[pageId].AddSceneRoot(sceneRoot);
 				sceneRoot.SetZIndex(GetZIndex());
-                var diu = DontEverDestroyServices.FindInstance();
                 // Keeps the UI camera one sorting step below this canvas after a page is added.
-                diu.UiCamera.depth = _canvas.sortingOrder - 1;
+                DontEverDestroyServices.FindInstance().UiCamera.depth = _canvas.sortingOrder - 1;
 				RepositonPages();
 			}
 		}

@@ -71,7 +71,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 
 		public static SpawnDiamondConfig DefaultConfig()
 		{
-			SpawnDiamondConfig sdc = new SpawnDiamondConfig
+			return new SpawnDiamondConfig
 			{
 				DecreaseAmountPerWrongClick = 10,
 				IncreaseAmountAfterSpawn = 0.3f,
@@ -83,8 +83,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 				MagicDiamondMultiplierMedium = 2,
 				MagicDiamondMultiplierBig = 3
 			};
-
-		    return sdc;
 		}
 
 		/// <summary>
@@ -93,7 +91,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 		/// </summary>
 		public static SpawnDiamondConfig SortOrLuckyConfig()
 		{
-			SpawnDiamondConfig sdc = new SpawnDiamondConfig
+			return new SpawnDiamondConfig
 			{
 				DecreaseAmountPerWrongClick = 10,
 				IncreaseAmountAfterSpawn = 0.3f,
@@ -105,8 +103,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 				MagicDiamondMultiplierMedium = 1.6f,
 				MagicDiamondMultiplierBig = 1.6f
 		   };
-
-		    return sdc;
 		}
 
 		/// <summary>
@@ -114,7 +110,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 		/// </summary>
 		public static SpawnDiamondConfig GoldModeConfig()
 		{
-			SpawnDiamondConfig sdc = new SpawnDiamondConfig
+			return new SpawnDiamondConfig
 			{
 				DecreaseAmountPerWrongClick = 5,
 				IncreaseAmountAfterSpawn = 0.3f,
@@ -126,9 +122,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 				MagicDiamondMultiplierMedium = 1.7f,
 				MagicDiamondMultiplierBig = 1.7f
 			};
-
-			return sdc;
-
 		}
 
 		/// <summary>
@@ -136,7 +129,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 		/// </summary>
 		public static SpawnDiamondConfig GrindingModeConfig()
 		{
-			SpawnDiamondConfig sdc = new SpawnDiamondConfig
+			return new SpawnDiamondConfig
 			{
 				DecreaseAmountPerWrongClick = 5,
 				IncreaseAmountAfterSpawn = 0.3f,
@@ -148,9 +141,6 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 				MagicDiamondMultiplierMedium = 2,
 				MagicDiamondMultiplierBig = 3
 			};
-
-			return sdc;
-
 		}
 
 		/// <summary>

@@ -17,9 +17,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Gems
         {
             var initialScore = Data.ScoreForRemovedGem * groupSize;
             var gemGroupScore = initialScore * GetMultiplier(mode, groupSize);
-            var finalScore = (int)gemGroupScore;
-            
-            return finalScore;
+            return (int)gemGroupScore;
         }
         
         /// <summary>

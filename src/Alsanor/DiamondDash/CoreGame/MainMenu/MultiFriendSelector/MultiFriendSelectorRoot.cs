@@ -294,11 +294,9 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector
 		{
 			// Send and ask have separate cooldowns; a value above 0 seconds means the friend is
 			// still in cooldown.
-			var cooldown = mfsType == MultiFriendSelectorType.Send ?
+			return mfsType == MultiFriendSelectorType.Send ?
 				wtPlayer.BackendPlayerData.SendLifeCapRemainingSeconds :
 				wtPlayer.BackendPlayerData.AskLifeCapRemainingSeconds;
-
-			return cooldown;
 		}
 
 		private List<WeeklyTournamentPlayerModel> GetWtPlayers() => _wtModel.GetOpponents();
@@ -330,9 +328,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector
 			// Cells destroyed earlier in the same frame are still children here, because Destroy
 			// takes effect only at the end of the frame.
 			var mfsCells = _playerCellsContainer.GetComponentsInChildren<MfsCell>();
-			var wtPlayers = mfsCells.ToList();
-
-			return wtPlayers;
+			return mfsCells.ToList();
 		}
 	}
 }

@@ -72,8 +72,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
             storePackages.Add(new StorePackageModel("coins_3", SpriteDatabase.Instance.PackageCoin3));
             storePackages.Add(new StorePackageModel("coins_4", SpriteDatabase.Instance.PackageCoin4));
 
-            var storeConfigurationModel = new StoreConfigurationModel(L.Format("headerBuyCoins"), storePackages, SpriteDatabase.Instance.DecorationCoin);
-            return storeConfigurationModel;
+            return new StoreConfigurationModel(L.Format("headerBuyCoins"), storePackages, SpriteDatabase.Instance.DecorationCoin);
         }
     }
 }

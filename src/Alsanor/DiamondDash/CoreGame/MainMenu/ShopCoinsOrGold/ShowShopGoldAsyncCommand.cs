@@ -68,8 +68,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ShopCoinsOrGold
             storePackages.Add(new StorePackageModel("gold_3", SpriteDatabase.Instance.PackageGold3));
             storePackages.Add(new StorePackageModel("gold_4", SpriteDatabase.Instance.PackageGold4));
 
-            var storeConfigurationModel = new StoreConfigurationModel(L.Format("headerPackages"), storePackages, SpriteDatabase.Instance.DecorationGold);
-            return storeConfigurationModel;
+            return new StoreConfigurationModel(L.Format("headerPackages"), storePackages, SpriteDatabase.Instance.DecorationGold);
         }
     }
 }

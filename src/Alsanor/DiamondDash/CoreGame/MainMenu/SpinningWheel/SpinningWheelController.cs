@@ -380,8 +380,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
         private bool IsVideoAdServiceReady()
         {
             VideoAdsService.State serviceState = _videoAdService.GetState();
-            bool readyWithOffers = serviceState == VideoAdsService.State.OffersAvailable;
-            return readyWithOffers;
+            return serviceState == VideoAdsService.State.OffersAvailable;
         }
 
         private void OnChangeWheel()

@@ -108,9 +108,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
         {
             // Both the daily cap and the cooldown must allow it. A cooldown time of MinValue
             // counts as ready.
-            bool canWatchVideo = GetVideosWatchedToday() < 8 &&
-                                 GetNextVideoSpinTime() <= DateTime.UtcNow;
-            return canWatchVideo;
+            return GetVideosWatchedToday() < 8 &&
+                   GetNextVideoSpinTime() <= DateTime.UtcNow;
         }
 
         public override string ToString()

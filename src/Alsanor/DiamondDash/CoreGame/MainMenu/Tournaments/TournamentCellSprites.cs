@@ -21,9 +21,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
 
         public TournamentCellSpriteMapping GetCellSpriteMapping(TournamentCellType cellType)
         {
-            var mapping = TournamentCellSpriteMappings.Find(x => x.CellType == cellType);
-
-            return mapping;
+            return TournamentCellSpriteMappings.Find(x => x.CellType == cellType);
         }
     }
 }

@@ -233,9 +233,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
 
         protected RebuildTournamentTableConfiguration BuildTableConfiguration(TableViewCell prefabPlayerCell, TableViewCell footerCell, bool autoscroll)
         {
-            RebuildTournamentTableConfiguration configuration = new RebuildTournamentTableConfiguration() { PrefabPlayerCell = prefabPlayerCell, FooterCell = footerCell, TournamentSceneRoot = this, Autoscroll = autoscroll };
-
-            return configuration;
+            return new RebuildTournamentTableConfiguration() { PrefabPlayerCell = prefabPlayerCell, FooterCell = footerCell, TournamentSceneRoot = this, Autoscroll = autoscroll };
         }
 
         protected virtual void OnNetworkStateChange(NetworkStateChangeManager.OnlineState state)

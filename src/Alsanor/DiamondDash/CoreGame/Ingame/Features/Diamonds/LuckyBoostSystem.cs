@@ -184,8 +184,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
                     // Two times are picked even when only one gem is allowed;
                     // FirstPossibleLuckyTime and SecondPossibleLuckyTime filter by
                     // _luckBoostsAvailableCount.
-                    var appearances = PickLuckyTimings(ref potentialAppearances);
-                    _appearancesList = appearances;
+                    _appearancesList = PickLuckyTimings(ref potentialAppearances);
                     _appearanceIndex = 0;
                     UpdateNextAppearanceTime();
                 }
@@ -222,9 +221,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
             var luckyIndex = _luckyBoostProbabilityIndex % probaList.Count;
             var lowBoundary = probaList[luckyIndex] * 10000;
             var rngResult = UnityEngine.Random.Range(0f, 10000f);
-            var show = rngResult < lowBoundary;
-
-            return show;
+            return rngResult < lowBoundary;
         }
 
         public void LuckyGemUsed() {

@@ -263,8 +263,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.MagicFire
 			var lastClickInSeconds = 0f;
 			if (_lastWrongClickTime.HasValue)
 			{
-				var time = _lastWrongClickTime.Value;
-				lastClickInSeconds = Engine.time - time;
+				lastClickInSeconds = Engine.time - _lastWrongClickTime.Value;
 			}
 
 			_lastWrongClickTime = Engine.time;

@@ -38,8 +38,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.Utils
             }
 
             //Get mapping according to type
-            var spriteMapping = cellSprites.GetCellSpriteMapping(typeToSet);
-            return spriteMapping;
+            return cellSprites.GetCellSpriteMapping(typeToSet);
         }
     }
 }

@@ -89,16 +89,14 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament {
         }
 
         public WeeklyTournamentScoresCall.WtResponseData.BackendPlayerData CreateMainPlayerBackendData() {
-            WeeklyTournamentScoresCall.WtResponseData.BackendPlayerData backendPlayerData = WeeklyTournamentScoresCall.WtResponseData.BackendPlayerData.CreateFromMainPlayer(MainPlayer, FacebookManager.MainUser.UserId);
-            return backendPlayerData;
+            return WeeklyTournamentScoresCall.WtResponseData.BackendPlayerData.CreateFromMainPlayer(MainPlayer, FacebookManager.MainUser.UserId);
         }
 
         public override int GetMainPlayerRank() {
             List<WeeklyTournamentPlayerModel> sortedFriendModels = GetAllSortedPlayerModels();
             // FindIndex returns -1 when no row matches, which makes the rank 0.
             int index = sortedFriendModels.FindIndex(p => p.IsMainPlayer(FacebookManager));
-            var mainPlayerRank = index + 1;
-            return mainPlayerRank;
+            return index + 1;
         }
 
         public override bool TournamentEnded() {
@@ -169,9 +167,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.WeeklyTournament {
         private WeeklyTournamentPlayerModel CreateMainPlayerModel() {
             WeeklyTournamentScoresCall.WtResponseData.BackendPlayerData backendPlayerData =
                 CreateMainPlayerBackendData();
-            WeeklyTournamentPlayerModel mainPlayerModel = new WeeklyTournamentPlayerModel
+            return new WeeklyTournamentPlayerModel
                 (FacebookManager.MainUser, backendPlayerData);
-            return mainPlayerModel;
         }
         
         private void OnMainPlayerWeekHighscoreChanged(int previousWeekHighscore, int newWeekHighscore) {

@@ -306,8 +306,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core
         private int GetTotalScoreWithCharmAndTeamBonus(IngameStatisticsModel statisticsModel)
         {
             float allBonusesCoefficient = 1f + GetMainPlayerCharmAndTeamBonus();
-            int scoreWithAllBonuses = Mathf.RoundToInt(statisticsModel.ScoreWithLevelBonus * allBonusesCoefficient);
-            return scoreWithAllBonuses;
+            return Mathf.RoundToInt(statisticsModel.ScoreWithLevelBonus * allBonusesCoefficient);
         }
 
         /// <summary>

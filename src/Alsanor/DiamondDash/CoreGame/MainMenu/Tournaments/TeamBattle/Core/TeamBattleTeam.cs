@@ -45,8 +45,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core
         public float GetTeamBonus()
         {
             // Example: 3 maxed charms across the whole team give a 0.15 bonus.
-            float bonus = Players.Sum(p => p.GetMaxedCharmsCount()) * 0.05f;
-            return bonus;
+            return Players.Sum(p => p.GetMaxedCharmsCount()) * 0.05f;
         }
 
         public int GetScore()
