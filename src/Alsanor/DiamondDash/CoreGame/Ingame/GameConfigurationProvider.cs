@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Score.Calculator;
 using Alsanor.DiamondDash.CoreGame.Ingame.Diamonds;
 using Alsanor.DiamondDash.CoreGame.Models;
+using Alsanor.DiamondDash.Foundation;
 using UnityEngine;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame
@@ -62,7 +63,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame
                 LuckyGemAvailable = false,
                 MoreLuckyEventActive = false,
                 AvailableGemColors = IngameUsedGemColors.All,
-                Time = 60,
+                Time = DdConfiguration.InGame.DefaultGameDuration,
                 TournamentMode = TournamentMode.Weekly,
             };
 

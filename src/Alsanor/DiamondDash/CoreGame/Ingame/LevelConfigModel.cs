@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using PuzzleCore;
 using Alsanor.DiamondDash.CoreGame.Ingame.Diamonds;
+using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.ObjectiveSystem;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Score.Calculator;
 using Alsanor.DiamondDash.CoreGame.Ingame.Utils;
 using Alsanor.DiamondDash.CoreGame.Models;
 using Alsanor.DiamondDash.Cheats;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -34,7 +36,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame {
       Height = layout.y;
 
       // The round lasts 60 seconds by default. The FastFlow cheat shortens it to 1 second.
-      RoundTime = 60;
+      RoundTime = DdConfiguration.InGame.DefaultGameDuration;
       if (Cheating.IsEnabled(Cheating.Cheat.FastFlow)) {
         Debug.LogWarning("Cheat: RoundTime set to 1 (fast flow)");
         RoundTime = 1;
@@ -110,7 +112,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame {
 
       BalanceData = new CustomBalanceDataGenerator(provider);
       // A RoundTime of -1 marks endless mode and has no time limit.
-      RoundTime = provider.DeveloperSetup.EndlessMode ? -1 : provider.GameSetup.Time;
+      RoundTime = provider.DeveloperSetup.EndlessMode ? IngameTimeInfo.NoTimeLimit : provider.GameSetup.Time;
       SpawnConfig = provider.DiamondSetup.ConfigType == SpawnDiamondConfig.SpawnDiamondConfigType.DevCustom
         ? CreateCustomSpawnDiamondConfigJson(provider.DiamondSetup.ScoreSetup)
         : CreateSpawnDiamondConfigJson(provider.DiamondSetup.ConfigType);

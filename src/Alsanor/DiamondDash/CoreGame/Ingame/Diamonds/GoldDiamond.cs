@@ -87,7 +87,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
             var diamondPos = diamond.view.transform.position;
             _hitEntity.HitPosition(diamond);
             yield return _plasmaBallDissolveController.ExecuteAsync(diamond, 2);
-            yield return StartFlyingGoldBarFx(diamondPos, 0.5f);
+            yield return StartFlyingGoldBarFx(diamondPos, DdConfiguration.InGame.GoldDiamondFlyingGoldbarDuration);
             // Score and the dissolved event come only after both animations have finished.
             _scoreSystem.UpdateScore(1);
             _events.DiamondDissolved(DiamondType, diamond);

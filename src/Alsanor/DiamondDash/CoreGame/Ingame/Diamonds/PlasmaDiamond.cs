@@ -2,6 +2,7 @@ using System.Collections;
 using PuzzleCore;
 using Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Plasma;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds;
+using Alsanor.DiamondDash.Foundation;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
 {
@@ -54,7 +55,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
         /// </summary>
         protected override int GuaranteedSpawnDistanceFromBorder
         {
-            get { return 2; }
+            get { return DdConfiguration.InGame.PlasmaBallImpactRadius; }
         }
 
         protected override void ProcessDiamondInternal(Entity item)
@@ -76,7 +77,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds
         {
             base.Init(e);
             // Every plasma diamond starts with a blast radius of 2 cells.
-            e.PlasmaDiamond.ImpactRadius = 2;
+            e.PlasmaDiamond.ImpactRadius = DdConfiguration.InGame.PlasmaBallImpactRadius;
         }
     }
 }

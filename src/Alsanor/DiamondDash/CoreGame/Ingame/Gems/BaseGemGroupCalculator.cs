@@ -21,19 +21,18 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Gems
         }
         
         /// <summary>
-        /// Fire mode overrides the size tiers. The thresholds 8 and 4 match
-        /// GemGroup.MinSizeBigGemGroup and MinSizeMidGemGroup but are written out here, so both
-        /// must change together.
+        /// Fire mode overrides the size tiers, whose thresholds are GemGroup.MinSizeBigGemGroup (8)
+        /// and MinSizeMidGemGroup (4).
         /// </summary>
         protected virtual float GetMultiplier(CalculationMode mode, int groupSize)
         {
             if(mode == CalculationMode.FireMode){
                 return Data.MagicFireMultiplier;
             }
-            if(groupSize >= 8){
+            if(groupSize >= GemGroup.MinSizeBigGemGroup){
                 return Data.ScoreBigGroupMultiplier;
             }
-            if(groupSize >= 4){
+            if(groupSize >= GemGroup.MinSizeMidGemGroup){
                 return Data.ScoreMediumGroupMultiplier;
             }
             

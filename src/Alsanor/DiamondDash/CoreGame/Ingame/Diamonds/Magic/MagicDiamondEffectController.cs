@@ -52,7 +52,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Diamonds.Magic
             // view's local space.
             var vertMeteorStartPos = new Vector3(diamondPos.x, diamond.view.transform.InverseTransformPoint(Camera.main.ViewportToWorldPoint(new Vector3(1f, 1.5f))).y);
             var vertMeteorEndPos = new Vector3(diamondPos.x, 0f);
-            var stepDuration = 0.05f;
+            var stepDuration = DdConfiguration.InGame.MagicFireDiamondStepDuration;
 
             var itemsAtColumn = BoardAccessor.GetItemsAtColumn(_grid, diamondPos);
             // Radius r adds side columns at offsets 1..r-1 on each side, started without waiting,

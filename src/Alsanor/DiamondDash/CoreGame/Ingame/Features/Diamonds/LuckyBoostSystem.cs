@@ -106,7 +106,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
             }
 
             //prolog animation needs at least 4 seconds
-            if (time.CountdownTimeInSeconds == Mathf.CeilToInt(_nextAppearanceTime + 4f)) {
+            if (time.CountdownTimeInSeconds == Mathf.CeilToInt(_nextAppearanceTime + DdConfiguration.InGame.LuckyBoost.FrameIntroDuration)) {
                 StartSpawnLuckyGemSequence().RunCoroutine();
             }
 
@@ -128,7 +128,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
             _prologView.Run(_grid.size);
             // This wait matches the 4 s lead in OnUpdateGameTime, so the gem appears at the
             // planned time.
-            yield return new WaitForSeconds(4f);
+            yield return new WaitForSeconds(DdConfiguration.InGame.LuckyBoost.FrameIntroDuration);
 
             var gemGroup = _boostHandler.GetRandomNonBoostedGemGroup();
             if (gemGroup != null) {
@@ -163,7 +163,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
                         foreach (var spawnCandidate in ListOfLuckyGemSpawnTimeCandidates) {
                             // Only times in 9..50 s are kept, which leaves room for the 4 s prolog
                             // and agrees with the >8 s rule in CanSpawnLuckyGem.
-                            if (spawnCandidate <= 50 && spawnCandidate > 8) {
+                            if (spawnCandidate <= DdConfiguration.InGame.LuckyBoost.MaxSpawnTime && spawnCandidate > DdConfiguration.InGame.LuckyBoost.MinSpawnTime) {
                                 potentialAppearances.Add(spawnCandidate);
                             }
                         }
@@ -256,7 +256,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
 
             // Roughly 0.3 in 10000, or 0.003%, unless forced or the event has exactly three boosts
             // enabled.
-            var show = UnityEngine.Random.Range(0f, 10000f) < 0.3f;
+            var show = UnityEngine.Random.Range(0f, 10000f) < DdConfiguration.InGame.LuckyBoost.TwoLuckyBoostProbability;
             if (_config.MetagameConfiguration.MoreLuckyEventActive && _boostSystem.GetEnabledBoostCount() == 3) {
                 return true;
             }
@@ -277,7 +277,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Diamonds {
         }
 
         private bool CanSpawnLuckyGem() {
-            return _timeSystem.Time.IsEndless || _timeSystem.Time.CountdownTimeInSeconds > 8;
+            return _timeSystem.Time.IsEndless || _timeSystem.Time.CountdownTimeInSeconds > DdConfiguration.InGame.LuckyBoost.MinSpawnTime;
         }
 
         /// <summary>

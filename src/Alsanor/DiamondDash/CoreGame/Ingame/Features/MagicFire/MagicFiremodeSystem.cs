@@ -58,32 +58,32 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.MagicFire
 		
 		public float MaxDuration
 		{
-			get { return 10; }
+			get { return DdConfiguration.InGame.MagicFireConfigs.MaxFireDuration; }
 		}
 		
 		public float MaxWrongClicksDuringFiremodeAllowed
 		{
-			get { return 2; }
+			get { return DdConfiguration.InGame.MagicFireConfigs.MaxWrongClicksDuringFireModeAllowed; }
 		}
 		
 		public float MaxWrongClicksAllowed
 		{
-			get { return 2; }
+			get { return DdConfiguration.InGame.MagicFireConfigs.MaxWrongClicksAllowed; }
 		}
 
 		public float WrongClicksTimeBetween
 		{
-			get { return 1; }
+			get { return DdConfiguration.InGame.MagicFireConfigs.WrongClicksTimeBetween; }
 		}
 
 		public int ClicksToReachFireMode
 		{
-			get { return 10; }
+			get { return DdConfiguration.InGame.MagicFireConfigs.ClicksToReachFireMode; }
 		}
 
 		public float MagicFireShakeBorderDuration
 		{
-			get { return 0.5f; }
+			get { return DdConfiguration.InGame.MagicFireConfigs.BorderShakeDuration; }
 		}
 
 		public void ResetOnGameStart()
@@ -414,7 +414,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.MagicFire
 			{
 				// Config tables are read only for levels 0 to 3; higher levels keep the level 3
 				// values.
-				if (FireLevel >= 4)
+				if (FireLevel >= DdConfiguration.InGame.MagicFireConfigs.MaxFiremodeLevels)
 				{
 					return;
 				}

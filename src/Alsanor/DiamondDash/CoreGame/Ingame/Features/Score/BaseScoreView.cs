@@ -1,3 +1,4 @@
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Utils;
 using Alsanor.DiamondDash.Utils;
 using DG.Tweening;
@@ -21,7 +22,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Score
 		protected virtual int Stepping
 		{
 			// Displayed scores snap down to a multiple of this; e.g. 1237 shows as 1230.
-			get { return 10; }
+			get { return DdConfiguration.InGame.DefaultScoreSteppingIngame; }
 		}
 
 		public virtual void UpdateScore(int newScore)

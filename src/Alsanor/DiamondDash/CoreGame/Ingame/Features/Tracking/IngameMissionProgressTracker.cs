@@ -1,5 +1,6 @@
 using PuzzleCore;
 using Alsanor.DiamondDash.CoreGame.Ingame.Features.Core.ObjectiveSystem;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.Missions.Core;
 
@@ -80,9 +81,9 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Tracking {
             _missionProgressTracker.TrackProgress(MissionType.MissionExplodeGemsGreenYellow, stats.GemsRemovedOrderedGreenYellow);
 
             _missionProgressTracker.TrackProgress(MissionType.MissionBoostBombExplodeGems, stats.BombsDissolvedGemCount);
-            // Each time boost counts as two seconds of extra time; Convert.ToInt32(2f) is simply
-            // 2.
-            _missionProgressTracker.TrackProgress(MissionType.MissionBoostTimeGetExtraTime, stats.TimeDissolved * System.Convert.ToInt32(2f));
+            // Each time boost counts as TimeBoostBonus seconds of extra time, which is 2 as a
+            // whole number.
+            _missionProgressTracker.TrackProgress(MissionType.MissionBoostTimeGetExtraTime, stats.TimeDissolved * System.Convert.ToInt32(DdConfiguration.InGame.TimeBoostBonus));
 
             // Reported as 1 for a round without an invalid group click, otherwise 0.
             _missionProgressTracker.TrackProgress(MissionType.MissionPlayNoMistake, stats.MisplayDetected ? 0 : 1);

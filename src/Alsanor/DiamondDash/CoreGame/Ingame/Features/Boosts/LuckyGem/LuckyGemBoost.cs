@@ -51,7 +51,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.LuckyGem {
             GemGroupController.RemoveGemsFromBoard(gems.ToArray(), GemDestroyEffectType.BombExplosion);
 
             _luckySystem.LuckyGemUsed();
-            _events.ShakeBoard(0.4f);
+            _events.ShakeBoard(DdConfiguration.InGame.LuckyBoost.BorderShakeDuration);
             Scoring.UpdateScore(gems.Count, Calculator);
             AudioManager.PlayOneShot(AudioManager.AvailableSounds.LuckyGemDissolved);
 

@@ -67,7 +67,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.SuperCube
       _mode == 1 ? -1 :
       _mode == 2 ? 1 : 1;
 
-    protected override float AdditionTimeOnActivation => 0.5f;
+    protected override float AdditionTimeOnActivation => DdConfiguration.InGame.SuperCubeBoostTimeBonus;
 
     protected override void DissolveBoost(Entity item, GemGroup group, out HashSet<Entity> additionalGems)
     {

@@ -9,6 +9,7 @@ using Alsanor.DiamondDash.CoreGame.Ingame.Features.Score;
 using Alsanor.DiamondDash.CoreGame.Ingame.Gems;
 using Alsanor.DiamondDash.CoreGame.Ingame.Utils;
 using Alsanor.DiamondDash.CoreGame.Models;
+using Alsanor.DiamondDash.Foundation;
 
 namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.SuperNovaBlackHole
 {
@@ -92,7 +93,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.SuperNovaBlackHole
       GemGroupController.RemoveGemsFromBoard(_extendedGroup.ToArray(), GemDestroyEffectType.SuperNovaExplosion);
       ScoreSystem.UpdateScore(AffectedGemsList.Count, calculator);
       // Flat bonus added on top of the per-gem score.
-      ScoreSystem.UpdateScore(15000);
+      ScoreSystem.UpdateScore(DdConfiguration.InGame.SuperNovaBlackHoleScoreBonus);
 
       DiamondDashFlow.SetPauseMode(false);
     }

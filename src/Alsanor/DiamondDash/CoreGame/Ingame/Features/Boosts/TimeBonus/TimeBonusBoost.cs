@@ -26,7 +26,7 @@ namespace Alsanor.DiamondDash.CoreGame.Ingame.Features.Boosts.TimeBonus
 
     public override string PrefabKey => "TimeBonusBoostIcon";
 
-    protected override float AdditionTimeOnActivation => 2f;
+    protected override float AdditionTimeOnActivation => DdConfiguration.InGame.TimeBoostBonus;
 
     /// <summary>
     /// After the game ends the trigger effect is no longer spawned, but the gems are still removed
