@@ -158,7 +158,7 @@ namespace Alsanor.DiamondDash.CoreGame.Services
 
         public static void AnimatePunch( RectTransform rectTransform )
         {
-            rectTransform.DOPunchScale( 1.05f * Vector3.one, 0.2f, 5, 0 );
+            rectTransform.DOPunchScale( DdConfiguration.Menu.Animations.PunchScale * Vector3.one, DdConfiguration.Menu.Animations.PunchDuration, 5, 0 );
         }
 
         public static Sprite GetSpriteFromResource ( ResourceType resourceType )

@@ -145,9 +145,9 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
             var isCoinsConsumption = BoostConfiguration.ResourceType == ResourceType.Coins;
             // Coins emit one flying icon per 100 of the price, and gold one per unit. For example,
             // a price of 500 coins gives 5 icons and 3 gold gives 3 icons.
-            var typeMultiplier = isCoinsConsumption ? 100 : 1;
+            var typeMultiplier = isCoinsConsumption ? DdConfiguration.Menu.BoostSelection.ConsumptionStepCoins : DdConfiguration.Menu.BoostSelection.ConsumptionStepGold;
 
-            var waitObj = new WaitForSeconds(0.1f);
+            var waitObj = new WaitForSeconds(DdConfiguration.Menu.BoostSelection.ConsumptionSpawnSpeed);
             for (var i = 0; i < BoostConfiguration.Price; i += typeMultiplier)
             {
                 SelectionRoot.StartCoroutine(

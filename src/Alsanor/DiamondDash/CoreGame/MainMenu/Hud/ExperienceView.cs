@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Backend;
 using Alsanor.DiamondDash.CoreGame.UiElements.Timers;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.RegularEvents;
@@ -153,7 +154,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
                 // level, then fill to the new value 1.6 s in, after the 1.5 s first tween.
                 if (_experienceFill > newFill)
                 {
-                    xpAnim.Insert(offset, DOTween.To(() => _experienceFill, val => SetExperienceFill(val), 1.0f, 1.5f));
+                    xpAnim.Insert(offset, DOTween.To(() => _experienceFill, val => SetExperienceFill(val), 1.0f, DdConfiguration.Menu.ExperiencePercentageChangeAnimationDuration));
                     xpAnim.AppendCallback(() =>
                     {
                         SetExperienceFill(0.0f);
@@ -162,7 +163,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
                     offset = 1.6f;
                 }
 
-                xpAnim.Insert(offset, DOTween.To(() => _experienceFill, val => SetExperienceFill(val), newFill, 1.5f));
+                xpAnim.Insert(offset, DOTween.To(() => _experienceFill, val => SetExperienceFill(val), newFill, DdConfiguration.Menu.ExperiencePercentageChangeAnimationDuration));
             }
             else
             {

@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services.Social.Facebook.LifeRequests;
@@ -21,7 +22,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud {
                 NotificationRoot.gameObject.SetActive(true);   
                 var amount = _liveLifeRequestsService.InboxData.LifeRequestList.Count;
                 // Caps the badge at two digits, so 150 requests show as "99+".
-                if (amount > 99)
+                if (amount > DdConfiguration.Inbox.MaxNumberInboxNotification)
                 {
                     NotificationText.text = "99+";
                 }

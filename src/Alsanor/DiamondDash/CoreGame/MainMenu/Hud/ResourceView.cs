@@ -2,6 +2,7 @@ using DG.Tweening;
 using DG.Tweening.Core;
 using TMPro;
 using UnityEngine;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.GameResources;
 using Alsanor.DiamondDash.Foundation.Utils;
@@ -86,7 +87,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud
         {
             // Tweens from the shown amount, so a change that arrives mid-animation continues from
             // the value on screen.
-            DOTween.To( () => _amount, (val) => {SetAmount(val);}, to, 1);
+            DOTween.To( () => _amount, (val) => {SetAmount(val);}, to, DdConfiguration.Menu.ResourceAmountChangeAnimationDuration);
         }
 
     }

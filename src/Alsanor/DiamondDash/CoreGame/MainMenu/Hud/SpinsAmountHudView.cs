@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using TMPro;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.Services;
@@ -58,7 +59,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud {
                 if (ticketsSum > 0) {
                     _spinningWheelNotificationRoot.gameObject.SetActive(true);
                     // Counts above 99 are shown as "99+" to keep the badge short.
-                    if (ticketsSum > 99) {
+                    if (ticketsSum > DdConfiguration.Menu.SpinningWheel.MaxNumberNotification) {
                         _spinningWheelNotificationCountText.text = "99+";
                     } else {
                         _spinningWheelNotificationCountText.text = ticketsSum.ToString();

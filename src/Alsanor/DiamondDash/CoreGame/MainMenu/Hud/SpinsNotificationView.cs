@@ -1,6 +1,7 @@
 using System;
 using TMPro;
 using UnityEngine;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.MainPlayer;
 using Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel;
@@ -55,7 +56,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud {
                 NotificationRoot.gameObject.SetActive(true);   
                 // Sums both wheels before capping; for example 60 wooden and 50 diamond show as
                 // "99+".
-                if (amount > 99)
+                if (amount > DdConfiguration.Menu.SpinningWheel.MaxNumberNotification)
                 {
                     NotificationText.text = "99+";
                 }

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.GameResources;
@@ -45,7 +46,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Hud {
 
             // The animation is capped at 12 icons. Zero or negative deltas get no animation and
             // return without updating the display.
-            var loops = Mathf.Clamp(deltaAmount, 0, 12);
+            var loops = Mathf.Clamp(deltaAmount, 0, DdConfiguration.Menu.Animations.MaxFlyAnimationLoops);
 
             if (loops == 0) {
                 yield break;

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Alsanor.DiamondDash.Missions;
 using Alsanor.DiamondDash.Missions.Core;
+using Alsanor.DiamondDash.Foundation;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
 {
@@ -50,7 +51,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
                     currentCountInt = (int)currentCount;
                     UpdateProgressText(currentCountInt, goal);
                 }
-            }, missionModel.Count, 1f);
+            }, missionModel.Count, DdConfiguration.Missions.MissionCountAnimationDuration);
         }
 
         private void UpdateProgressText(int count, int goal)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
+using Alsanor.DiamondDash.Foundation;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -54,12 +55,12 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
                 newPoints =>
                 {
                     currentPoints = newPoints;
-                    float sliderValue = currentPoints / 5f;
+                    float sliderValue = currentPoints / DdConfiguration.Missions.MissionsProgressMaxPoints;
                     _progressSlider.value = Mathf.Max(0f, Mathf.Min(1f, sliderValue));
                     UpdateCompletedHooks(Mathf.RoundToInt(currentPoints));
                 },
                 finalPoints,
-                3f
+                DdConfiguration.Missions.ProgressSliderAnimationDuration
             );
         }
 
@@ -98,7 +99,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
 
                 _progressSliderFillArea.SetActive(true);
                 // show hook handle
-                if (points >= 5)
+                if (points >= DdConfiguration.Missions.MissionsProgressMaxPoints)
                 {
                     _hookHandle.SetActive(false);
                 }

@@ -142,7 +142,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.MultiFriendSelector
 		{
 			// At most 50 cells in total; preselected ids take up slots first, so 5 preselected ids
 			// leave room for 45 cells.
-			var maxPlayersToSpawn = 50 - _implicitPreselectedUserIds.Length;
+			var maxPlayersToSpawn = DdConfiguration.Menu.MultiFriendSelector.MaxFriendCount - _implicitPreselectedUserIds.Length;
 			var allFbFriends = AllFacebookFriends;
 			var wtPlayers = GetWtPlayers();
 

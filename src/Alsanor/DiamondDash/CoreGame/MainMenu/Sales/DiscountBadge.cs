@@ -1,3 +1,4 @@
+using Alsanor.DiamondDash.Foundation;
 using UnityEngine;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.Sales
@@ -7,7 +8,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Sales
         private void Update()
         {
             // Spins 15 degrees per second, scaled by frame time.
-            float angle = -15f * Time.deltaTime;
+            float angle = DdConfiguration.Promotions.DiscountBadgeRotationSpeed * Time.deltaTime;
             transform.Rotate(Vector3.forward, angle);
         }
     }

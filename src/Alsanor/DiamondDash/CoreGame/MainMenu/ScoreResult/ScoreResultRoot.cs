@@ -1,6 +1,7 @@
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 {
 	using GameResources;
+	using Foundation;
 	using Foundation.Injection;
 	using Foundation.SceneRoot;
 	using Foundation.Utils;
@@ -227,8 +228,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 			// Up to 12 coins fly, one per 5 coins earned: 23 coins give 4, 80 or more give 12. XP
 			// flies one per 10 points, also capped at 12. Integer division already floors, so
 			// under 5 coins or 10 XP nothing flies.
-			int coinsLoops = Mathf.Min(Mathf.FloorToInt(coins / 5), 12);
-			int xpLoops = Mathf.Min(Mathf.FloorToInt(totalGainedExperience / 10), 12);
+			int coinsLoops = Mathf.Min(Mathf.FloorToInt(coins / DdConfiguration.Menu.ScoreResult.ConsumptionStepCoins), DdConfiguration.Menu.Animations.MaxFlyAnimationLoops);
+			int xpLoops = Mathf.Min(Mathf.FloorToInt(totalGainedExperience / DdConfiguration.Menu.ScoreResult.ConsumptionStepXp), DdConfiguration.Menu.Animations.MaxFlyAnimationLoops);
 
 			Coroutine coinsAnimationCoroutine =
 				StartCoroutine(_effectManager.AnimateResourceToHudFrom(ResourceType.Coins, _rewardCoinsPos, coinsLoops));

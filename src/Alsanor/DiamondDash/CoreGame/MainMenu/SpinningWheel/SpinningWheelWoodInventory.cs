@@ -1,4 +1,5 @@
 using System;
+using Alsanor.DiamondDash.Foundation;
 using Newtonsoft.Json;
 
 namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
@@ -60,7 +61,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
             }
             
             // If we have more spins left to watch today, look if the videos are on cooldown or not 
-            if (GetVideosWatchedToday() < 8 &&
+            if (GetVideosWatchedToday() < DdConfiguration.Menu.SpinningWheel.MaxAdsPerDay &&
                 GetNextVideoSpinTime() > DateTime.UtcNow)
             {
                 if (
@@ -72,7 +73,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
                 }
             }
             // Otherwise, check when reset time is (if the user reached the limit), and if the timer is either min or more after the watch time timer
-            else if (GetVideosWatchedToday() >= 8)
+            else if (GetVideosWatchedToday() >= DdConfiguration.Menu.SpinningWheel.MaxAdsPerDay)
             {
                 var nextNewVideoSpinTime = DateTime.MinValue;
 
@@ -108,7 +109,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.SpinningWheel
         {
             // Both the daily cap and the cooldown must allow it. A cooldown time of MinValue
             // counts as ready.
-            return GetVideosWatchedToday() < 8 &&
+            return GetVideosWatchedToday() < DdConfiguration.Menu.SpinningWheel.MaxAdsPerDay &&
                    GetNextVideoSpinTime() <= DateTime.UtcNow;
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Tacticsoft;
 using UnityEngine;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.Commands;
 using Alsanor.DiamondDash.Foundation.Injection;
 using Alsanor.DiamondDash.Promotions;
@@ -159,12 +160,12 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
             
             Debug.Log($"Scrolling from {tableView.scrollY} to {targetScrollY}; row is {row}");
             
-            Tween scrollTween = DOTween.To(() => tableView.scrollY, (float newScrollY) => tableView.scrollY = newScrollY, targetScrollY, 0.75f)
+            Tween scrollTween = DOTween.To(() => tableView.scrollY, (float newScrollY) => tableView.scrollY = newScrollY, targetScrollY, DdConfiguration.Menu.Tournaments.AutoscrollDuration)
                 .SetEase(Ease.InOutCubic);
 
             // The scroll starts after a 0.5-second delay and takes 0.75 seconds.
             yield return DOTween.Sequence()
-                .Insert(0.5f, scrollTween)
+                .Insert(DdConfiguration.Menu.Tournaments.AutoscrollDelay, scrollTween)
                 .WaitForCompletion();
         }
     }

@@ -206,7 +206,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments
             yield return videoAdsCommand.ExecuteAsync(TournamentMode.ToString().ToLower());
             yield return
                 _commandFactory.Get<ShowVideoAdRewardCommand>().Run(videoAdsCommand.Result,
-                    RewardType.Coins, 100, true);
+                    AdCellController.ResourceType, AdCellController.RewardQuantity, true);
         }
 
         protected override void OnDestroy()

@@ -1,3 +1,4 @@
+using Alsanor.DiamondDash.Foundation;
 using UnityEngine;
 
 namespace Alsanor.DiamondDash.CoreGame.UiElements.Godrays
@@ -11,7 +12,7 @@ namespace Alsanor.DiamondDash.CoreGame.UiElements.Godrays
         void Update ()
         {
             // Turns 15 degrees per second clockwise, independent of frame rate.
-            var delta = -15f * Time.deltaTime;
+            var delta = DdConfiguration.Menu.GodraysRotationSpeed * Time.deltaTime;
             transform.Rotate(Vector3.forward, delta);
         }
     }

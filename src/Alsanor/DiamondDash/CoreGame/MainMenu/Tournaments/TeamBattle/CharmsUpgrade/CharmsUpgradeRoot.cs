@@ -1,5 +1,6 @@
 using System.Collections;
 using Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.Core;
+using Alsanor.DiamondDash.Foundation;
 using Alsanor.DiamondDash.Foundation.SceneRoot;
 using UnityEngine;
 using UnityEngine.UI;
@@ -77,7 +78,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.CharmsUpg
                     UpdateCharmLevel(previousCharmLevel, newLevel);
                     previousCharmLevel = newLevel;
                 },
-                count, 3f);
+                count, DdConfiguration.Menu.Tournaments.TeamBattle.CharmProgressAnimationDuration);
         }
 
         private void UpdateCharmLevel(int previousLevel, int newLevel) {
@@ -88,7 +89,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Tournaments.TeamBattle.CharmsUpg
         }
 
         private IEnumerator DismissScreen() {
-            yield return new WaitForSeconds(5.5f);
+            yield return new WaitForSeconds(DdConfiguration.Menu.Tournaments.TeamBattle.CharmUpgradeScreenDuration);
             Dismiss();
         }
 
