@@ -69,12 +69,6 @@ namespace Tests
 			return () => resumed;
 		}
 
-		private static IEnumerator Then(IEnumerator wait, Action done)
-		{
-			yield return wait;
-			done();
-		}
-
 		[Fact]
 		public void CallIsSentToTheServerAndItsWaiterResumesWithTheParsedResponse()
 		{

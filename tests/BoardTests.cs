@@ -90,12 +90,6 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => done, 600));
 		}
 
-		private static IEnumerator Then(IEnumerator routine, System.Action action)
-		{
-			yield return routine;
-			action();
-		}
-
 		/// <summary>Starts play as DiamondDashFlow.HandleFlow does once the intro is over.</summary>
 		private void Play()
 		{

@@ -128,12 +128,6 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => done, 1200));
 		}
 
-		private static IEnumerator Then(Coroutine routine, Action done)
-		{
-			yield return routine;
-			done();
-		}
-
 		[Fact]
 		public void TransactionsChangeResourcesAndAreKeptAcrossARestart()
 		{

@@ -85,12 +85,6 @@ namespace Tests
 			_injector.Get<IAPController>().Initialize();
 		}
 
-		private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)
-		{
-			yield return routine;
-			done();
-		}
-
 		private static T Field<T>(object target, string name)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -30,6 +31,21 @@ namespace Tests
 		{
 			if (_serverPort == 0) _serverPort = BackendServer.Program.Listen(0);
 			Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + _serverPort);
+		}
+
+		/// <summary>Runs the routine (an IEnumerator or a started Coroutine), then the action.</summary>
+		protected static IEnumerator Then(object routine, Action done)
+		{
+			yield return routine;
+			done();
+		}
+
+		/// <summary>Runs frames until the routine, started on the runner, has finished.</summary>
+		protected static void Run(MonoBehaviour runner, IEnumerator routine)
+		{
+			bool done = false;
+			runner.StartCoroutine(Then(routine, () => done = true));
+			Assert.True(PlayerLoop.RunUntil(() => done, 100000));
 		}
 
 		/// <summary>Points the code's backend hosts at a server that takes one request and answers it with status 200 and this body.</summary>

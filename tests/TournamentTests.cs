@@ -86,15 +86,7 @@ namespace Tests
 
 		private static void Run(Game game, IEnumerator routine)
 		{
-			bool done = false;
-			game.Runner.StartCoroutine(Then(routine, () => done = true));
-			Assert.True(PlayerLoop.RunUntil(() => done, 100000));
-		}
-
-		private static IEnumerator Then(IEnumerator routine, Action after)
-		{
-			yield return routine;
-			after();
+			Run(game.Runner, routine);
 		}
 
 		private static IngameStatisticsModel Round(TournamentMode mode, int score)
