@@ -63,13 +63,14 @@ public class TimeoutBehaviour : MonoBehaviour
             yield return null;
         }
 
+        // Cleared before the action, so an action that starts the timeout again keeps its handle.
+        _timeoutRoutine = null;
+
         if (_timeoutAction != null)
         {
             // Receives the accumulated time, which can overshoot the timeout by up to one frame.
             _timeoutAction.Invoke(_accumulator);
         }
-
-        _timeoutRoutine = null;
     }
 
     private bool IsAppActive

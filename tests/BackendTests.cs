@@ -135,7 +135,7 @@ namespace Tests
 			string body = container.ConvertCallToJson();
 			string url = container.GetRequestUrl("user", container, body);
 			string signature = BackendSignatureProvider.GenerateRequestSignature("1577836800user" + body);
-			Assert.Equal("http://backend.example/game/use_currency?timestamp=1577836800&signature=" + signature + "&api_version=2.2", url);
+			Assert.Equal("https://backend.example/game/use_currency?timestamp=1577836800&signature=" + signature + "&api_version=2.2", url);
 			Assert.DoesNotContain('+', signature);
 			Assert.DoesNotContain('/', signature);
 			Assert.NotEqual(signature, BackendSignatureProvider.GenerateRequestSignature("1577836800other" + body));

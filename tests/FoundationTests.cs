@@ -113,6 +113,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TimeoutStartedAgainFromItsActionIsReplacedByALaterStart()
+		{
+			var timeout = new GameObject("Timeout").AddComponent<TimeoutBehaviour>();
+			timeout.StartTimeoutRoutine(0.1f, waited => timeout.StartTimeoutRoutine(100f, again => { }));
+			PlayerLoop.Run(30);
+			int fired = 0;
+			timeout.StartTimeoutRoutine(1f, waited => fired++);
+			PlayerLoop.Run(50); // five sixths of a second
+			Assert.Equal(0, fired);
+			PlayerLoop.Run(20);
+			Assert.Equal(1, fired);
+		}
+
+		[Fact]
 		public void SignalReachesPersistentListenersEveryTimeAndOnceListenersOnce()
 		{
 			var signal = new Signal();

@@ -91,6 +91,7 @@ namespace Tests
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Foundation.Utils.Coroutines.CoroutineRunner Runner;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public ILifeRequestsService LifeRequests;
 			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Services.Notifications.IPendingNotifications PendingNotifications;
+			[Alsanor.DiamondDash.Foundation.Injection.Inject] public Alsanor.DiamondDash.Services.Achievements.IAchievementManager Achievements;
 		}
 
 		private static FieldInfo FieldOf(object target, string name)
@@ -274,6 +275,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AchievementsButtonOpensThePlatformsAchievements()
+		{
+			Start();
+			_factory.Get<Probe>().Achievements.Authenticate(); // signed in to the platform
+			_factory.Get<ShowSettingsAsyncCommand>().ExecuteAsync();
+			Open<SettingsRoot>();
+			bool shown = false;
+			Action<string, string, LogType> log = (message, stack, type) => shown |= message == "[GPGS stand-in] ShowAchievementsUI";
+			UnityEngine.Application.logMessageReceived += log;
+			SceneRoot.GetInstance<SettingsRoot>().OnAchievementsPressed();
+			UnityEngine.Application.logMessageReceived -= log;
+			Assert.True(shown);
+		}
+
+		[Fact]
 		public void GoldSpinLandsOnTheCalculatedSliceAndGrantsItsReward()
 		{
 			Start(",\"gold_delta\":10");
@@ -328,7 +344,9 @@ namespace Tests
 			Open<MissionsRoot>();
 			PlayerLoop.Run(60); // the progress tween
 			var root = SceneRoot.GetInstance<MissionsRoot>();
-			Assert.True(Field<MissionStateController>(Field<MissionContainerController>(root, "_easyMissionContainerController"), "_completedStateController").gameObject.activeSelf);
+			var easyDone = Field<MissionStateController>(Field<MissionContainerController>(root, "_easyMissionContainerController"), "_completedStateController");
+			Assert.True(easyDone.gameObject.activeSelf);
+			Assert.Equal("1", Field<TextMeshProUGUI>(easyDone, "_rewardAmount").text); // the easy reward, shown on the completed card
 			var mediumView = Field<InProgressStateController>(Field<MissionContainerController>(root, "_mediumMissionContainerController"), "_inProgressStateController");
 			Assert.True(mediumView.gameObject.activeSelf);
 			Assert.Equal("1/" + medium.MissionConfigModel.Goal, Field<TextMeshProUGUI>(mediumView, "_progressText").text);
@@ -340,11 +358,10 @@ namespace Tests
 			Start();
 			OnSceneLoaded((scene, mode) =>
 			{
-				// The score bonus view on its container; the scene's serialized cheat flag (its initializer, true, would skip the whole configuration).
+				// The score bonus view on its container.
 				var result = Object.FindObjectOfType<ScoreResultCommonRoot>();
 				if (result != null && result._scoreBonusContainer.GetComponent<ScoreBonus>() == null)
 				{
-					result.cheat = false;
 					var bonus = result._scoreBonusContainer.AddComponent<ScoreBonus>();
 					SetField(bonus, "_sceneRoot", result);
 					SceneManager.FillReferences(bonus, result._scoreBonusContainer);

@@ -184,6 +184,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ABackendRefreshAfterAMockRefreshFetchesAgain()
+		{
+			Bind();
+			var promotions = _injector.Get<IPromotionManager>();
+			promotions.Initialize();
+			promotions.RefreshFromMockData();
+			PlayerLoop.Run(2);
+			Assert.NotNull(promotions.CurrentPromotion);
+
+			promotions.RefreshFromBackend(); // the server stand-in offers no promotion
+			Assert.True(PlayerLoop.RunUntil(() => promotions.CurrentPromotion == null, 300));
+		}
+
+		[Fact]
 		public void SaleShowsItsItemsAndCountdownWhileInItsTimeRange()
 		{
 			Bind();

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -48,7 +49,7 @@ namespace Tests
 			Assert.True(PlayerLoop.RunUntil(() => done, 100000));
 		}
 
-		/// <summary>Points the code's backend hosts at a server that takes one request and answers it with status 200 and this body.</summary>
+		/// <summary>Points the code's backend hosts at a server that takes one request (through the https tunnel the player opens) and answers it with status 200 and this body.</summary>
 		protected static void AnswerNextRequestWith(string body)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -58,9 +59,15 @@ namespace Tests
 			{
 				using (TcpClient client = listener.AcceptTcpClient())
 				{
-					NetworkStream stream = client.GetStream();
+					Stream stream = client.GetStream();
 					var read = new StringBuilder();
 					var buffer = new byte[65536];
+					while (!read.ToString().EndsWith("\r\n\r\n")) read.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
+					stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection Established\r\n\r\n"));
+					var tls = new SslStream(stream, false);
+					tls.AuthenticateAsServer(BackendServer.Certificates.Create(), false, false);
+					stream = tls;
+					read.Clear();
 					while (!read.ToString().EndsWith("}")) read.Append(Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
 					byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
 					stream.Write(answer, 0, answer.Length);

@@ -50,9 +50,9 @@ namespace PuzzleCore
 					else if (Application.isEditor)
 					{
 						saveLocation = Path.Combine(Application.dataPath, config.core.levelPath);
-						// Separators are switched to backslashes, so UpdateLocationInUI's prefix
-						// strip only matches when Application.dataPath uses the same separator.
-						saveLocation = saveLocation.Replace("/", "\\");
+						// Separators are switched to the platform's own, as UpdateLocationInUI's prefix
+						// strip expects.
+						saveLocation = saveLocation.Replace('/', Path.DirectorySeparatorChar);
 					}
 				}
 
@@ -324,10 +324,14 @@ namespace PuzzleCore
 			catch(Exception e)
 			{
 				alertView.Show($"Could not save levels at Path {SaveLocation} (Error: {e.Message}). Please provide a valid path.");
-				// The path is cleared so the retry goes through SaveAs. If saving at the default
-				// path also throws, this keeps recursing.
+				// The path is cleared so the retry goes through SaveAs, unless the default path
+				// itself failed.
+				string failedLocation = SaveLocation;
 				SaveLocation = null;
-				Save();
+				if (failedLocation != DefaultSaveLocation)
+				{
+					Save();
+				}
 			}
 		}
 		
@@ -335,7 +339,7 @@ namespace PuzzleCore
 		{
 			// No dialog is shown; "Save As" always writes to this fixed path under persistent
 			// data.
-			string saveTo = Application.persistentDataPath + "/Config/levels.json"; 
+			string saveTo = DefaultSaveLocation;
 			if (!string.IsNullOrEmpty(saveTo))
 			{
 				Debug.Log("SaveTo: " + saveTo);
@@ -344,17 +348,23 @@ namespace PuzzleCore
 			}
 		}
 
+		private string DefaultSaveLocation { get { return Application.persistentDataPath + "/Config/levels.json"; } }
+
 		public void LoadFrom()
 		{
 			string[] loadFrom = StandaloneFileBrowser.OpenFilePanel ("Load Levels", SaveDir, "json", false);
 			if (loadFrom != null && loadFrom.Length == 1 && !string.IsNullOrEmpty(loadFrom[0]))
 			{
+				var o = LevelListHelper.OpenFromFile(loadFrom[0], false);
+				// Set once the file has been read, so a file that fails to load is not saved over.
 				SaveLocation = loadFrom[0];
 				
-				var o = LevelListHelper.OpenFromFile(SaveLocation, false);
-				
-				// A file that cannot be read leaves an empty list, not a null one.
+				// A file without levels starts with one new level, as the list getter does.
 				List.levels = o ?? new List<Level>();
+				if (List.levels.Count == 0)
+				{
+					AddNewLevel();
+				}
 
 				SetLevelIndex(0, false);
 			}

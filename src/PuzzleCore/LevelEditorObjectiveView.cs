@@ -44,8 +44,13 @@ using UnityEngine.UI;
 
         private void UpdateObjective(string newAmount)
         {
-            // int.Parse throws on empty or non-numeric text from the field.
-            levelObjective.targetAmount = int.Parse(newAmount);
+            // Empty or non-numeric text puts the current target back in the field.
+            if (!int.TryParse(newAmount, out int amount))
+            {
+                inputField.text = levelObjective.targetAmount.ToString();
+                return;
+            }
+            levelObjective.targetAmount = amount;
             roundObjective.targetAmount = levelObjective.targetAmount;
             // Entering -1 switches the row to auto-amount mode.
             if (levelObjective.targetAmount == -1)

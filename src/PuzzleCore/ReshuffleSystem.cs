@@ -120,11 +120,10 @@ namespace PuzzleCore
 		public void DoReshuffle()
 		{
 			int attempts = 0;
-			// Each attempt adds every entity again, so the list is cleared once here and then
-			// holds duplicates after a retry.
-			entitiesThatNeedViews.Clear();
 			do
 			{
+				// Each attempt adds every entity again, so only the last attempt's list is kept.
+				entitiesThatNeedViews.Clear();
 				foreach (Entity e in pool)
 				{
 					// Make sure we don't reshuffle boosters or off screen entities

@@ -59,7 +59,7 @@ namespace Alsanor.DiamondDash.Backend
 
 		public virtual string GetBaseUrl()
 		{
-			return "http://backend.example";
+			return "https://backend.example";
 		}
 
 		public string GetMockPath()

@@ -448,7 +448,7 @@ namespace Alsanor.DiamondDash.Foundation
                 /// These three addresses are private; only Url and ApplePaymentUrl are visible
                 /// outside.
                 /// </summary>
-                private const string ProductionUrl = "http://ddr.backend.example";
+                private const string ProductionUrl = "https://ddr.backend.example";
                 private const string DeveloperUrl = "http://dd-dev-backend.example";
                 private const string StagingUrl = "http://dd-staging.example";
                 

@@ -240,9 +240,9 @@ namespace Alsanor.DiamondDash.Promotions
                 Save();
             }
 
-            // The guard is cleared before the yield, so the mock path finishes in one frame.
-            _refreshFromBackendCoroutine = null;
+            // The guard is cleared after the yield: StartRoutine runs up to it before the guard is set.
             yield return null;
+            _refreshFromBackendCoroutine = null;
         }
 
         void Save()

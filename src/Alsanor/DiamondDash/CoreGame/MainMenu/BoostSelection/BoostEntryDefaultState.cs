@@ -123,8 +123,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
             }
             else
             {
-                // Always buys the Base boost type, whatever BoostType this entry was configured
-                // with.
+                // Buys this entry's own boost: BoostType is the entry's type, Base its base type.
                 var boostType = BoostType.Base;
 
                 // Runs on SelectionRoot so the animation continues even if this state object is

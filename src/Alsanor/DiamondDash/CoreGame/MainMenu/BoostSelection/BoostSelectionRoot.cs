@@ -295,8 +295,8 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.BoostSelection
                                 continue;
                             }
 
-                            // Empty non-unlimited boosts get the Selected view as well as saved
-                            // selections.
+                            // Empty non-unlimited boosts get the Active view, the one with the buy
+                            // button, as well as saved selections.
                             boostEntry.State = resource.Amount == 0 && !resource.IsUnlimited() ||
                                                MainPlayer.LastSelectedBoostIndices.Contains(index)
                                 ? BoostEntry.ViewState.Active

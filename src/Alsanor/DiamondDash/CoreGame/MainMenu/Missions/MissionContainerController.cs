@@ -73,13 +73,13 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Missions
 
         public void UpdateModelAndView(MissionModel missionModel)
         {
-            // Completed missions keep their existing view and only have their state switched.
+            // Completed missions keep their progress views; only the completed view takes the model.
             if (!missionModel.Completed)
             {
                 _inProgressStateController.UpdateModel(missionModel);
                 _modifyMissionStateController.UpdateModel(missionModel);
-                _completedStateController.UpdateModel(missionModel);
             }
+            _completedStateController.UpdateModel(missionModel);
             CurrentState = missionModel.Completed ? State.Completed : State.InProgress;
         }
         

@@ -23,7 +23,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.ScoreResult
 
         private AnimationState[] _scoreCueStates;
 
-        public bool cheat = true;
+        public bool cheat;
 
         /// <summary>
         /// Time scale stays at 10 until Dismiss resets it to 1, and that speeds up everything

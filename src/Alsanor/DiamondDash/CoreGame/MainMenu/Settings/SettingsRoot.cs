@@ -153,7 +153,7 @@ namespace Alsanor.DiamondDash.CoreGame.MainMenu.Settings
 
 		public void OnAchievementsPressed()
 		{
-			FyberPlugin.IntegrationAnalyzer.ShowTestSuite();
+			_achievementManager.ShowNativeAchievementUi();
 		}
 		private void OnRestartPressed()
 		{
