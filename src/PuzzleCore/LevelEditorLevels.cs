@@ -324,13 +324,13 @@ namespace PuzzleCore
 			catch(Exception e)
 			{
 				alertView.Show($"Could not save levels at Path {SaveLocation} (Error: {e.Message}). Please provide a valid path.");
-				// The path is cleared so the retry goes through SaveAs, unless the default path
+				// The path is cleared and the retry goes to SaveAs's default path, unless that path
 				// itself failed.
 				string failedLocation = SaveLocation;
 				SaveLocation = null;
 				if (failedLocation != DefaultSaveLocation)
 				{
-					Save();
+					SaveAs();
 				}
 			}
 		}
