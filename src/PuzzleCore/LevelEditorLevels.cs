@@ -50,8 +50,8 @@ namespace PuzzleCore
 					else if (Application.isEditor)
 					{
 						saveLocation = Path.Combine(Application.dataPath, config.core.levelPath);
-						// Separators are switched to the platform's own, as UpdateLocationInUI's prefix
-						// strip expects.
+						// Separators are switched to the platform's own, so UpdateLocationInUI's prefix
+						// strip only matches when Application.dataPath uses the same separator.
 						saveLocation = saveLocation.Replace('/', Path.DirectorySeparatorChar);
 					}
 				}
